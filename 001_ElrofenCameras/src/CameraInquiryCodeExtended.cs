@@ -1,0 +1,45 @@
+internal enum CameraInquiryCodeExtended : byte
+{
+    CamPowerInq = 0,
+    CamZoomPosInq,
+    CamFocusModeInq,
+    CamFocusPosInq,
+    CamWBModeInq,
+    CamAEModeInq,
+    CamShutterPosInq,
+    CamIrisPosInq,
+    CamGainPosInq,
+    CamBackLightModeInq,
+    CamMemoryInq,
+    CamKeyLockInq,
+    CamIDInq,
+    CamIRReceiveModeInq,
+    CamVideoSystemInq,
+    CamWideConLensInq,
+    CamPanTiltModeInq,
+    CamPanTiltMaxSpdInq,
+    CamPanTiltPosInq,
+    CamDataScreenInq,
+    CamAT_MDModeInq,
+    CamATModeInq,
+    CamATEntryInq,
+    CamMDModeInq,
+    CamATObjPosInq,
+    CamMDObjPosInq,
+    CamMDYLevelInq,
+    CamMDHueLevelInq,
+    CamMDSizeInq,
+    CamMDDispTimeInq,
+    CamMDRefModeInq,
+    CamMDRefTimeInq,
+    CamSetAddressB,
+    CamGammaModeInq,
+    CamBrightnessInq,
+    CamBrightPosInq,
+    CamRampCurveInq,
+    /// <summary>
+    /// Being the only addition to CameraInquiryCode and valued at 37, it leaves the members both
+    /// enums share at the same values.
+    /// </summary>
+    CamIrisModeInq
+}
