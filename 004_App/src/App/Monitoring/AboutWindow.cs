@@ -32,7 +32,7 @@ namespace App.Monitoring
 			this.managePromoteText.Text = Trsl.txtManagePromote;
 			this.simpleAdminText.Text = Trsl.txtSimpleAdmin;
 			this.bringOnlineText.Text = Trsl.txtBringOnline;
-			this.speakPublicText.Text = Trsl.txtSpeakPublici;
+			this.speakPublicText.Text = Trsl.txtSpeakRensalix;
 			this.findOutMoreText.Text = Trsl.txtFindOutMore;
 			this.findOutAtText.Text = Trsl.textFindOutAt + StringTable.GetString(786501450);
 			this.emailUsText.Text = StringTable.GetString(786501450) + Trsl.textorEmailUs + StringTable.GetString(786501450);

@@ -69,8 +69,8 @@ namespace App.Monitoring
             myDelegateSetText = new AppendLogHandler(ThreadSetText);
             myDelegateSetText2 = new SetTextHandler(ThreadSetStatus);
 
-            MisConfigPath = ElroFenPath;
-            ElrofenConfigPath = Mis;
+            MisConfigPath = Mis;
+            ElrofenConfigPath = ElroFenPath;
         }
 
 
@@ -90,9 +90,9 @@ namespace App.Monitoring
             this.SetText(s, LogTarget.txtElrofenDisplay);
         }
         /// <summary>
-        /// EOL fragments are only buffered in m_MISString and never shown by themselves. A
-        /// DEVSTATUS message shows either its own text or, if that is empty, the buffered
-        /// fragments. The buffer is cleared after every DEVSTATUS, even when its contents were not
+        /// Rx fragments are only buffered in m_MISString and never shown by themselves. An
+        /// RxEnd message shows either its own text or, if that is empty, the buffered
+        /// fragments. The buffer is cleared after every RxEnd, even when its contents were not
         /// shown.
         /// </summary>
         public void WriteMikeMessage(string MisMessage, MikeMessageType MsgType, bool AddEolString, FileLogger UI)
@@ -103,12 +103,12 @@ namespace App.Monitoring
 
             switch (MsgType)
             {
-                case MikeMessageType.EOL:
+                case MikeMessageType.Rx:
                     m_MISString += (MisMessage);
                     CanProcess = false;
                     break;
 
-                case MikeMessageType.DEVSTATUS:
+                case MikeMessageType.RxEnd:
 
                     if (!string.IsNullOrEmpty(MisMessage))
                     {
@@ -122,15 +122,15 @@ namespace App.Monitoring
                     }
                     break;
 
-                case MikeMessageType.INFO:
+                case MikeMessageType.VoteData:
                     MessageToDisplay = MisMessage;
                     break;
 
-                case MikeMessageType.COMMAND:
+                case MikeMessageType.Tx:
                     MessageToDisplay = "********** " + MisMessage;
                     break;
 
-                case MikeMessageType.MISERROR:
+                case MikeMessageType.Error:
                     MessageToDisplay = "+++++++++++++++ " + MisMessage;
                     break;
             }
@@ -142,7 +142,7 @@ namespace App.Monitoring
                     UI.LogExtra(MessageToDisplay);
                 }
                 SetText(MessageToDisplay, LogTarget.listBoxMicAuto);
-                if (MsgType == MikeMessageType.DEVSTATUS)
+                if (MsgType == MikeMessageType.RxEnd)
                 {
                     //Reset the string as we have put it into the debug window
                     m_MISString = string.Empty;

@@ -1,15 +1,15 @@
 namespace App.Monitoring
 {
     /// <summary>
-    /// Interaction logic for AboutWindow
+    /// Interaction logic for SplashWindow
     /// </summary>
-    public sealed partial class AboutWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public sealed partial class SplashWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
     {
         private bool m_bAboutHideable;
         private System.DateTime m_timeBegin;
         private System.Windows.Threading.DispatcherTimer m_MessageTimer = new System.Windows.Threading.DispatcherTimer();
 
-        public AboutWindow()
+        public SplashWindow()
         {
             InitializeComponent();
         }
