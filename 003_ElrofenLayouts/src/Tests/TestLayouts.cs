@@ -7,7 +7,6 @@ using NUnit.Framework;
 using System.Xml.Serialization;
 using Elrofen;
 using Elrofen.Layouts;
-using BasicComponents;
 
 namespace Elrofen.Layouts.Tests
 {
@@ -130,7 +129,7 @@ namespace Elrofen.Layouts.Tests
             mylayouts.DeleteRoom(1);
             Assert.AreEqual(4, mylayouts.Rooms.Count);
 
-            FileInfo fi = new System.IO.FileInfo(path+"\\111.xml");
+            FileInfo fi = new System.IO.FileInfo(Path.Combine(path, "1.xml"));
             Assert.AreEqual(false, fi.Exists);
 
             // now delete last room
@@ -177,7 +176,7 @@ namespace Elrofen.Layouts.Tests
             CreateLayout("copyme", 1);
             String xml = "incorrect xml";
             // Overwrites room 2's file with text that is not XML, so that loading fails.
-            StreamWriter sw = new StreamWriter(path + "\\2.xml");
+            StreamWriter sw = new StreamWriter(Path.Combine(path, "2.xml"));
             using(sw)
             {
                 sw.Write(xml);
@@ -198,7 +197,7 @@ namespace Elrofen.Layouts.Tests
                 Console.WriteLine(e == null ? "" : e.ToString());
             }
             Assert.AreEqual(true, errorthrown);
-            FileInfo fi = new FileInfo(path + "\\2.xml");
+            FileInfo fi = new FileInfo(Path.Combine(path, "2.xml"));
             fi.Delete();
         }
     }

@@ -2,7 +2,6 @@ using Elrofen.Layouts;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using BasicComponents;
 
 namespace Elrofen.Layouts.UI
 {

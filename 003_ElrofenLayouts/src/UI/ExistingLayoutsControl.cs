@@ -94,7 +94,7 @@ namespace Elrofen.Layouts.UI
 				{
 
 					Console.WriteLine(e.ToString());
-					MessageBox.Show(filenotfound +" " + e.Message, "Elrofen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(string.Format(filenotfound, room.PictureName), "Elrofen", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
 				}
 
@@ -316,7 +316,7 @@ namespace Elrofen.Layouts.UI
 				{
 
 					Console.WriteLine(exception.ToString());
-					MessageBox.Show(filenotfound + " " + exception.Message, "Elrofen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(string.Format(filenotfound, room.PictureName), "Elrofen", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
 				}
 
