@@ -9,7 +9,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
-using Elrofen.Interfaces;
 
 namespace Elrofen.Cameras.MikeAutomation {
     public class BoschDicentis : IMikeAutomation {
@@ -47,8 +46,9 @@ namespace Elrofen.Cameras.MikeAutomation {
             noMove = no_move;
             this.chairOverride = chairOverride;
             this.showFirstSpeaker = showFirstSpeaker;
+            // The address names the server, as host or host:port; without a port, 5005 is kept.
             if (address != null && !address.Equals(string.Empty)) {
-                apiUrl += address;
+                apiUrl = "http://" + (address.Contains(":") ? address : address + ":5005") + "/api/";
             }
             worker = new BackgroundWorker();
             worker.DoWork += (object sender, DoWorkEventArgs e) => {
@@ -137,7 +137,7 @@ namespace Elrofen.Cameras.MikeAutomation {
             };
         }
 
-        public BoschDicentis() {
+        public BoschDicentis() : this(null, null, null, true, false, false) {
         }
 
         #endregion
@@ -372,8 +372,7 @@ namespace Elrofen.Cameras.MikeAutomation {
         }
 
         protected virtual HttpWebAdapters.IHttpWebRequest getHttpWebRequest(string apiKey, bool is_post, bool timeout) {
-            // An extra slash is added even though the base URL ends in one. When an address is
-            // given, it is appended after "api/".
+            // An extra slash is added even though the base URL ends in one.
             Uri requestUri = new Uri(apiUrl + "/" + apiKey);
             HttpWebAdapters.IHttpWebRequest iHttpWebRequest = HttpWebRequestFactory.Create(requestUri);
             iHttpWebRequest.CookieContainer = cookies;

@@ -274,9 +274,6 @@ namespace Elrofen.Cameras.MikeAutomation
             MainWindowsApi.ControlSpeaker.ImportantSpeakersListChanged -= OnRequesAlertListChanged;
             MainWindowsApi.ControlMeeting.ActiveMeetingStatusChanged -= OnActiveMeetingStatusChanged;
             _deviceApi.ConnectionStateChanged -= OnDeviceConnectAsDeviceStatusChanged;
-            _api.OpenStateChanged -= OnDeviceOpenStateChanged;
-            _api.ApiStateChanged -= OnDeviceCapabilitiesChanged; 
-            
             _deviceApi.ApiStateChanged -= OnDeviceApiStateChanged;
             _deviceApi.CapabilitiesChanged -= OnDeviceCapabilitiesChanged;
             _deviceApi.VersionMismatchErrorDetected -= OnVersionMismatchErrorDetected;
@@ -318,8 +315,8 @@ namespace Elrofen.Cameras.MikeAutomation
             {
                 // On a failed open, the handlers are removed so a later Connect does not run them
                 // against a closed API.
-                _api.OpenStateChanged -= OnDeviceOpenStateChanged;
-                _api.ApiStateChanged -= OnDeviceApiStateChanged;
+                _deviceApi.OpenStateChanged -= OnDeviceOpenStateChanged;
+                _deviceApi.ApiStateChanged -= OnDeviceApiStateChanged;
                 _isConnected = false;
             }
         }

@@ -324,7 +324,7 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser
                     // only when WideshotOn is true.
                     if (_dWideShotActivationTimestamp < System.DateTime.Now.AddMilliseconds(-_iWideShotDeactivationTime) && WideshotOn)
                     {
-                        WideshotMove(Wideshot, string.Empty, false);
+                        OnWideshotMove(Wideshot, string.Empty, false);
                         OnLog(string.Format("Low Audio  {0}ms Absence: WideShot Preset Activited", _iWideShotDeactivationTime), MikeMessageType.RxEnd);
 
                         // Cleared and then restarted immediately below, so during continued

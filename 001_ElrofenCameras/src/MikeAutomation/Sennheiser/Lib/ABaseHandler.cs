@@ -30,7 +30,7 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
 			
 			// BaseProperty is virtual and read in this constructor. An override therefore runs
 			// before the derived constructor body and must not rely on fields that body sets.
-			common.RegisterHandler(this.BaseProperty, this);
+			common.AddHandler(this.BaseProperty, this);
         }
 
         protected virtual void PollOnResponse()
@@ -39,17 +39,17 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
 
         public void Subscribe(params string[] path)
         {
-            Common.SendSubscribe(path);
+            Common.AddSubscription(path);
         }
 
         public void Unsubscribe(bool sendCancel, params string[] path)
         {
-            Common.SendUnsubscribe(sendCancel, path);
+            Common.RemoveSubscriptions(sendCancel, path);
         }
 
         public void ResubscribeAll()
         {
-            Common.Resubscribe();
+            Common.ReSubscribe();
         }
 
         protected void Send(string data)

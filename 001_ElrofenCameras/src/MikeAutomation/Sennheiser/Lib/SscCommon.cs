@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
-using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -21,7 +20,7 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
 
         private bool _isResponding;
         private bool _debug;
-        private TcpLib _tcpLib;
+        private TcpConnection _tcpLib;
         private int keepAlive = 60;
         private int udpPort = 29000;
         private List<string[]> Subscriptions = new List<string[]>();
@@ -130,7 +129,7 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
             set
             {
                 _debug = value;
-                _tcpLib.Debug(value);
+                _tcpLib.PanicMode(value);
             }
         }
 
@@ -140,7 +139,7 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
         /// </summary>
         public SscCommon(byte delimiter)
         {
-            _tcpLib = new TcpLib(
+            _tcpLib = new TcpConnection(
                 receivedMsg =>
                 {
                     // Any received message counts as proof of life, so the responding event fires
@@ -194,14 +193,14 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
                         {
                             foreach (var handler in sensorClassHandlers)
                             {
-                                handler.RaiseEvent((JObject)jsonObject.First.Children().First());
+                                handler.DispatchMessage((JObject)jsonObject.First.Children().First());
                             }
                         }
                         else
                         {
                             foreach (var handler in sensorClassHandlers)
                             {
-                                handler.RaiseEvent(jsonObject);
+                                handler.DispatchMessage(jsonObject);
                             }
                         }
                     }
@@ -228,7 +227,7 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
         /// </summary>
         public bool Connect(string ip, int port)
         {
-            var result = _tcpLib.Connect(ip, port);
+            var result = _tcpLib.TcpConnect(ip, port);
             ReSubscribe();
             return result;
         }
@@ -239,11 +238,11 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
         }
         public void Disconnect ()
         {
-            _tcpLib.Disconnect();
+            _tcpLib.TcpDisconnect();
         }
         public void Close()
         {
-            _tcpLib.Close();
+            _tcpLib.ShutdownClient();
         }
 
         /// <summary>
@@ -278,13 +277,13 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Lib
 
         public void Send(string data)
         {
-            _tcpLib.Send(data);
+            _tcpLib.TCPSendCommand(data);
         }
 
         public void Send(object value, params string[] path)
         {
             var jObject = CreateJObject(value, path);
-            _tcpLib.Send(jObject.ToString(Formatting.None));
+            _tcpLib.TCPSendCommand(jObject.ToString(Formatting.None));
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace System.Net.Sockets
     /// Keeps one TCP socket to a device: commands go through a queue drained by a background loop,
     /// and received text is split into lines for the receive callback.
     /// </summary>
-    sealed class TcpConnection
+    sealed class TcpConnection : IDisposable
     {
         private bool _connected = false;
         private Socket _client;
@@ -67,6 +67,7 @@ namespace System.Net.Sockets
                 _client.Connect(ep);
 
                 BeginReceive(_client);
+                _connectAction(true);
                 return true;
             }
             catch (Exception e)
@@ -106,6 +107,15 @@ namespace System.Net.Sockets
                 _tcpCommands.Enqueue(cmd + "\r\n");
                 _resetEvent.Set();                
             }
+        }
+
+        /// <summary>
+        /// Ends the send loop and closes the socket; the object is not used again.
+        /// </summary>
+        public void Dispose()
+        {
+            _tcpTaskCancel.Cancel();
+            ShutdownClient();
         }
 
         public void FlushDelay()
