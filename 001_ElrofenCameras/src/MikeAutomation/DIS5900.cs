@@ -500,10 +500,8 @@ namespace Elrofen.Cameras.MikeAutomation
                                 {
                                     foreach (string microString in resultString)
                                     {
-                                        // The line is lower-cased and then compared with the
-                                        // upper-case "HIGH", so this test only matches if the text
-                                        // has no letters that change case.
-                                        if (microString.ToLower().IndexOf(_disRxMicStatus) > -1)
+                                        // The line is upper-cased, so "high" matches "HIGH" too.
+                                        if (microString.ToUpper().IndexOf(_disRxMicStatus) > -1)
                                         {
                                             //Collect the number of the mic
                                             Regex reg = new Regex(@"(\d+)");

@@ -48,7 +48,8 @@ namespace Elrofen.Cameras.MikeAutomation
                         break;
                     }
                 }
-                this.WaitForData(this._clientSockets[index], index);
+                if (index < 10) this.WaitForData(this._clientSockets[index], index);
+                else this._listener.EndAccept(asyn).Close(); // all 10 slots taken: refuse this client
                 Console.WriteLine(string.Format("Client {0} connected", index));
                 this._listener.BeginAccept(new AsyncCallback(this.OnClientConnect), null);
             }
@@ -255,7 +256,7 @@ namespace Elrofen.Cameras.MikeAutomation
                     }
                     if (strArray2.Length > 2)
                     {
-                        strArray4 = strArray2[1].Split(new[] { '*' });
+                        strArray4 = strArray2[2].Split(new[] { '*' });
                         if (strArray4.Length == 3)
                         {
                             int preset = int.Parse(strArray4[0]);

@@ -241,7 +241,7 @@ namespace Elrofen.Cameras.MikeAutomation
                             Regex regex;
                             if (!ADND1)
                             {
-                                regex = new Regex(@"NETZ_([0-9]{1}[0-9]{0,1})_([0-9]{1}[0-9]{0,1})");
+                                regex = new Regex(@"NETZ_(\+[0-9]+)_([0-9]{1}[0-9]{0,1})");
                             }
                             else
                             {

@@ -150,7 +150,7 @@ namespace Elrofen.Cameras.MikeAutomation
 												if(lapelActiveImmediately)
 													_becameActive[9] = 0;
 												else
-													_becameActive[9] = CurrentTimeAsTimetamp() - latestRecordingsCount * (timeIntervalMS / 1000);
+													_becameActive[9] = CurrentTimeAsTimetamp() - latestRecordingsCount * timeIntervalMS / 1000;
 
 												// Mute all other mikes when speaker started talking
 												if(muteOthersWhenLapelSpeaks)

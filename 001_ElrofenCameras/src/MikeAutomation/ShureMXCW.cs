@@ -133,7 +133,7 @@ namespace Elrofen.Cameras.MikeAutomation
                 // The receive loop must be armed before the requests below are sent, so their
                 // replies are caught.
                 SetupRecieveCallback(_socket);
-                SendGetMessage("< GET NETWORK />");
+                SendGetMessage("NETWORK");
                 SendGetNameMessage();
 
             }
@@ -224,7 +224,7 @@ namespace Elrofen.Cameras.MikeAutomation
                     // Each piece is matched on its own.
                     data = System.Text.Encoding.ASCII.GetString(_buffer, 0, received);
 
-                    var events = Regex.Matches(data, "ATTR ALL ON\\s+ANLG=(\\d+)");
+                    var events = Regex.Matches(data, "(?<chan>\\d+) ATTR ALL ON\\s+ANLG=(?<on>\\d+)");
                     foreach (Match m in events)
                     {
                         // Any microphone event also triggers the camera decision after the loop.
@@ -251,7 +251,7 @@ namespace Elrofen.Cameras.MikeAutomation
                         }
                     }
 
-                    var speakers = Regex.Matches(data, "SET (\\d+) CH NAME {(.*?)}");
+                    var speakers = Regex.Matches(data, "SET (?<chan>\\d+) CH NAME {(?<name>.*?)}");
                     foreach (Match m in speakers)
                     {
                         var chan = int.Parse(m.Groups["chan"].Value);

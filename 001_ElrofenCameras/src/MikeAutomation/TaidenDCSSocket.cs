@@ -283,8 +283,8 @@ namespace Elrofen.Cameras.MikeAutomation
 
 						foreach (byte[] b in split(new byte[] { 0x64, 0x74 }, res))
 						{
-							// Only frames longer than 80 bytes with id 0x85 are handled, so
-							// indexes 8 through 89 are in range.
+							// Only frames longer than 80 bytes with id 0x85 are handled; a
+							// name shorter than 80 bytes is copied as far as the frame goes.
 							if (b.Length > 80
 								  && b[0] == 0x64
 								  && b[1] == 0x74
@@ -305,7 +305,7 @@ namespace Elrofen.Cameras.MikeAutomation
 									if (_withPresetNames)
 									{
 										byte[] array = new byte[80];
-										System.Array.Copy(b, 10, array, 0, 80);
+										System.Array.Copy(b, 10, array, 0, Math.Min(80, b.Length - 10));
 										// 80 bytes of UTF-16 give at most 40 characters; trailing
 										// NUL characters are removed.
 										string caption = System.Text.Encoding.Unicode.GetString(array).TrimEnd(new char[1]);
@@ -379,6 +379,7 @@ namespace Elrofen.Cameras.MikeAutomation
 		}
 		public void Close()
 		{
+			timer.Stop(); // or the 2 s timer reconnects
 			if ((clientSocket != null) && clientSocket.Connected)
 			{
 				clientSocket.Shutdown(SocketShutdown.Both);
