@@ -78,6 +78,19 @@ namespace Elrofen.Tests
                 }
             }
             finally { mic.Close(); }
+            var g3 = new DCerno(port, true);
+            var g3Moves = new MoveRecorder(g3);
+            g3.Connect();
+            try
+            {
+                using (var udp = new UdpClient())
+                {
+                    byte[] on = Encoding.ASCII.GetBytes("{\"Topic\":\"mic_status\",\"UID\":7,\"Status\":1}");
+                    udp.Send(on, on.Length, "127.0.0.1", port);
+                    g3Moves.WaitFor("move 7  False");
+                }
+            }
+            finally { g3.Close(); }
         }
 
         [Test]
