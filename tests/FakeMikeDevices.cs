@@ -32,6 +32,9 @@ namespace Elrofen.Tests
             received.Clear();
         }
 
+        /// <summary>True when no client connects within the time.</summary>
+        public bool Quiet(int milliseconds) { return !listener.AcceptTcpClientAsync().Wait(milliseconds); }
+
         public void Send(string text) { Send(Encoding.ASCII.GetBytes(text)); }
 
         public void Send(byte[] data) { client.GetStream().Write(data, 0, data.Length); }

@@ -354,6 +354,7 @@ namespace Elrofen.Tests
                     moves.WaitFor("wide 17");
                 }
                 finally { mic.Close(); }
+                Assert.IsTrue(device.Quiet(2500), "after Close its 2 s timer does not reconnect");
             }
         }
 
