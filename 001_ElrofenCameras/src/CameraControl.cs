@@ -388,9 +388,8 @@ namespace Elrofen.Cameras
                     {
                         try
                         {
-                            // This ATEMTv setup does not subscribe to InputChanged, so a cut made
-                            // on the switcher panel does not update _cameraActive.
-                            if(Switcher==null)Switcher = new ATEMWorldCasterMultiFormat(_ATEMaddress, _ATEMcutTransistion, _ATEMmixRate, _ATEMoverlay, 3, switcherType.ATEMTvHD);
+                            if(Switcher==null)Switcher = new ATEMWorldCasterMultiFormat(_ATEMaddress, _ATEMcutTransistion, _ATEMmixRate, _ATEMoverlay, 3, _switcher);
+                            Switcher.InputChanged += new SwitchInputHandler(SetActiveCamera);
                         }
                         catch (Exception e)
                         {
@@ -401,7 +400,7 @@ namespace Elrofen.Cameras
                 }
                 else if(_switcher == switcherType.NDI)
                 {
-                        Switcher = new NDISwitcher(_nidaddresses);
+                        Switcher = new NDISourceSwitcher(_nidaddresses);
                 }
                 else
                 {

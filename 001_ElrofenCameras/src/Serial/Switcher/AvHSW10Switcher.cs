@@ -6,7 +6,7 @@ using System.IO.Ports;
 
 namespace Elrofen.Cameras.Serial.Switcher
 {
-	public class AvHSW10Switcher : av
+	public class AvHSW10Switcher : ISwitcher
 	{
 		#region Event handling
 		public event SwitchLogHandler Log;
@@ -150,6 +150,10 @@ namespace Elrofen.Cameras.Serial.Switcher
 		public void SetBlack(bool doit) {}
 		#region unused
 		public bool DSK1OnAir { set { } }
+		public void UploadMedia(byte[] frameBuffer)
+		{
+			throw new NotSupportedException();
+		}
 		#endregion
 	}
 }

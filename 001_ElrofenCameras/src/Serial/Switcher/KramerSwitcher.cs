@@ -5,7 +5,7 @@ using System.IO.Ports;
 
 namespace Elrofen.Cameras.Serial.Switcher
 {
-    public class KramerSwitcher : av
+    public class KramerSwitcher : ISwitcher
     {
 		#region Event handling
 		public event SwitchLogHandler Log;
@@ -398,6 +398,10 @@ namespace Elrofen.Cameras.Serial.Switcher
 
 		#region unused
 		public bool DSK1OnAir { set { } }
+		public void UploadMedia(byte[] frameBuffer)
+		{
+			throw new NotSupportedException();
+		}
 		#endregion
 
 	}
