@@ -12,8 +12,8 @@ namespace Elrofen.Cameras
 
         public event LogHandler Log;
 
-        IViscaCameras ViscaDriver;
-        IMediaSwitcher Switcher;
+        ICameraControl ViscaDriver;
+        ISwitcher Switcher;
         bool CamerasOn;
         bool SwitcherOn;
         bool _switcherEnabled;

@@ -49,7 +49,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     {
       try {
         // Inquire power status
-        return InquiryNoCheckNumCams(camnum, Convert_Hex_Message.getInqMsg(InqCmd.CamPowerInq)) != null;
+        return InquiryNoCheckNumCams(camnum, Convert_Hex_Message.getInqMsg(CameraInquiryCode.CamPowerInq)) != null;
       }
       catch (Exception)
       {
@@ -58,7 +58,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         {
           _connections[camnum - 1].Close();
           _connections[camnum - 1].Open(_comMode == CameraType.VC_A70P || _comMode == CameraType.VC_TR40);
-          return InquiryNoCheckNumCams(camnum, Convert_Hex_Message.getInqMsg(InqCmd.CamPowerInq)) != null;
+          return InquiryNoCheckNumCams(camnum, Convert_Hex_Message.getInqMsg(CameraInquiryCode.CamPowerInq)) != null;
         }
         catch(Exception)
         {

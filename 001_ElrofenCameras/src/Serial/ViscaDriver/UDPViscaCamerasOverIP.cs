@@ -353,12 +353,9 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
           OnLog("CAM " + camNum + " INQUIRY FAILED : " + e.Message, LogMessageType.RxError);
         }
 
-        // As in the TCP driver, failureCount goes up twice per pass, so this makes two attempts in
-        // all rather than maxFailureCount.
-        failureCount++;
-        if (failureCount <= maxFailureCount)
+        if (++failureCount < maxFailureCount)
         {
-          return Inquiry(camNum, msg, ++failureCount);
+          return Inquiry(camNum, msg, failureCount);
         }
 
         throw new Exception("Camera " + camNum + " never responded to inquiry despite " + maxFailureCount + " attempts!");

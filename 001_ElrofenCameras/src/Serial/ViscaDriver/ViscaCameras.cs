@@ -1,7 +1,5 @@
 using System;
 using System.IO.Ports;
-using System.Windows;
-using WPFMediaKit.DirectShow.Controls;
 
 namespace Elrofen.Cameras.Serial.ViscaDriver
 {
@@ -9,9 +7,9 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     /// Base class for VISCA camera sets. Subclasses supply the transport (send, inquiry and close)
     /// and fill _cameras and numCams. Every camNum is 1-based.
     /// </summary>
-    public abstract class ViscaCameras : CameraControl
+    public abstract class ViscaCameras : ICameraControl
     {
-        public event LogHandler Log;
+        public event CameraControl.LogHandler Log;
 
         protected void OnLog(string message, LogMessageType type)
         {
@@ -174,7 +172,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         }
         public bool getPower(int CamNum)
         {
-            if (Inquiry(CamNum, ViscaInquiries.CamPowerInq)[2] == 0x02)
+            if (Inquiry(CamNum, CameraInquiryCode.CamPowerInq)[2] == 0x02)
             {
                 OnLog("Camera #" + CamNum.ToString() + " Power is true.", LogMessageType.Rx);
                 return true;
@@ -189,7 +187,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             // returned without asking the camera again.
             if (_cameras[CamNum - 1].ExposureMode == AEMode.None)
             {
-                byte[] inq = Inquiry(CamNum, ViscaInquiries.CamAEModeInq);
+                byte[] inq = Inquiry(CamNum, CameraInquiryCode.CamAEModeInq);
 
                 _cameras[CamNum - 1].ExposureMode = (AEMode)inq[2];
                 // On these models a Bright reading is cached as Manual, so later code treats it as
@@ -504,11 +502,11 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             _cameras[camNum - 1].ExposureMode = AEMode.Manual;
             if (_comMode == CameraType.SRG || _comMode == CameraType.SRG360 || _comMode == CameraType.CM93 || _comMode == CameraType.SABER_X || _comMode == CameraType.SABER_IP20)
             {
-                SendCommand(camNum, ViscaCommands.CamManual, false);
+                SendCommand(camNum, ViscaCommands.CamAEManual, false);
             }
             else
             {
-                SendCommand(camNum, ViscaCommands.CamIris, false);
+                SendCommand(camNum, ViscaCommands.CamAEIris, false);
             }
             // These models read brightness through their own inquiry. The others derive it as iris
             // + gain.
@@ -535,7 +533,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             // returned.
             if (_cameras[CamNum - 1].FocusMode == FocusMode.None)
             {
-                byte[] inq = Inquiry(CamNum, ViscaInquiries.CamFocusModeInq);
+                byte[] inq = Inquiry(CamNum, CameraInquiryCode.CamFocusModeInq);
 
                 _cameras[CamNum - 1].FocusMode = (FocusMode)inq[2];
                 OnLog("Camera #" + CamNum.ToString() + " FocusMode: " + _cameras[CamNum - 1].FocusMode.ToString(), LogMessageType.Rx);
@@ -561,16 +559,16 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             switch (mode)
             {
                 case FocusMode.Auto:
-                    SendCommand(camNum, ViscaCommands.CamFocusAuto, false);
+                    SendCommand(camNum, ViscaCommands.CamFocusAutoOn, false);
                     break;
                 case FocusMode.Manual:
-                    SendCommand(camNum, ViscaCommands.CamFocusManual, false);
+                    SendCommand(camNum, ViscaCommands.CamFocusManualOn, false);
                     break;
             }
         }
         public ushort getFocus(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamFocusPosInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamFocusPosInq);
             _cameras[camNum - 1].Focus = convertByte2Hex(inq, 2);
 
             OnLog("Camera #" + camNum.ToString() + " Focus position: " + _cameras[camNum - 1].Focus.ToString(), LogMessageType.Rx);
@@ -626,7 +624,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         }
         public bool getDataScreen(int camNum)
         {
-            if (Inquiry(camNum, ViscaInquiries.CamDataScreenInq)[2] == 0x02)
+            if (Inquiry(camNum, CameraInquiryCode.CamDataScreenInq)[2] == 0x02)
             {
                 OnLog("Camera #" + camNum.ToString() + " DataScree is true.", LogMessageType.Rx);
                 return true;
@@ -639,17 +637,17 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         {
             if (OSD == true)
             {
-                SendCommand(camNum, ViscaCommands.CamDataScreenOn, false);
+                SendCommand(camNum, ViscaCommands.CamDatascreenOn, false);
             }
             else
             {
-                SendCommand(camNum, ViscaCommands.CamDataScreenOff, false);
+                SendCommand(camNum, ViscaCommands.CamDatascreenOff, false);
             }
         }
 
         public ushort getZoom(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamZoomPosInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamZoomPosInq);
             _cameras[camNum - 1].Zoom = convertByte2Hex(inq, 2);
             OnLog("Camera #" + camNum.ToString() + " Zoom " + _cameras[camNum - 1].Zoom.ToString(), LogMessageType.Rx);
             return _cameras[camNum - 1].Zoom;
@@ -657,7 +655,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
         public ushort getGain(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamGainPosInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamGainPosInq);
             ushort gain = convertByte2Hex(inq, 2);
             OnLog("Camera #" + camNum.ToString() + " Gain " + gain.ToString(), LogMessageType.Rx);
             return gain;
@@ -665,7 +663,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
         public ushort getIris(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamIrisPosInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamIrisPosInq);
             ushort iris = convertByte2Hex(inq, 2);
             OnLog("Camera #" + camNum.ToString() + " Iris " + iris.ToString(), LogMessageType.Rx);
             return iris;
@@ -673,24 +671,24 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
         public ushort getBrightnessInqCM60(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamBrightnessInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamBrightnessInq);
             return convertByte2Hex(inq, 2);
         }
         public ushort getBrightnessInqSRG(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamBrightPosInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamBrightPosInq);
             return convertByte2Hex(inq, 2);
         }
 
         public ushort getRampCurveInqCanon(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamRampCurveInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamRampCurveInq);
             return inq[2];
         }
 
         public ushort getShutter(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamShutterPosInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamShutterPosInq);
             ushort shutter = convertByte2Hex(inq, 2);
 
             OnLog("Camera #" + camNum.ToString() + " Shutter " + shutter.ToString(), LogMessageType.Rx);
@@ -709,7 +707,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         }
         public int[] getPosition(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamPanTiltPosInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamPanTiltPosInq);
             int[] pos = new int[2];
             // Decodes the reply nibbles per model. These models report pan as five nibbles, so
             // tilt starts at offset 7. The default models use four nibbles each, so tilt starts at
@@ -885,7 +883,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
         public CameraGamma getGammaMode(int camNum)
         {
-            byte[] inq = Inquiry(camNum, ViscaInquiries.CamGammaModeInq);
+            byte[] inq = Inquiry(camNum, CameraInquiryCode.CamGammaModeInq);
 
             // Maps the reply byte to a gamma mode. Any byte not listed is reported as STD3 without
             // a log line.
@@ -1264,6 +1262,9 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             ViscaCommands vdir = ViscaCommands.CamPTDHome;
             switch (dir)
             {
+                case MoveDirection.Stop:
+                    vdir = ViscaCommands.CamPTDStop;
+                    break;
                 case MoveDirection.Up:
                     vdir = ViscaCommands.CamPTDUp;
                     break;
@@ -1349,22 +1350,22 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         {
             if (enable)
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingOn, false);
+                SendCommand(camNum, ViscaCommands.CamATModeOn, false);
             }
             else
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingOff, false);
+                SendCommand(camNum, ViscaCommands.CamATModeOff, false);
             }
         }
         public void TargetTrackingAutoExposure(int camNum, bool enable)
         {
             if (enable)
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingOn, false);
+                SendCommand(camNum, ViscaCommands.CamATAEOn, false);
             }
             else
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingOff, false);
+                SendCommand(camNum, ViscaCommands.CamATAEOff, false);
             }
         }
 
@@ -1372,11 +1373,11 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         {
             if (enable)
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingAutoZoomOn, false);
+                SendCommand(camNum, ViscaCommands.CamATAutoZoomOn, false);
             }
             else
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingAutoZoomOff, false);
+                SendCommand(camNum, ViscaCommands.CamATAutoZoomOff, false);
             }
         }
 
@@ -1384,11 +1385,11 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         {
             if (enable)
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingDisplayOn, false);
+                SendCommand(camNum, ViscaCommands.CamATMDFrameDispOn, false);
             }
             else
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingDisplayOff, false);
+                SendCommand(camNum, ViscaCommands.CamATMDFrameDispOff, false);
             }
         }
 
@@ -1396,11 +1397,11 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         {
             if (enable)
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingOffsetOn, false);
+                SendCommand(camNum, ViscaCommands.CamATOffsetOn, false);
             }
             else
             {
-                SendCommand(camNum, ViscaCommands.CamTargetTrackingOffsetOff, false);
+                SendCommand(camNum, ViscaCommands.CamATOffsetOff, false);
             }
         }
 
@@ -1410,7 +1411,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                 return;
             // The mode is added to the enum value, so modes 0..2 select consecutive commands.
             // Larger modes are ignored.
-            byte[] buf = (ViscaCommands.CamTargetTrackingChease + mode).ToByteArray();
+            byte[] buf = (ViscaCommands.CamATChase1 + mode).ToByteArray();
             SendCommand(camNum, buf, true);
         }
 
@@ -1421,40 +1422,40 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                 return;
 
             // Modes 0..3 select consecutive commands starting at CamTargetStudyMode.
-            byte[] buf = (ViscaCommands.CamTargetStudyMode + mode).ToByteArray();
+            byte[] buf = (ViscaCommands.CamATEntry1 + mode).ToByteArray();
             SendCommand(camNum, buf, true);
         }
 
         public void TargetLostInfo(int camNum)
         {
-            SendCommand(camNum, ViscaCommands.CamTargetTrackingLostInfo, false);
+            SendCommand(camNum, ViscaCommands.CamATLostInfo, false);
         }
 
         public void MotionDetection(int camNum, bool enable)
         {
             if (enable)
             {
-                SendCommand(camNum, ViscaCommands.CamMotionDetectingOn, false);
+                SendCommand(camNum, ViscaCommands.CamMDModeOn, false);
             }
             else
             {
-                SendCommand(camNum, ViscaCommands.CamMotionDetectingOff, false);
+                SendCommand(camNum, ViscaCommands.CamMDModeOff, false);
             }
         }
 
         public void MotionDetectionFrame(int camNum)
         {
-            SendCommand(camNum, ViscaCommands.CamMotionDetectingFrame, false);
+            SendCommand(camNum, ViscaCommands.CamMDFrame, false);
         }
 
         public void MotionDetectionDetect(int camNum)
         {
-            SendCommand(camNum, ViscaCommands.CamMotionDetectingDetect, false);
+            SendCommand(camNum, ViscaCommands.CamMDDetect, false);
         }
 
         public void MotionDetectionLostInfo(int camNum)
         {
-            SendCommand(camNum, ViscaCommands.CamMotionDetectingLostInfo, false);
+            SendCommand(camNum, ViscaCommands.CamMDLostInfo, false);
         }
 
         public void MotionAdjust(int camNum, DetectingCondition dc, byte condition)
@@ -1480,7 +1481,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                 return;
 
             // Modes 0..2 select consecutive refresh-mode commands.
-            byte[] buf = (ViscaCommands.CamMotionDetectingRefreshModeFixed + mode).ToByteArray();
+            byte[] buf = (ViscaCommands.CamMDRef1 + mode).ToByteArray();
             SendCommand(camNum, buf, true);
         }
 
@@ -1542,6 +1543,13 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         }
 
 
+        /// <summary>
+        /// VISCA moves already wait for their completion reply, so there is nothing left to wait for.
+        /// </summary>
+        public void WaitForChange(int camNum)
+        {
+        }
+
         #region private functions
 
         protected void SendCommand(int camNum, ViscaCommands cmd, bool longTimeout = false)
@@ -1573,7 +1581,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         /// <summary>
         /// Logs the inquiry, then returns the raw reply. Callers index into the reply from byte 2.
         /// </summary>
-        private byte[] Inquiry(int camNum, ViscaInquiries msg) // Returns the bytes to check
+        private byte[] Inquiry(int camNum, CameraInquiryCode msg) // Returns the bytes to check
         {
             OnLog("Camera #" + camNum.ToString() + " " + msg.ToString(), LogMessageType.Tx);
             byte[] buf = msg.ToByteArray();

@@ -42,7 +42,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
             // Address 8 is passed while broadcast is on, so the bounds check against numCams is
             // skipped and the header becomes 0x88.
-            SendCommand(8, ViscaCommands.CAM_SETADDRESS, false);
+            SendCommand(8, ViscaCommands.CamSetAddressB, false);
             OnLog("ViscaDriver InitCameras: Result of setaddress command is: ", LogMessageType.Rx);
             OnLog("ViscaDriver InitCameras: Sending command: ", LogMessageType.Tx);
             ViscaConnect.Write(VISCAUTIL.ConvertHexToBytes(VISCAUTIL.CamSetAddressB));
@@ -61,7 +61,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
         }
 
-        public void setPower(int CamNum, bool power, bool wait)
+        public override void setPower(int CamNum, bool power, bool wait)
         {
             // Power changes can take much longer than other commands to answer, so the read
             // timeout is raised to 20000 ms for this call and then put back to the constructor

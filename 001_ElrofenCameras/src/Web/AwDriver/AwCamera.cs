@@ -385,7 +385,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             try
             {
                 // This status inquiry is sent, but its reply is not inspected.
-                string test = _httpClient.GetAsync(string.Format(@"{0}?inq=2&cnt=1&cam={2}", _cmdURI, _myPort, _camNum)).Result.Content.ReadAsStringAsync().Result;
+                string test = _httpClient.GetAsync(string.Format(@"{0}?inq=2&cnt=1&port={1}&cam={2}", _cmdURI, _myPort, _camNum)).Result.Content.ReadAsStringAsync().Result;
                 string testReason = _httpClient.GetAsync(_cmdURI + @"?cmd=%23DPR&cam=1").Result.Content.ReadAsStringAsync().Result;
 
                 // A reply ending in "8" counts as not supported. Each retry repeats both requests
@@ -546,9 +546,9 @@ namespace Elrofen.Cameras.Web.AwDriver
                     Match Matches = respFormat.Match(message);
                     if (Matches.Success)
                     {
-                        // Group 1 is the text between "Content-Length: " and the next carriage
-                        // return.
-                        responseText = Matches.Groups[1].Value; //Extract Text Message 
+                        // Group 2 is the text after the carriage return that ends the
+                        // Content-Length line.
+                        responseText = Matches.Groups[2].Value; //Extract Text Message 
 
                         PanSpeed = 0;
                         TiltSpeed = 0;
@@ -558,9 +558,9 @@ namespace Elrofen.Cameras.Web.AwDriver
                         {
                             // example: OSE:02XXXXYYYY
 
-                            PanSpeed = Int32.Parse(responseText.Substring(3, 4), System.Globalization.NumberStyles.HexNumber);
+                            PanSpeed = Int32.Parse(responseText.Substring(6, 4), System.Globalization.NumberStyles.HexNumber);
 
-                            TiltSpeed = Int32.Parse(responseText.Substring(7, 4), System.Globalization.NumberStyles.HexNumber);
+                            TiltSpeed = Int32.Parse(responseText.Substring(10, 4), System.Globalization.NumberStyles.HexNumber);
                             if (OnAbsMove)
                             {
                                 // During an absolute move, the report is only compared with the
@@ -585,8 +585,8 @@ namespace Elrofen.Cameras.Web.AwDriver
                         }
                         else if (responseText.StartsWith(@"OSE:03"))//PTZF Zoom Focus
                         {
-                            ZoomSpeed = UInt16.Parse(responseText.Substring(3, 3), System.Globalization.NumberStyles.HexNumber);
-                            FocusSpeed = UInt16.Parse(responseText.Substring(6, 3), System.Globalization.NumberStyles.HexNumber);
+                            ZoomSpeed = UInt16.Parse(responseText.Substring(6, 3), System.Globalization.NumberStyles.HexNumber);
+                            FocusSpeed = UInt16.Parse(responseText.Substring(9, 3), System.Globalization.NumberStyles.HexNumber);
                             if (OnAbsMove)
                             {
                                 // Zoom counts as reached within ±1 of the target in Zoom.
@@ -671,8 +671,8 @@ namespace Elrofen.Cameras.Web.AwDriver
         string CalcParam(string[] msg)
         {
             string param = string.Empty;
-            // Elements from index 3 on are appended as they are. Indexes 0 to 2 are cmd, res and
-            // the echo text. For example, {"#O1","1","p1","&x=2"} gives "&x=2".
+            // Elements from index 3 on are appended as they are, right after the cmd value. Indexes
+            // 0 to 2 are cmd, res and the echo text. For example, {"#AXZ","1","AXZ","555"} gives "555".
             if (msg.Length >= 3)
             {
                 for (int i = 3; i < msg.Length; i++)
@@ -702,7 +702,7 @@ namespace Elrofen.Cameras.Web.AwDriver
                 // ms.
                 recTimeout = _timeout + (_timeout / 2);
             }
-            string HTTPMsg = _cmdURI + "?cmd=" + msg?[0] + "&res=" + msg?[1] + CalcParam(msg) + "&cam=";
+            string HTTPMsg = _cmdURI + "?cmd=" + msg?[0] + CalcParam(msg) + "&res=" + msg?[1] + "&cam=";
             try
             {
                 // The flag is cleared before the request is sent, so a confirmation left over from
@@ -816,7 +816,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         /// <param name="retries">Number of non-reception retries.</param>
         public string[] SendRequest(string[] msg, bool wait, int retries)
         {
-            string test = _cmdURI + "?cmd=" + msg?[0] + "&res=" + msg?[1] + CalcParam(msg) + "&cam=";
+            string test = _cmdURI + "?cmd=" + msg?[0] + CalcParam(msg) + "&res=" + msg?[1] + "&cam=";
             // Slot 0 stays "False" unless an OK reply body is read. Slot 1 always holds the
             // request path.
             string[] response = { "False", test };

@@ -93,7 +93,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         }
 
 
-        private string[] Inq(int camNum, AwInquiries cmd) {
+        private string[] Inq(int camNum, CameraInquiryCodeExtended cmd) {
             OnLog(String.Format("Camera {0} {1}", camNum, cmd), LogMessageType.Tx);
 
             string[] msg = Commands.ed(cmd);
@@ -201,7 +201,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
         public bool getPower(int CamNum)
         {
-            string[] msgRes = Inq(CamNum, AwInquiries.CamPowerInq);
+            string[] msgRes = Inq(CamNum, CameraInquiryCodeExtended.CamPowerInq);
 
             if (msgRes[0] == "1")
             {
@@ -229,7 +229,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             if (_cameras[CamNum - 1].ExposureMode == AEMode.None)
             {
                 
-                string[] msgRes = Inq(CamNum, AwInquiries.CamIrisModeInq);
+                string[] msgRes = Inq(CamNum, CameraInquiryCodeExtended.CamIrisModeInq);
 
                 if (msgRes[0] == "1")
                 {
@@ -244,7 +244,7 @@ namespace Elrofen.Cameras.Web.AwDriver
                     irisMode = AEMode.Auto;
                 }
 
-                msgRes = Inq(CamNum, AwInquiries.CamGainPosInq);
+                msgRes = Inq(CamNum, CameraInquiryCodeExtended.CamGainPosInq);
 
 
 
@@ -442,7 +442,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         {
             if (_cameras[CamNum-1].FocusMode == FocusMode.None)
             {
-                string[] msgRes = Inq(CamNum, AwInquiries.CamFocusModeInq);
+                string[] msgRes = Inq(CamNum, CameraInquiryCodeExtended.CamFocusModeInq);
 
                 if (msgRes[0] == "1")
                 {
@@ -477,12 +477,12 @@ namespace Elrofen.Cameras.Web.AwDriver
             {
                 case FocusMode.Manual:
 
-                    SendCommand(camNum, AwCommands.CamManualFocus);
+                    SendCommand(camNum, AwCommands.CamFocusManualOn);
 
                     break;
                 case FocusMode.Auto:
 
-                    SendCommand(camNum, AwCommands.CamAutoFocus);
+                    SendCommand(camNum, AwCommands.CamFocusAutoOn);
 
                     break;
 
@@ -493,7 +493,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
         public ushort getFocus(int camNum)
         {
-            string[] msgRes = Inq(camNum, AwInquiries.CamFocusPosInq);
+            string[] msgRes = Inq(camNum, CameraInquiryCodeExtended.CamFocusPosInq);
 
             if (msgRes[0] == "1")
             {
@@ -555,7 +555,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
         public ushort getZoom(int camNum)
         {
-            string[] msgRes = Inq(camNum, AwInquiries.CamZoomPosInq);
+            string[] msgRes = Inq(camNum, CameraInquiryCodeExtended.CamZoomPosInq);
 
             if (msgRes[0] == "1")
             {
@@ -567,7 +567,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         }
         public ushort getGain(int camNum)
         {
-            string[] msgRes = Inq(camNum, AwInquiries.CamGainPosInq);
+            string[] msgRes = Inq(camNum, CameraInquiryCodeExtended.CamGainPosInq);
             if (msgRes[0] == "1")
             {
                 return InquiryFailed(camNum, "gain", (ushort)0);
@@ -581,7 +581,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         }
         public ushort getIris(int camNum)
         {
-            string[] msgRes = Inq(camNum, AwInquiries.CamIrisPosInq);
+            string[] msgRes = Inq(camNum, CameraInquiryCodeExtended.CamIrisPosInq);
 
             if (msgRes[0] == "1")
             {
@@ -596,14 +596,14 @@ namespace Elrofen.Cameras.Web.AwDriver
         }
         public ushort getRampCurveInqCanon(int camNum)
         {
-            string[] msgRes = Inq(camNum, AwInquiries.CamRampCurveInq);
+            string[] msgRes = Inq(camNum, CameraInquiryCodeExtended.CamRampCurveInq);
 
             return 0;
         }
 
         public int[] getPosition(int camNum)
         {
-            string[] msgRes = Inq(camNum, AwInquiries.CamPanTiltPosInq);
+            string[] msgRes = Inq(camNum, CameraInquiryCodeExtended.CamPanTiltPosInq);
 
             if (msgRes[0] == "1")
             {
@@ -688,8 +688,8 @@ namespace Elrofen.Cameras.Web.AwDriver
 
             string[] msg = Commands.ec(AwCommands.CamZoomTeleV);
             // zoomSpeed 0..7 maps to 50..99 using integer division. For example, 7 gives 50 +
-            // 693/7/2 = 50 + 49 = 99, which is sent as "63".
-            msg[3] = (50+zoomSpeed*99/7/2).ToString("x2");
+            // 693/7/2 = 50 + 49 = 99, which is sent as "99".
+            msg[3] = (50+zoomSpeed*99/7/2).ToString("00");
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamZoomTeleV, zoomSpeed), LogMessageType.Tx);
 
             SendCommand(camNum, msg, false);
@@ -697,15 +697,15 @@ namespace Elrofen.Cameras.Web.AwDriver
         }
         public void BrightnessUp(int camNum)
         {
-            SendCommand(camNum, AwCommands.CamBrightnessUp);
+            SendCommand(camNum, AwCommands.CamBrightUp);
         }
         public void BrightnessDown(int camNum)
         {
-            SendCommand(camNum, AwCommands.CamBrightnessDown);
+            SendCommand(camNum, AwCommands.CamBrightDown);
         }
         public void BrightnessReset(int camNum)
         {
-            SendCommand(camNum, AwCommands.CamBrightnessReset);
+            SendCommand(camNum, AwCommands.CamBrightReset);
         }
 
         public void ZoomTele(int camNum, byte speed)
@@ -720,7 +720,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
 
             string[] msg = Commands.ec(AwCommands.CamZoomTeleV);
-            msg[3] = (50 + speed * 99 / 7 / 2).ToString("x2");
+            msg[3] = (50 + speed * 99 / 7 / 2).ToString("00");
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamZoomTeleV, speed), LogMessageType.Tx);
 
             SendCommand(camNum, msg, false);
@@ -735,7 +735,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
 
             string[] msg = Commands.ec(AwCommands.CamZoomWideV);
-            msg[3] = (50.5 - zoomSpeed * 99 / 7 / 2).ToString("x2");
+            msg[3] = ((int)(50.5 - zoomSpeed * 99 / 7 / 2)).ToString("00");
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamZoomWideV, zoomSpeed), LogMessageType.Tx);
 
             SendCommand(camNum, msg, false);
@@ -751,7 +751,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
 
             string[] msg = Commands.ec(AwCommands.CamZoomWideV);
-            msg[3] = (50.5 - speed * 99 / 7 / 2).ToString("x2");
+            msg[3] = ((int)(50.5 - speed * 99 / 7 / 2)).ToString("00");
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamZoomWideV, speed), LogMessageType.Tx);
 
             SendCommand(camNum, msg, false);
@@ -897,6 +897,9 @@ namespace Elrofen.Cameras.Web.AwDriver
             AwCommands command = AwCommands.CamPTDHome;
             switch (msg)
             {
+                case MoveDirection.Stop:
+                    command = AwCommands.CamPTDStop;
+                    break;
                 case MoveDirection.Up:
                     command = AwCommands.CamPTDUp;
                     break;
@@ -928,7 +931,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         private string newSpeed(string d, float coef)
         {
             float firstDomin = float.Parse(d);
-            return (firstDomin - ((firstDomin - 50) * coef)).ToString("x2");
+            return (firstDomin - ((firstDomin - 50) * coef)).ToString("00");
         }
         public void Move(int camNum, MoveDirection dir)
         {
@@ -986,23 +989,148 @@ namespace Elrofen.Cameras.Web.AwDriver
         {
             if (enable)
             {
-                SendCommand(camNum, AwCommands.CamOnTrackingAE);
+                SendCommand(camNum, AwCommands.CamATAEOn);
                 return;
             }
 
-            SendCommand(camNum, AwCommands.CamOffTrackingAE);
+            SendCommand(camNum, AwCommands.CamATAEOff);
         }
 
         public void TargetTrackingAutoZoom(int camNum, bool enable)
         {
             if (enable)
             {
-                SendCommand(camNum, AwCommands.CamOnTrackingAZ);
+                SendCommand(camNum, AwCommands.CamATAutoZoomOn);
                 return;
             }
 
-            SendCommand(camNum, AwCommands.CamOffTrackingAZ);
+            SendCommand(camNum, AwCommands.CamATAutoZoomOff);
         }
 
+        public void RecallPreset(int camNum, int preset)
+        {
+            _cameras[camNum - 1].OnAbsMove = false;
+            string[] msg = Commands.ec(AwCommands.CamPresetRecall);
+            // AW presets are two decimal digits, 00 to 99.
+            msg[3] = preset.ToString("00");
+            SendCommand(camNum, msg, false);
+        }
+
+        public void MoveHome(int camNum)
+        {
+            SendCommandQuiet(camNum, AwCommands.CamPTDHome);
+        }
+
+        public ushort getShutter(int camNum)
+        {
+            string[] msgRes = Inq(camNum, CameraInquiryCodeExtended.CamShutterPosInq);
+            if (!msgRes[0].StartsWith("OSH:"))
+            {
+                return InquiryFailed(camNum, "shutter", (ushort)0);
+            }
+            return ushort.Parse(msgRes[0].Substring(4), System.Globalization.NumberStyles.HexNumber);
+        }
+
+        public void setShutter(int camNum, int shutter)
+        {
+            string[] msg = Commands.ec(AwCommands.CamShutterDirect);
+            msg[3] = shutter.ToString("X");
+            SendCommand(camNum, msg, false);
+        }
+
+        public void setWBMode(int camNum, CameraWhiteBalance mode)
+        {
+            SendCommand(camNum, (AwCommands)Enum.Parse(typeof(AwCommands), mode.ToString()));
+        }
+
+        public void setGammaMode(int camNum, CameraGamma mode)
+        {
+            SendCommand(camNum, (AwCommands)Enum.Parse(typeof(AwCommands), mode.ToString()));
+        }
+
+        public CameraGamma getGammaMode(int camNum)
+        {
+            string[] msgRes = Inq(camNum, CameraInquiryCodeExtended.CamGammaModeInq);
+            if (!msgRes[0].StartsWith("OGA:"))
+            {
+                return InquiryFailed(camNum, "gamma", CameraGamma.CamGammaSTD3);
+            }
+            return (CameraGamma)int.Parse(msgRes[0].Substring(4));
+        }
+
+        public void setMenuDisplayOFF(int camNum)
+        {
+            SendCommand(camNum, AwCommands.CamMenuDisplayOFF);
+        }
+
+        public void setMenuDisplayON(int camNum)
+        {
+            SendCommand(camNum, AwCommands.CamMenuDisplayON);
+        }
+
+        public void setMenuDisplaySelect(int camNum)
+        {
+            SendCommand(camNum, AwCommands.CamMenuDisplaySelect);
+        }
+
+        public bool getDataScreen(int camNum)
+        {
+            return false;
+        }
+
+        public void setDataScreen(int camNum, bool OSD)
+        {
+            if (OSD)
+                setMenuDisplayON(camNum);
+            else
+                setMenuDisplayOFF(camNum);
+        }
+
+        public void SetTallyRed(int camNum)
+        {
+            SendCommandQuiet(camNum, AwCommands.CamTallyRed);
+        }
+
+        public void SetTallyGreen(int camNum)
+        {
+            SendCommandQuiet(camNum, AwCommands.CamTallyGreen);
+        }
+
+        public void SetTallyOff(int camNum)
+        {
+            SendCommandQuiet(camNum, AwCommands.CamTallyOff);
+        }
+
+        public ushort getBrightnessInqCM60(int camNum)
+        {
+            return (ushort)getBrightness(camNum);
+        }
+
+        public ushort getBrightnessInqSRG(int camNum)
+        {
+            return (ushort)getBrightness(camNum);
+        }
+
+        // The AW cameras take no relative moves, command cancels, ramp curve, target tracking or
+        // motion detection: these send nothing.
+        public void PanTiltRel(int camNum, int panVal, int tiltVal, byte panSpeed, byte tiltSpeed) { }
+        public void PanTiltRel(int camNum, int panVal, int tiltVal) { }
+        public void CancelCommand(int camNum, byte socknumber) { }
+        public void CancelAllCommands() { }
+        public void SetRampSharp(int camNum) { }
+        public void SetAutoTracking(int camNum, bool on) { }
+        public void TargetTracking(int camNum, bool enable) { }
+        public void DisplayTrackingFrame(int camNum, bool enable) { }
+        public void TargetTrackingOffset(int camNum, bool enable) { }
+        public void TargetTrackingChease(int camNum, byte mode) { }
+        public void TargetStudyMode(int camNum, byte mode) { }
+        public void TargetLostInfo(int camNum) { }
+        public void MotionDetection(int camNum, bool enable) { }
+        public void MotionDetectionFrame(int camNum) { }
+        public void MotionDetectionDetect(int camNum) { }
+        public void MotionDetectionLostInfo(int camNum) { }
+        public void MotionAdjust(int camNum, DetectingCondition dc, byte condition) { }
+        public void MotionRefreshMode(int camNum, byte mode) { }
+        public void MotionRefreshTime(int camNum, byte time) { }
     }
 }

@@ -143,7 +143,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             // 255 -> "00FF". Staying within 0..65535 keeps the field at four digits.
             msg[3] = panVal.ToString("X4");
             msg[4] = tiltVal.ToString("X4");
-            bool success = _cameras[camNum - 1].SendCommand(msg, false);
+            bool success = _cameras[camNum - 1].SendCommand(msg, false, 0);
             OnLogMethod(string.Format("[{0}] Result: {1}, to CMD: [{2}]", _cameras[camNum - 1], success, string.Join(",", msg)), LogMessageType.Rx);
             return success;
         }
@@ -161,7 +161,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             // Zoom is written as three hex digits, e.g. 1365 -> "555". Levels above 4095 produce
             // four digits.
             msg[3] = level.ToString("X3");
-            bool success = _cameras[camNum - 1].SendCommand(msg, false);
+            bool success = _cameras[camNum - 1].SendCommand(msg, false, 0);
             OnLogMethod(string.Format("[{0}] Result: {1}, to CMD: [{2}]", _cameras[camNum - 1], success, string.Join(",", msg)), LogMessageType.Rx);
             return success;
         }

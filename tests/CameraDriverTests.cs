@@ -1,0 +1,198 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Elrofen.Cameras;
+using Elrofen.Cameras.Serial.Switcher;
+using Elrofen.Cameras.Web.AwDriver;
+using NUnit.Framework;
+
+namespace Elrofen.Tests
+{
+    /// <summary>
+    /// CameraControl and the camera drivers against fake cameras on 127.0.0.1. The VISCA over UDP
+    /// jobs run through a Lumens type (VC-A50P): the SRG types bind UDP 52381 on all addresses
+    /// themselves, so their fake camera could not share that port on this host. VISCA over serial
+    /// is not run: Mono's SerialPort cannot open a pseudo-terminal (setting DTR/RTS fails with
+    /// "Inappropriate ioctl for device").
+    /// </summary>
+    [TestFixture]
+    public class CameraDriverTests
+    {
+        static CameraControl Open(CameraType type, int timeout = 1000)
+        {
+            var control = new CameraControl(1, 1, timeout, switcherType.None, type, "", false, "", false, 0, false, false, new[] { IPAddress.Loopback }, false);
+            control.initCameras(false);
+            return control;
+        }
+
+        [Test]
+        public void AvonicTypeOpensOverTcpPowersOnAndSetsAutoModes()
+        {
+            using (var cam = new FakeTcpVisca(5678))
+            {
+                CameraControl control = Open(CameraType.CM60);
+                try
+                {
+                    Assert.That(control.CamerasActive, Is.True);
+                    Assert.That(control.NumberofCameras, Is.EqualTo(1));
+                    Assert.That(cam.WaitFor("81 01 04 00 02 FF"), "power on");
+                    Assert.That(cam.WaitFor("81 01 04 39 00 FF"), "auto exposure");
+                    Assert.That(cam.WaitFor("81 01 04 38 02 FF"), "auto focus");
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void PanTiltMovesByDirectionAndSpeedAndStopDoesNotSendHome()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                CameraControl control = Open(CameraType.VC_A50P);
+                try
+                {
+                    control.moveRelative(MoveDirection.Right, 5);
+                    Assert.That(cam.WaitFor("81 01 06 01 0C 0A 02 03 FF"), "right at half speed");
+                    control.moveRelative(Elrofen.Cameras.UI.Buttons.SlowUp);
+                    Assert.That(cam.WaitFor("81 01 06 01 01 01 03 01 FF"), "slow up");
+                    control.moveStop();
+                    control.moveRelative(MoveDirection.Stop, 0);
+                    Thread.Sleep(200);
+                    lock (cam.Received)
+                    {
+                        Assert.That(cam.Received.Count(m => m == "81 01 06 01 00 00 03 03 FF"), Is.EqualTo(2), "two stops");
+                        Assert.That(cam.Received, Has.No.Member("81 01 06 04 FF"), "home");
+                    }
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void ZoomAndFocusCommandsAndManualFocusPosition()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                CameraControl control = Open(CameraType.VC_A50P);
+                try
+                {
+                    control.ZoomTele();
+                    control.ZoomWide(2);
+                    control.ZoomStop();
+                    control.FocusNear();
+                    control.FocusStop();
+                    control.SetManualFocus();
+                    foreach (string m in new[] { "81 01 04 07 24 FF", "81 01 04 07 32 FF", "81 01 04 07 00 FF", "81 01 04 08 03 FF", "81 01 04 08 00 FF", "81 01 04 38 03 FF" })
+                        Assert.That(cam.WaitFor(m), m);
+                    control.Focus = 0x300;
+                    Assert.That(cam.Focus, Is.EqualTo(0x300));
+                    Assert.That(control.Focus, Is.EqualTo(0x300));
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void AbsoluteShotIsSetAndReadBackAndPresetsAreRecalled()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                CameraControl control = Open(CameraType.VC_A50P);
+                try
+                {
+                    control.Position = new[] { 0x1234, 0x0210, 0x0800 };
+                    Assert.That(control.getPositionFromCam(1), Is.EqualTo(new[] { 0x1234, 0x0210, 0x0800 }));
+                    control.ChangePosition(1, 0x0100, 0x0050, 0x0400, -1, -1);
+                    Assert.That(control.Position, Is.EqualTo(new[] { 0x0100, 0x0050, 0x0400 }));
+                    control.ChangeToPreset(1, 3);
+                    Assert.That(cam.WaitFor("81 01 04 3F 02 03 FF"), "recall preset 3");
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void ExposureAndImageSettingsAreSentAndInquiriesParsed()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                CameraControl control = Open(CameraType.VC_A50P);
+                try
+                {
+                    control.Brightness = 10;
+                    Assert.That(cam.WaitFor("81 01 04 39 0B FF"), "manual (iris priority)");
+                    Assert.That(cam.WaitFor("81 01 04 4B 00 00 00 09 FF"), "iris 9");
+                    Assert.That(cam.WaitFor("81 01 04 4C 00 00 00 01 FF"), "gain 1");
+                    Assert.That(control.Brightness, Is.EqualTo(10));
+                    control.ShutterSpeed = 7;
+                    Assert.That(control.ShutterSpeed, Is.EqualTo(7));
+                    control.setWBMode(CameraWhiteBalance.CamWBIndoor);
+                    control.setGammaMode(CameraGamma.CamGammaCINEMA2);
+                    Assert.That(control.getGammaMode(), Is.EqualTo(CameraGamma.CamGammaCINEMA2));
+                    control.setMenuDisplayOn();
+                    control.setMenuDisplayOff();
+                    foreach (string m in new[] { "81 01 04 35 01 FF", "81 01 04 5B 05 FF", "81 01 06 06 02 FF", "81 01 06 06 03 FF" })
+                        Assert.That(cam.WaitFor(m), m);
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void PanasonicTypeIsDrivenOverHttpWithDecimalSpeeds()
+        {
+            using (var cam = new FakeAwCamera())
+            {
+                CameraControl control = Open(CameraType.AW_UEXX);
+                try
+                {
+                    Assert.That(control.NumberofCameras, Is.EqualTo(1));
+                    control.moveRelative(MoveDirection.Up, 10);
+                    control.ZoomWide(4);
+                    control.moveRelative(MoveDirection.Stop, 0);
+                    control.ChangeToPreset(1, 5);
+                    foreach (string c in new[] { "#O1", "#D11", "#PTS5099", "#Z22", "#PTS5050", "#R05" })
+                        Assert.That(cam.WaitFor(c), c);
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void PanasonicNotificationsUpdatePositionAndZoom()
+        {
+            using (var cam = new FakeAwCamera())
+            {
+                var driver = new PanasonicCameras(new[] { IPAddress.Loopback }, 1000, CameraType.AW_UEXX);
+                driver.InitCameras();
+                try
+                {
+                    Assert.That(cam.WaitFor("#DPR"), "status check with the listener port");
+                    cam.NotifyState("OSE:02ABCD1234");
+                    cam.NotifyState("OSE:03666777");
+                    var camera = (AwCamera)driver.Cam(1);
+                    for (int t = 0; t < 3000 && camera.Zoom != 0x666; t += 20) Thread.Sleep(20);
+                    Assert.That(new[] { camera.Xpos, camera.Ypos, camera.Zoom, camera.Focus }, Is.EqualTo(new[] { 0xABCD, 0x1234, 0x666, 0x777 }));
+                }
+                finally { driver.CloseCameras(); }
+            }
+        }
+
+        [Test]
+        public void InquiryToASilentCameraGivesUpAfterThreeAttempts()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                CameraControl control = Open(CameraType.VC_A50P, 300);
+                try
+                {
+                    cam.Silent = true;
+                    Assert.Throws<Exception>(() => control.getPositionFromCam(1));
+                    lock (cam.Received) Assert.That(cam.Received.Count(m => m == "81 09 06 12 FF"), Is.EqualTo(3));
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+    }
+}
