@@ -119,7 +119,11 @@ namespace Elrofen.Tests
                             udp.Send(header.Concat(new byte[] { 0x01 }).ToArray(), 9, from);
                             continue;
                         }
-                        foreach (byte[] reply in Answer(packet.Skip(8).ToArray()))
+                        byte[] message = packet.Skip(8).ToArray();
+                        // Only a well-formed header is answered: 01 00 command or 01 10 inquiry, and
+                        // the payload length.
+                        if (header[0] != 0x01 || header[1] != (message[1] == 0x09 ? 0x10 : 0x00) || header[2] * 256 + header[3] != message.Length) continue;
+                        foreach (byte[] reply in Answer(message))
                         {
                             header[0] = 0x01; header[1] = 0x11; header[3] = (byte)reply.Length;
                             udp.Send(header.Concat(reply).ToArray(), reply.Length + 8, from);
