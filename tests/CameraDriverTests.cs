@@ -180,6 +180,22 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void CommandRefusedAsBufferFullIsSentAgain()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                CameraControl control = Open(CameraType.VC_A50P);
+                try
+                {
+                    cam.RefuseCommands = 1;
+                    control.ChangeToPreset(1, 2);
+                    lock (cam.Received) Assert.That(cam.Received.Count(m => m == "81 01 04 3F 02 02 FF"), Is.EqualTo(2));
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
         public void InquiryToASilentCameraGivesUpAfterThreeAttempts()
         {
             using (var cam = new FakeUdpVisca())

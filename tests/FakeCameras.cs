@@ -20,6 +20,8 @@ namespace Elrofen.Tests
         public byte FocusMode = 2, AEMode = 0, Gamma = 0;
         /// <summary>Inquiries are not answered while set.</summary>
         public bool Silent;
+        /// <summary>How many commands to refuse with "buffer full" (90 60 03 FF).</summary>
+        public int RefuseCommands;
 
         public bool Saw(string hex)
         {
@@ -75,6 +77,12 @@ namespace Elrofen.Tests
                     default: data = new byte[] { 0x00 }; break;
                 }
                 replies.Add(new byte[] { 0x90, 0x50 }.Concat(data).Concat(new byte[] { 0xFF }).ToArray());
+                return replies;
+            }
+            if (RefuseCommands > 0)
+            {
+                RefuseCommands--;
+                replies.Add(new byte[] { 0x90, 0x60, 0x03, 0xFF });
                 return replies;
             }
             switch (m[2] << 8 | m[3])
