@@ -160,6 +160,36 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void Cm70PowersOffOverTcpAndHttp()
+        {
+            var http = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 49152);
+            http.Start();
+            string request = null;
+            var server = new Thread(() =>
+            {
+                using (var client = http.AcceptTcpClient())
+                {
+                    request = new System.IO.StreamReader(client.GetStream()).ReadLine();
+                    byte[] ok = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                    client.GetStream().Write(ok, 0, ok.Length);
+                }
+            }) { IsBackground = true };
+            server.Start();
+            try
+            {
+                using (var cam = new FakeTcpVisca(1259))
+                {
+                    CameraControl control = Open(CameraType.CM70);
+                    Assert.That(cam.WaitFor("81 01 7E 01 0A 01 02 FF"), "tally green");
+                    control.closeControl(true);
+                    Assert.That(server.Join(3000), "HTTP power off");
+                    Assert.That(request, Does.StartWith("GET /?cmd=PowerOff&res=1 "));
+                }
+            }
+            finally { http.Stop(); }
+        }
+
+        [Test]
         public void PanasonicNotificationsUpdatePositionAndZoom()
         {
             using (var cam = new FakeAwCamera())
