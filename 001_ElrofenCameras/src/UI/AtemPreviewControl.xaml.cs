@@ -696,9 +696,7 @@ namespace Elrofen.Cameras.UI
 
 		private void AuxOneControl_MouseDown(object sender, MouseButtonEventArgs e)
 		{
-			// This writes the program zoom-out anchor, not an aux anchor, so a press here replaces
-			// the value that the program zoom-out area stored.
-			this.zoomOutAnchorPointProgram = e.GetPosition(null);
+			this.auxOneAnchorPoint = e.GetPosition(null);
 		}
 
 		private void AuxTwoControl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -740,6 +738,96 @@ namespace Elrofen.Cameras.UI
 				CamArgs ca = new CamArgs((int)CamArgs.AtemCamSourceType.Unused);
 				this.OnProgramCameraSelectedEvent(this, ca);
 			}
+		}
+
+		#endregion
+
+		#region Drag Area Moves
+
+		/// <summary>
+		/// Once a pressed drag area has been dragged past the system drag distance from its anchor,
+		/// it starts a drag-and-drop that carries the area's name, to be dropped onto a preset in
+		/// the layout (see the dragSave tooltip).
+		/// </summary>
+		private void dragArea_MouseMove(object sender, MouseEventArgs e, bool mouseDown, Point anchor)
+		{
+			Vector diff = anchor - e.GetPosition(null);
+			if (mouseDown && e.LeftButton == MouseButtonState.Pressed &&
+				(Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance || Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance))
+			{
+				FrameworkElement area = (FrameworkElement)sender;
+				DragDrop.DoDragDrop(area, area.Name, DragDropEffects.Copy);
+			}
+		}
+
+		private void upRectPreview_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.previewUpMouseDown, this.previewAnchorPointUp);
+		}
+
+		private void leftRectPreview_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.previewLeftMouseDown, this.previewAnchorPointLeft);
+		}
+
+		private void downRectPreview_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.previewDownMouseDown, this.previewAnchorPointDown);
+		}
+
+		private void rightRectPreview_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.previewRightMouseDown, this.previewAnchorPointRight);
+		}
+
+		private void leftRectMain_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.programLeftMouseDown, this.programAnchorPointLeft);
+		}
+
+		private void downRectMain_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.programDownMouseDown, this.programAnchorPointDown);
+		}
+
+		private void rightRectMain_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.programRightMouseDown, this.programAnchorPointRight);
+		}
+
+		private void upRectMain_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.programUpMouseDown, this.programAnchorPointUp);
+		}
+
+		private void ZoomInControlPreview_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.zoomInMouseDownPreview, this.zoomInAnchorPointPreview);
+		}
+
+		private void ZoomOutControlPreview_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.zoomOutMouseDownPreview, this.zoomOutAnchorPointPreview);
+		}
+
+		private void ZoomOutControlMain_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.zoomOutMouseDownProgram, this.zoomOutAnchorPointProgram);
+		}
+
+		private void ZoomInControlMain_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.zoomInMouseDownProgram, this.zoomInAnchorPointProgram);
+		}
+
+		private void AuxOneControl_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.auxOneMouseDown, this.auxOneAnchorPoint);
+		}
+
+		private void AuxTwoControl_MouseMove(object sender, MouseEventArgs e)
+		{
+			this.dragArea_MouseMove(sender, e, this.auxTwoMouseDown, this.auxTwoAnchorPoint);
 		}
 
 		#endregion

@@ -301,7 +301,7 @@ namespace Elrofen.Cameras.UI
                             break;
                         default: break;
                     }
-                    if (OnMoveDirection != null)
+                    if (OnMouseLeftDownButtonPressed != null)
                     {
                         // Reports 10 or 1 here, independent of SlowSpeed and FastSpeed.
                         _speed = isSpeedFast == true ? 10 : 1;
@@ -329,7 +329,10 @@ namespace Elrofen.Cameras.UI
                     trTransformDrag.X = 0;
                     trTransformDrag.Y = 0;
                     _speed = 0;
-                    OnMouseLeftUpButtonPressed(this, new MoveDirectionEventArgs(MoveDirection.Stop, _speed));
+                    if (OnMouseLeftUpButtonPressed != null)
+                    {
+                        OnMouseLeftUpButtonPressed(this, new MoveDirectionEventArgs(MoveDirection.Stop, _speed));
+                    }
                 }
             }
             catch (Exception ex)
