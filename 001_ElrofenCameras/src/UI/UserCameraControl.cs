@@ -1,0 +1,98 @@
+using System;
+using System.Windows.Controls;
+using Elrofen.Cameras.Serial.Switcher;
+
+namespace Elrofen.Cameras.UI
+{
+    /// <summary>
+    /// Steers the cameras of a CameraControl from the stick and camera-select events that
+    /// MainWindow hands on: the plain handlers drive the program camera, the ...Preview ones the
+    /// camera on the switcher's preview.
+    /// </summary>
+    public class UserCameraControl : UserControl
+    {
+        CameraControl cameraControl;
+
+        public int NumberOfCams { get; set; }
+
+        public void init(CameraControl cameraControl, string captureCardName, bool useOsprey, switcherType switcher)
+        {
+            this.cameraControl = cameraControl;
+            NumberOfCams = cameraControl.NumberofCameras;
+        }
+
+        public void XYJoystickControl_OnMouseLeftDownButtonPressed(object o, MoveDirectionEventArgs m) { move(m, false); }
+
+        public void XYJoystickControl_OnMouseLeftUpButtonPressed(object o, MoveDirectionEventArgs m) { move(m, false); }
+
+        public void XYJoystickControl_OnMoveDirection(object o, MoveDirectionEventArgs m) { move(m, false); }
+
+        public void XYJoystickControl_OnMouseLeftDownButtonPressedPreview(object o, MoveDirectionEventArgs m) { move(m, true); }
+
+        public void XYJoystickControl_OnMouseLeftUpButtonPressedPreview(object o, MoveDirectionEventArgs m) { move(m, true); }
+
+        public void XYJoystickControl_OnMoveDirectionPreview(object o, MoveDirectionEventArgs m) { move(m, true); }
+
+        public void ZJoystickControl_OnZoomStickMouseLeftDownButtonPressed(object o, ZoomEventArgs z) { zoom(z, false); }
+
+        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressed(object o, ZoomEventArgs z) { zoom(z, false); }
+
+        public void ZJoystickControl_OnZoomStickMouseMove(object o, ZoomEventArgs z) { zoom(z, false); }
+
+        public void ZJoystickControl_OnZoomStickMouseLeftDownButtonPressedPreview(object o, ZoomEventArgs z) { zoom(z, true); }
+
+        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressedPreview(object o, ZoomEventArgs z) { zoom(z, true); }
+
+        public void ZJoystickControl_OnZoomStickMouseMovePreview(object o, ZoomEventArgs z) { zoom(z, true); }
+
+        public void SelectCam(int cam)
+        {
+            cameraControl.SelectCamera = cam;
+        }
+
+        public void SelectPreviewCam(int cam)
+        {
+            cameraControl.SelectCameraPreview = cam;
+        }
+
+        /// <summary>
+        /// Takes the preview camera to program.
+        /// </summary>
+        public void ProgramPreviewCam()
+        {
+            cameraControl.SelectCamera = cameraControl.SelectCameraPreview;
+        }
+
+        /// <summary>
+        /// The stick reports Stop when it is released or back in the centre; the drivers would read
+        /// a move in direction Stop as a move home, so Stop is sent as a stop.
+        /// </summary>
+        void move(MoveDirectionEventArgs m, bool preview)
+        {
+            if (m.Direction == MoveDirection.Stop)
+            {
+                if (preview) cameraControl.moveStopPreview(); else cameraControl.moveStop();
+            }
+            else if (preview) cameraControl.moveRelativePreview(m.Direction, m.Speed);
+            else cameraControl.moveRelative(m.Direction, m.Speed);
+        }
+
+        /// <summary>
+        /// The stick gives -8 (wide) to 8 (tele), 0 on release; the cameras take zoom speeds 0 to 7.
+        /// </summary>
+        void zoom(ZoomEventArgs z, bool preview)
+        {
+            int speed = Math.Abs(z.NewVirtJoyZoomSpeed) - 1;
+            if (z.NewVirtJoyZoomSpeed > 0)
+            {
+                if (preview) cameraControl.ZoomTelePreview(speed); else cameraControl.ZoomTele(speed);
+            }
+            else if (z.NewVirtJoyZoomSpeed < 0)
+            {
+                if (preview) cameraControl.ZoomWidePreview(speed); else cameraControl.ZoomWide(speed);
+            }
+            else if (preview) cameraControl.ZoomStopPreview();
+            else cameraControl.ZoomStop();
+        }
+    }
+}
