@@ -21,27 +21,27 @@ namespace Elrofen.Cameras.UI
             NumberOfCams = cameraControl.NumberofCameras;
         }
 
-        public void XYJoystickControl_OnMouseLeftDownButtonPressed(object o, MoveDirectionEventArgs m) { move(m, false); }
+        public void XYJoystickControl_OnMouseLeftDownButtonPressed(object o, MoveDirectionEventArgs m) { cameraControl.moveRelative(m.Direction, m.Speed); }
 
-        public void XYJoystickControl_OnMouseLeftUpButtonPressed(object o, MoveDirectionEventArgs m) { move(m, false); }
+        public void XYJoystickControl_OnMouseLeftUpButtonPressed(object o, MoveDirectionEventArgs m) { cameraControl.moveStop(); }
 
-        public void XYJoystickControl_OnMoveDirection(object o, MoveDirectionEventArgs m) { move(m, false); }
+        public void XYJoystickControl_OnMoveDirection(object o, MoveDirectionEventArgs m) { cameraControl.moveRelative(m.Direction, m.Speed); }
 
-        public void XYJoystickControl_OnMouseLeftDownButtonPressedPreview(object o, MoveDirectionEventArgs m) { move(m, true); }
+        public void XYJoystickControl_OnMouseLeftDownButtonPressedPreview(object o, MoveDirectionEventArgs m) { cameraControl.moveRelativePreview(m.Direction, m.Speed); }
 
-        public void XYJoystickControl_OnMouseLeftUpButtonPressedPreview(object o, MoveDirectionEventArgs m) { move(m, true); }
+        public void XYJoystickControl_OnMouseLeftUpButtonPressedPreview(object o, MoveDirectionEventArgs m) { cameraControl.moveStopPreview(); }
 
-        public void XYJoystickControl_OnMoveDirectionPreview(object o, MoveDirectionEventArgs m) { move(m, true); }
+        public void XYJoystickControl_OnMoveDirectionPreview(object o, MoveDirectionEventArgs m) { cameraControl.moveRelativePreview(m.Direction, m.Speed); }
 
         public void ZJoystickControl_OnZoomStickMouseLeftDownButtonPressed(object o, ZoomEventArgs z) { zoom(z, false); }
 
-        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressed(object o, ZoomEventArgs z) { zoom(z, false); }
+        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressed(object o, ZoomEventArgs z) { cameraControl.ZoomStop(); }
 
         public void ZJoystickControl_OnZoomStickMouseMove(object o, ZoomEventArgs z) { zoom(z, false); }
 
         public void ZJoystickControl_OnZoomStickMouseLeftDownButtonPressedPreview(object o, ZoomEventArgs z) { zoom(z, true); }
 
-        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressedPreview(object o, ZoomEventArgs z) { zoom(z, true); }
+        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressedPreview(object o, ZoomEventArgs z) { cameraControl.ZoomStopPreview(); }
 
         public void ZJoystickControl_OnZoomStickMouseMovePreview(object o, ZoomEventArgs z) { zoom(z, true); }
 
@@ -61,20 +61,6 @@ namespace Elrofen.Cameras.UI
         public void ProgramPreviewCam()
         {
             cameraControl.SelectCamera = cameraControl.SelectCameraPreview;
-        }
-
-        /// <summary>
-        /// The stick reports Stop when it is released or back in the centre; the drivers would read
-        /// a move in direction Stop as a move home, so Stop is sent as a stop.
-        /// </summary>
-        void move(MoveDirectionEventArgs m, bool preview)
-        {
-            if (m.Direction == MoveDirection.Stop)
-            {
-                if (preview) cameraControl.moveStopPreview(); else cameraControl.moveStop();
-            }
-            else if (preview) cameraControl.moveRelativePreview(m.Direction, m.Speed);
-            else cameraControl.moveRelative(m.Direction, m.Speed);
         }
 
         /// <summary>
