@@ -69,7 +69,9 @@ namespace Elrofen.Cameras
             {
                 // Cameras and switcher are set up in one try block; if any step throws, the later
                 // steps are skipped and the preview below is still attempted.
-                cameraControl = new CameraControl(3, 20, 6000, Serial.Switcher.switcherType.ATEMTv, CameraType.SRG, "10.208.2.121", false, "10.208.2.124", false, 10, false, true, new[] { IPAddress.Parse("10.208.2.119"), IPAddress.Parse("10.208.2.118") }, false, false, null, false);
+                // The switcher's and the cameras' addresses are settings (App.config).
+                var settings = System.Configuration.ConfigurationManager.AppSettings;
+                cameraControl = new CameraControl(3, 20, 6000, Serial.Switcher.switcherType.ATEMTv, CameraType.SRG, "10.208.2.121", false, settings["switcherAddress"], false, 10, false, true, Array.ConvertAll(settings["cameraAddresses"].Split(','), IPAddress.Parse), false, false, null, false);
                 
                 cameraControl.initCameras(false);
                 cameraControl.initSwitcher();
