@@ -5,11 +5,6 @@ public class Launcher
 {
     private LicenseInfo userLevel;
 
-    public LicenseInfo GetUserLevel()
-    {
-        return this.userLevel;
-    }
-
     public void ChangeUserLevel(LicenseInfo level)
     {
         this.userLevel = level;

@@ -12,10 +12,6 @@ public sealed class LicenseFile
 {
     private readonly ARTEC license;
 
-    /// <summary>
-    /// A missing file throws FileNotFoundException; XML that is not an ARTEC document throws
-    /// InvalidOperationException.
-    /// </summary>
     public LicenseFile(string path)
     {
         this.license = ARTEC.fromFile(path);

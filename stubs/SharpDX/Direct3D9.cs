@@ -11,34 +11,32 @@ namespace SharpDX.Direct3D9
 {
     public enum Usage
     {
-        None = 0
+        None
     }
 
     public enum Format
     {
-        Unknown = 0
+        Unknown
     }
 
     public enum Pool
     {
-        Managed = 1
+        Managed
     }
 
-    [Flags]
     public enum Filter
     {
-        None = 1
+        None
     }
 
     public enum TextureFilter
     {
-        None = 0
+        None
     }
 
-    [Flags]
     public enum SpriteFlags
     {
-        AlphaBlend = 16
+        AlphaBlend
     }
 
     public struct SurfaceDescription
