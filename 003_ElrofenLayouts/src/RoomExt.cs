@@ -21,12 +21,6 @@ namespace Elrofen.Layouts
         /// </summary>
         private int _micSystemIndex = -1;
 
-        /// <summary>
-        /// Needed by XmlSerializer.
-        /// </summary>
-        public RoomExt()
-        {
-        }
         public SeatArray SeatArray
         {
             get { return _seatArray; }

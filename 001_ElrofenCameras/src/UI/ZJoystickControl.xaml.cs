@@ -32,7 +32,7 @@ namespace Elrofen.Cameras.UI
         public delegate void ZoomStickMouseLeftButtonDownDelegate(object o, ZoomEventArgs m);
         public delegate void ZoomStickMouseLeftButtonUpDelegate(object o, ZoomEventArgs m);
         public delegate void ZoomStickMouseMoveDelegate(object o, ZoomEventArgs m);
-
+        
         public event ZoomStickMouseLeftButtonDownDelegate OnZoomStickMouseLeftDownButtonPressed;
         public event ZoomStickMouseLeftButtonUpDelegate OnZoomStickMouseLeftUpButtonPressed;
         public event ZoomStickMouseMoveDelegate OnZoomStickMouseMove;
@@ -74,7 +74,7 @@ namespace Elrofen.Cameras.UI
                         OnZoomStickMouseLeftUpButtonPressed(this, args);
                     }
 
-
+              
             }
         }
 
@@ -122,7 +122,7 @@ namespace Elrofen.Cameras.UI
 
                     _firstMousePos = _currMousePos;
                     yPosition = 0;
-
+                    
 
                 }
                 else if (yPosition > transformRectangleRelativeHeight - ZoomRectangle.Height)
@@ -131,15 +131,15 @@ namespace Elrofen.Cameras.UI
 
                     _firstMousePos = _currMousePos;
                     yPosition = transformRectangleRelativeHeight -  ZoomRectangle.Height;
-
+                    
                 }
                 else
                 {
-
+                    
                      TransformTranslater.Y = _currMousePos.Y - transformRectangleInWindow.Y  - transformRectangleRelativeHeight / 2;
 
                     _firstMousePos = _currMousePos;
-
+                    
                 }
 
                 _newVirtJoystickZoomSpeed = - (int)Math.Round((yPosition- (transformRectangleRelativeHeight - ZoomRectangle.Height) / 2) * 8 / ( (transformRectangleRelativeHeight - ZoomRectangle.Height) / 2));
@@ -152,6 +152,8 @@ namespace Elrofen.Cameras.UI
             }
             }
         }
+
+        #endregion
 
         private void ZoomRectangle_MouseLeftButtonDown(object writer, MouseButtonEventArgs e)
         {
@@ -227,8 +229,5 @@ namespace Elrofen.Cameras.UI
 
                 }
         }
-
-        #endregion
     }
 }
-
