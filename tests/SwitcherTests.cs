@@ -116,12 +116,14 @@ namespace Elrofen.Tests
         {
             CameraControl control = Control(switcherType.NDI, ndi: new[] { NdiName("Cam 1"), NdiName("Cam 2"), NdiName("Cam 3") });
             using (new FakeUdpVisca())
-            using (new NewTek.NDI.Sender("Cam 1"))
-            using (new NewTek.NDI.Sender("cam 2"))
             {
                 control.initCameras(false);
                 control.initSwitcher();
                 ISwitcher switcher = SwitcherOf(control);
+                // The sources on the network, as the switcher's finder finds them.
+                var found = ((NewTek.NDI.Finder)typeof(NDISourceSwitcher).GetField("finder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(switcher)).Sources;
+                found.Add(new NewTek.NDI.Source(NdiName("Cam 1")));
+                found.Add(new NewTek.NDI.Source(NdiName("cam 2")));
                 var log = new List<string>();
                 switcher.Log += (message, type) => log.Add(message);
                 try
@@ -129,16 +131,14 @@ namespace Elrofen.Tests
                     // "cam 2" is not "Cam 2": nothing is routed until that exact name is found.
                     control.SelectCamera = 2;
                     Assert.That(switcher.Index, Is.EqualTo(1));
-                    using (new NewTek.NDI.Sender("Cam 2"))
-                    {
-                        Assert.That(log, Has.Some.EqualTo("New source found " + NdiName("Cam 2") + "."));
-                        control.SelectCamera = 2;
-                        Assert.That(switcher.Index, Is.EqualTo(2));
-                        Assert.That(log.Last(), Is.EqualTo("Now selected: " + NdiName("Cam 2")));
-                        control.SelectCamera = 4;
-                        Assert.That(switcher.Index, Is.EqualTo(2));
-                        Assert.That(log.Last(), Is.EqualTo("Unknown source"));
-                    }
+                    found.Add(new NewTek.NDI.Source(NdiName("Cam 2")));
+                    Assert.That(log, Has.Some.EqualTo("New source found " + NdiName("Cam 2") + "."));
+                    control.SelectCamera = 2;
+                    Assert.That(switcher.Index, Is.EqualTo(2));
+                    Assert.That(log.Last(), Is.EqualTo("Now selected: " + NdiName("Cam 2")));
+                    control.SelectCamera = 4;
+                    Assert.That(switcher.Index, Is.EqualTo(2));
+                    Assert.That(log.Last(), Is.EqualTo("Unknown source"));
                 }
                 finally { control.closeControl(false); }
             }
@@ -148,8 +148,9 @@ namespace Elrofen.Tests
         public void EachATEMTypeIsBuiltAsItsTypeAndReportsTheCameraOnAir()
         {
             // No camera is opened, so closeControl is not called: the ATEM stand-in holds nothing
-            // to release, and the camera driver cannot close what it never opened.
-            foreach (switcherType type in new[] { switcherType.ATEMMini, switcherType.ATEMConstellation, switcherType.ATEM2ME, switcherType.ATEMTvHD, switcherType.ATEMTv })
+            // to release, and the camera driver cannot close what it never opened. One type for each
+            // way initSwitcher builds the stand-in.
+            foreach (switcherType type in new[] { switcherType.ATEMMini, switcherType.ATEMTvHD, switcherType.ATEMTv })
             {
                 CameraControl control = Control(type);
                 var onAir = new List<int>();

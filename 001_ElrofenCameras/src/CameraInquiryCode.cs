@@ -1,3 +1,5 @@
+using System.Security.Cryptography;
+using HttpWebAdapters;
 
 /// <summary>
 /// Byte-backed with implicit numbering from CamPowerInq = 0 to CamRampCurveInq = 36. Inserting a

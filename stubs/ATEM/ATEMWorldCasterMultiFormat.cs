@@ -1,6 +1,6 @@
 // Stand-in for the ATEM switcher binding (ATEMWorldCasterMultiFormat over the switcher maker's
 // SDK), which NuGet here does not serve. No switcher is reached: it keeps the program and preview
-// inputs and the media frame, raises InputChanged when the program input changes, and logs each
+// inputs, raises InputChanged when the program input changes, and logs each
 // command (fade to black and downstream key 1 too). It implements the part's ISwitcher, so it is compiled into
 // Elrofen.Cameras (ElrofenCameras.csproj links it), not into Elrofen.Stubs.
 using System;
@@ -22,7 +22,6 @@ namespace Elrofen.Cameras.Serial.Switcher
         bool working = true;
         int program = 1;
         int preview = 1;
-        byte[] media;
 
         public ATEMWorldCasterMultiFormat(string address, bool cutTransition, int mixRate, bool overlay, int firstInput, switcherType type)
         {
@@ -117,8 +116,7 @@ namespace Elrofen.Cameras.Serial.Switcher
         {
             if (frame == null || frame.Length != GetVideoWidth() * GetVideoHeight() * 4)
                 throw new ArgumentException("The frame must hold " + GetVideoWidth() + "x" + GetVideoHeight() + " 32-bit pixels");
-            media = frame;
-            OnLog("Tx: media frame of " + media.Length + " bytes", LogMessageType.Tx);
+            OnLog("Tx: media frame of " + frame.Length + " bytes", LogMessageType.Tx);
         }
     }
 }

@@ -1,9 +1,8 @@
 // Stand-in for DirectShowLib's filter graph and crossbar members that OspreySVideo calls
 // (FilterGraph, CaptureGraphBuilder2, IAMCrossbar, DsError, PinCategory, MediaType,
 // PhysicalConnectorType), which NuGet here does not serve. DirectShow is Windows only: the graph
-// holds the filters added to it, and a crossbar is found only on a filter that is one itself.
+// takes any filter, and a crossbar is found only on a filter that is one itself.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace DirectShowLib
@@ -60,13 +59,9 @@ namespace DirectShowLib
 
     public class FilterGraph : IGraphBuilder, IMediaControl, IMediaEventEx
     {
-        readonly Dictionary<string, IBaseFilter> filters = new Dictionary<string, IBaseFilter>();
-
         public int AddFilter(IBaseFilter filter, string name)
         {
-            if (filter == null) return E_POINTER;
-            filters[name] = filter;
-            return 0;
+            return filter == null ? E_POINTER : 0;
         }
 
         internal const int E_POINTER = unchecked((int)0x80004003);
@@ -74,13 +69,9 @@ namespace DirectShowLib
 
     public class CaptureGraphBuilder2 : ICaptureGraphBuilder2
     {
-        IGraphBuilder graph;
-
         public int SetFiltergraph(IGraphBuilder graph)
         {
-            if (graph == null) return FilterGraph.E_POINTER;
-            this.graph = graph;
-            return 0;
+            return graph == null ? FilterGraph.E_POINTER : 0;
         }
 
         public int FindInterface(Guid category, Guid type, IBaseFilter filter, Guid riid, out object found)

@@ -12,15 +12,9 @@ namespace DirectShowLib
 
     public class DsDevice : IDisposable
     {
-        public DsDevice(string name, IMoniker mon)
-        {
-            Name = name;
-            Mon = mon;
-        }
+        public string Name { get; }
 
-        public string Name { get; private set; }
-
-        public IMoniker Mon { get; private set; }
+        public IMoniker Mon { get; }
 
         public static DsDevice[] GetDevicesOfCat(Guid category)
         {
@@ -29,7 +23,6 @@ namespace DirectShowLib
 
         public void Dispose()
         {
-            Mon = null;
         }
     }
 }

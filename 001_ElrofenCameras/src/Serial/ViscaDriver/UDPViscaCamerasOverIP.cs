@@ -353,9 +353,11 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
           OnLog("CAM " + camNum + " INQUIRY FAILED : " + e.Message, LogMessageType.RxError);
         }
 
-        if (++failureCount < maxFailureCount)
+        // failureCount goes up twice per pass, as in the TCP driver: from 0, that is three attempts.
+        failureCount++;
+        if (failureCount <= maxFailureCount)
         {
-          return Inquiry(camNum, msg, failureCount);
+          return Inquiry(camNum, msg, ++failureCount);
         }
 
         throw new Exception("Camera " + camNum + " never responded to inquiry despite " + maxFailureCount + " attempts!");
