@@ -671,8 +671,8 @@ namespace Elrofen.Cameras.Web.AwDriver
         string CalcParam(string[] msg)
         {
             string param = string.Empty;
-            // Elements from index 3 on are appended as they are, right after the cmd value. Indexes
-            // 0 to 2 are cmd, res and the echo text. For example, {"#AXZ","1","AXZ","555"} gives "555".
+            // Elements from index 3 on are appended as they are. Indexes 0 to 2 are cmd, res and
+            // the echo text. For example, {"#O1","1","p1","&x=2"} gives "&x=2".
             if (msg.Length >= 3)
             {
                 for (int i = 3; i < msg.Length; i++)
