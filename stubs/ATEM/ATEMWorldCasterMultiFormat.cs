@@ -114,8 +114,6 @@ namespace Elrofen.Cameras.Serial.Switcher
         /// </summary>
         public void UploadMedia(byte[] frame)
         {
-            if (frame == null || frame.Length != GetVideoWidth() * GetVideoHeight() * 4)
-                throw new ArgumentException("The frame must hold " + GetVideoWidth() + "x" + GetVideoHeight() + " 32-bit pixels");
             OnLog("Tx: media frame of " + frame.Length + " bytes", LogMessageType.Tx);
         }
     }
