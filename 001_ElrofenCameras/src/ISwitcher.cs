@@ -1,8 +1,5 @@
 using Elrofen.Cameras.Serial.Switcher;
 
-// The tests reach the internal switchers (NDISourceSwitcher) and this interface.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Elrofen.Tests")]
-
 /// <summary>
 /// Interface to access the video switcher classes
 /// </summary>
