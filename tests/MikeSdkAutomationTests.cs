@@ -188,10 +188,7 @@ namespace Elrofen.Tests
 
             public FakeDicentisServer()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                Address = "127.0.0.1:" + FakeTcpDevice.FreePort();
                 listener.Prefixes.Add("http://" + Address + "/");
                 listener.Start();
                 new Thread(Serve) { IsBackground = true }.Start();

@@ -12,8 +12,6 @@ namespace Bosch.Dcnm.Interfaces.Api.Interfaces
     {
         bool IsOpen { get; }
         bool IsUserLoggedOn { get; }
-        event EventHandler<ApiEventArgs<bool>> OpenStateChanged;
-        event EventHandler<ApiEventArgs<DcnmApiState>> ApiStateChanged;
         Task<bool> OpenAsync(Action<Task<bool>> callback);
         Task<bool> OpenAsync(string address, Action<Task<bool>> callback);
         Task CloseAsync(Action<Task> callback);

@@ -34,8 +34,6 @@ namespace Bosch.Dcnm.Interfaces.Api
         {
             public bool IsOpen { get; set; }
             public bool IsUserLoggedOn => false;
-            public event EventHandler<ApiEventArgs<bool>> OpenStateChanged;
-            public event EventHandler<ApiEventArgs<DcnmApiState>> ApiStateChanged;
 
             public Task<bool> OpenAsync(Action<Task<bool>> callback)
             {
@@ -51,7 +49,6 @@ namespace Bosch.Dcnm.Interfaces.Api
                 if (result.Result)
                 {
                     IsOpen = true;
-                    OpenStateChanged?.Invoke(this, new ApiEventArgs<bool>(true));
                     deviceApi.RaiseOpenStateChanged(true);
                 }
                 callback?.Invoke(result);
@@ -61,7 +58,6 @@ namespace Bosch.Dcnm.Interfaces.Api
             public Task CloseAsync(Action<Task> callback)
             {
                 Shutdown();
-                OpenStateChanged?.Invoke(this, new ApiEventArgs<bool>(false));
                 deviceApi.RaiseOpenStateChanged(false);
                 callback?.Invoke(Task.CompletedTask);
                 return Task.CompletedTask;

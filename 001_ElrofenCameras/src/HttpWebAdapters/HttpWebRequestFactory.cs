@@ -29,19 +29,14 @@ namespace HttpWebAdapters
 
         public Uri RequestUri => request.RequestUri;
         public WebHeaderCollection Headers => request.Headers;
-        public CookieContainer CookieContainer { get => request.CookieContainer; set => request.CookieContainer = value; }
+        public CookieContainer CookieContainer { set => request.CookieContainer = value; }
         public IWebProxy Proxy { get => request.Proxy; set => request.Proxy = value; }
-        public bool KeepAlive { get => request.KeepAlive; set => request.KeepAlive = value; }
-        public int Timeout { get => request.Timeout; set => request.Timeout = value; }
-        public string ContentType { get => request.ContentType; set => request.ContentType = value; }
-        public string Accept { get => request.Accept; set => request.Accept = value; }
-        public long ContentLength { get => request.ContentLength; set => request.ContentLength = value; }
-
-        public HttpWebRequestMethod Method
-        {
-            get => (HttpWebRequestMethod)Enum.Parse(typeof(HttpWebRequestMethod), request.Method);
-            set => request.Method = value.ToString();
-        }
+        public bool KeepAlive { set => request.KeepAlive = value; }
+        public int Timeout { set => request.Timeout = value; }
+        public HttpWebRequestMethod Method { set => request.Method = value.ToString(); }
+        public string ContentType { set => request.ContentType = value; }
+        public string Accept { set => request.Accept = value; }
+        public long ContentLength { set => request.ContentLength = value; }
 
         public Stream GetRequestStream()
         {

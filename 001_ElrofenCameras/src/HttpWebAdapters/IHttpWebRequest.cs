@@ -11,14 +11,14 @@ namespace HttpWebAdapters
     {
         Uri RequestUri { get; }
         WebHeaderCollection Headers { get; }
-        CookieContainer CookieContainer { get; set; }
+        CookieContainer CookieContainer { set; }
         IWebProxy Proxy { get; set; }
-        bool KeepAlive { get; set; }
-        int Timeout { get; set; }
-        HttpWebRequestMethod Method { get; set; }
-        string ContentType { get; set; }
-        string Accept { get; set; }
-        long ContentLength { get; set; }
+        bool KeepAlive { set; }
+        int Timeout { set; }
+        HttpWebRequestMethod Method { set; }
+        string ContentType { set; }
+        string Accept { set; }
+        long ContentLength { set; }
         Stream GetRequestStream();
 
         /// <summary>
