@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Bosch.Dcnm.Interfaces.Api;
@@ -52,19 +50,14 @@ namespace Elrofen.Tests
         [Test]
         public void SennheiserTCC2_SustainedTalkerInSlice_MovesToSlicePreset()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var tcc2 = new SennheiserTCC2("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, 50, 20, 75, 8);
-            Watch(tcc2);
-            tcc2.Connect();
-            using (TcpClient device = listener.AcceptTcpClient())
+            using (var device = new FakeTcpDevice())
             {
-                device.ReceiveTimeout = 3000;
-                var reader = new StreamReader(device.GetStream());
+                var tcc2 = new SennheiserTCC2("127.0.0.1", device.Port, 50, 20, 75, 8);
+                Watch(tcc2);
+                tcc2.Connect();
+                device.Accept();
                 // The meter subscriptions made before Connect are sent on the new link.
-                while (!reader.ReadLine().Contains("\"azimuth\""))
-                {
-                }
+                device.ReadUntil("\"azimuth\"");
                 SendLine(device, "{\"m\":{\"beam\":{\"azimuth\":100,\"elevation\":30}}}");
                 SendLine(device, "{\"m\":{\"in1\":{\"peak\":-30}}}");
                 Thread.Sleep(1100);
@@ -73,7 +66,6 @@ namespace Elrofen.Tests
                 Assert.AreEqual("move 3 ", NextMove());
                 tcc2.Close();
             }
-            listener.Stop();
         }
 
         [Test]
@@ -107,10 +99,9 @@ namespace Elrofen.Tests
             tcc2.MeterHandler_Events(null, new Tcc2MeterEventArgs(type, value));
         }
 
-        private static void SendLine(TcpClient device, string line)
+        private static void SendLine(FakeTcpDevice device, string line)
         {
-            byte[] data = Encoding.ASCII.GetBytes(line + "\r\n");
-            device.GetStream().Write(data, 0, data.Length);
+            device.Send(line + "\r\n");
             Thread.Sleep(20);
         }
 
