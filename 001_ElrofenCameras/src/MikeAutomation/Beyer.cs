@@ -98,11 +98,6 @@ namespace Elrofen.Cameras.MikeAutomation
 						string[] onParameters = _RxBuffer.Split( new char[] { '(' } )[ 1 ].Split( new char[] { ')' } )[ 0 ].Split( new char[] { ',' } );
 						if ( onParameters.Length == 3 )
 						{
-							// A new speaker cancels a pending wide-shot move.
-							if ( (this.waitForWideShotThread != null) && this.waitForWideShotThread.IsAlive )
-							{
-								this.waitForWideShotThread.Abort();
-							}
 							int seatOn = 0;
 							if ( !this.newProtocol )
 							{
@@ -115,23 +110,7 @@ namespace Elrofen.Cameras.MikeAutomation
 							{
 								seatOn = int.Parse( onParameters[ 0 ] );
 							}
-							bool alreadyOn = false;
-							foreach ( int seat in this.mikesOn )
-							{
-								if ( seat == seatOn )
-								{
-									alreadyOn = true;
-									break;
-								}
-							}
-							if ( !(alreadyOn) )
-							{
-								this.mikesOn.Add( seatOn );
-							}
-							// The camera moves to the seat that switched on, even when that seat
-							// was already in the list.
-							this.OnMove( seatOn, string.Empty, false );
-							this.currentSeat = seatOn;
+							this.MikeOn( seatOn );
 						}
 					}
 					else if ( _RxBuffer.Trim().StartsWith( Resources.mik_off_request ) )
@@ -147,47 +126,7 @@ namespace Elrofen.Cameras.MikeAutomation
 						{
 							seatOff = int.Parse( offParameters[ 0 ] );
 						}
-						bool found = false;
-						int position = 0;
-						foreach ( int seat in this.mikesOn )
-						{
-							if ( seat == seatOff )
-							{
-								found = true;
-								break;
-							}
-							position++;
-						}
-						if ( found )
-						{
-							// Only a seat that is in the list counts; an off-event for an unknown
-							// seat changes nothing.
-							this.mikesOn.RemoveAt( position );
-							if ( this.mikesOn.Count == 0 )
-							{
-								if ( this.wideShotOn )
-								{
-									if ( (this.waitForWideShotThread != null) && this.waitForWideShotThread.IsAlive )
-									{
-										this.waitForWideShotThread.Abort();
-									}
-									this.waitForWideShotThread = new Thread( new ThreadStart( this.WaitForWideShot ) );
-									this.waitForWideShotThread.Start();
-								}
-							}
-							else
-							{
-								if ( (this.waitForWideShotThread != null) && this.waitForWideShotThread.IsAlive )
-								{
-									this.waitForWideShotThread.Abort();
-								}
-								// With microphones still open, the camera goes to the most
-								// recently added remaining seat.
-								int lastSeat = this.mikesOn[ this.mikesOn.Count - 1 ];
-								this.OnMove( lastSeat, string.Empty, false );
-								this.currentSeat = lastSeat;
-							}
-						}
+						this.MikeOff( seatOff );
 					}
 					_RxBuffer = string.Empty;
 				}
@@ -199,6 +138,84 @@ namespace Elrofen.Cameras.MikeAutomation
 				_RxBuffer = string.Empty;
 			}
 			return _RxBuffer;
+		}
+
+		/// <summary>
+		/// A seat's microphone went on: the camera moves to it.
+		/// </summary>
+		public void MikeOn( int seatOn )
+		{
+			// A new speaker cancels a pending wide-shot move.
+			if ( (this.waitForWideShotThread != null) && this.waitForWideShotThread.IsAlive )
+			{
+				this.waitForWideShotThread.Abort();
+			}
+			bool alreadyOn = false;
+			foreach ( int seat in this.mikesOn )
+			{
+				if ( seat == seatOn )
+				{
+					alreadyOn = true;
+					break;
+				}
+			}
+			if ( !(alreadyOn) )
+			{
+				this.mikesOn.Add( seatOn );
+			}
+			// The camera moves to the seat that switched on, even when that seat
+			// was already in the list.
+			this.OnMove( seatOn, string.Empty, false );
+			this.currentSeat = seatOn;
+		}
+
+		/// <summary>
+		/// A seat's microphone went off: the camera moves to the newest open one, or to the wide
+		/// shot when none is left.
+		/// </summary>
+		public void MikeOff( int seatOff )
+		{
+			bool found = false;
+			int position = 0;
+			foreach ( int seat in this.mikesOn )
+			{
+				if ( seat == seatOff )
+				{
+					found = true;
+					break;
+				}
+				position++;
+			}
+			if ( found )
+			{
+				// Only a seat that is in the list counts; an off-event for an unknown
+				// seat changes nothing.
+				this.mikesOn.RemoveAt( position );
+				if ( this.mikesOn.Count == 0 )
+				{
+					if ( this.wideShotOn )
+					{
+						if ( (this.waitForWideShotThread != null) && this.waitForWideShotThread.IsAlive )
+						{
+							this.waitForWideShotThread.Abort();
+						}
+						this.waitForWideShotThread = new Thread( new ThreadStart( this.WaitForWideShot ) );
+						this.waitForWideShotThread.Start();
+					}
+				}
+				else
+				{
+					if ( (this.waitForWideShotThread != null) && this.waitForWideShotThread.IsAlive )
+					{
+						this.waitForWideShotThread.Abort();
+					}
+					// With microphones still open, the camera goes to the most
+					// recently added remaining seat.
+					int lastSeat = this.mikesOn[ this.mikesOn.Count - 1 ];
+					this.OnMove( lastSeat, string.Empty, false );
+					this.currentSeat = lastSeat;
+				}
+			}
 		}
 	}
 }

@@ -2,46 +2,52 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO.Ports;
-using System.Threading;
 
 namespace Elrofen.Cameras.MikeAutomation
 {
     /// <summary>
     /// Reads microphone frames from a serial port: "^", two address characters, a status character
     /// whose bit 0 means on ('1' or 'E' on, '0' or 'D' off), then anything up to the closing "^".
-    /// The address is read as the hex number its characters show ("4a" is preset 74). Like Beyer,
-    /// the newest open microphone steers the camera and the wide shot follows 500 ms after the
-    /// last one goes off.
+    /// The address is read as the hex number its characters show ("4a" is preset 74). Seats go on
+    /// and off through a Beyer parser, as in DISBeyer: the newest open microphone steers the camera
+    /// and the wide shot follows 500 ms after the last one goes off.
     /// </summary>
     public class QuintaRS232 : IMikeAutomation
     {
         protected mikeType _typeofmike = mikeType.BeyerQuintaRS232;
         public string RxBuffer = string.Empty;
         private SerialPort _serial;
-        private List<int> _mikesOn = new List<int>();
-        private Thread _waitForWideShotThread;
+        private Beyer _beyer = new Beyer(true);
 
         public event LogHandler Log;
         public event MoveHandler Move;
         public event MoveHandler WideshotMove;
 
         public bool MikeAutoOn { get; set; } = true;
-        public int Wideshot { get; set; }
-        public bool WideshotOn { get; set; }
         public int Chairman { get; set; }
+
+        // The parser raises the wide-shot move itself, so it holds these two.
+        public int Wideshot { get => _beyer.WideShot; set => _beyer.WideShot = value; }
+        public bool WideshotOn { get => _beyer.WideShotOn; set => _beyer.WideShotOn = value; }
 
         /// <summary>
         /// Opens nothing: Connect opens the port. The line settings are those of DISBeyer.
         /// </summary>
         public QuintaRS232(int com, int speed)
+            : this()
         {
             _serial = new SerialPort("COM" + com.ToString(), speed, Parity.None, 8, StopBits.One);
             _serial.Handshake = Handshake.None;
             _serial.DataReceived += new SerialDataReceivedEventHandler(SerialPortDataReceived);
         }
 
+        /// <summary>
+        /// Relays the parser's moves through this object, so subscribers only attach here.
+        /// </summary>
         protected QuintaRS232()
         {
+            _beyer.Move += (preset, caption, saveCaption) => { if (Move != null) Move(preset, caption, saveCaption); };
+            _beyer.WideshotMove += (preset, caption, saveCaption) => { if (WideshotMove != null) WideshotMove(preset, caption, saveCaption); };
         }
 
         public void Connect()
@@ -57,7 +63,7 @@ namespace Elrofen.Cameras.MikeAutomation
 
         public void SendGetMessage()
         {
-            _mikesOn = new List<int>();
+            _beyer.MikesOn = new List<int>();
         }
 
         private void SerialPortDataReceived(object sender, SerialDataReceivedEventArgs e)
@@ -99,9 +105,9 @@ namespace Elrofen.Cameras.MikeAutomation
             {
                 int seat = int.Parse(frame.Substring(0, 2), NumberStyles.HexNumber);
                 if ((frame[2] & 1) == 1)
-                    MikeOn(seat);
+                    _beyer.MikeOn(seat);
                 else
-                    MikeOff(seat);
+                    _beyer.MikeOff(seat);
             }
             catch (Exception exception)
             {
@@ -109,56 +115,10 @@ namespace Elrofen.Cameras.MikeAutomation
             }
         }
 
-        private void MikeOn(int seat)
-        {
-            if (_waitForWideShotThread != null && _waitForWideShotThread.IsAlive)
-                _waitForWideShotThread.Abort();
-            if (!_mikesOn.Contains(seat))
-                _mikesOn.Add(seat);
-            OnMove(seat, string.Empty, false);
-        }
-
-        private void MikeOff(int seat)
-        {
-            if (!_mikesOn.Remove(seat))
-                return;
-            if (_waitForWideShotThread != null && _waitForWideShotThread.IsAlive)
-                _waitForWideShotThread.Abort();
-            if (_mikesOn.Count > 0)
-            {
-                OnMove(_mikesOn[_mikesOn.Count - 1], string.Empty, false);
-            }
-            else if (WideshotOn)
-            {
-                _waitForWideShotThread = new Thread(WaitForWideShot);
-                _waitForWideShotThread.Start();
-            }
-        }
-
-        private void WaitForWideShot()
-        {
-            try
-            {
-                Thread.Sleep(500);
-                if (WideshotMove != null)
-                    WideshotMove(Wideshot, string.Empty, false);
-            }
-            catch (ThreadAbortException)
-            {
-                Console.Write("Quinta wide shot cancelled");
-            }
-        }
-
         protected void OnLog(string message, MikeMessageType type)
         {
             if (Log != null)
                 Log(message, type);
-        }
-
-        protected void OnMove(int preset, string caption, bool saveCaption)
-        {
-            if (Move != null)
-                Move(preset, caption, saveCaption);
         }
     }
 }
