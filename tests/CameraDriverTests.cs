@@ -140,6 +140,23 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void AutoTrackingIsTurnedOnAndOffOnTheLiveCamera()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                CameraControl control = Open(CameraType.VC_A50P);
+                try
+                {
+                    control.SetAutoTracking(true);
+                    Assert.That(cam.WaitFor("81 01 7E 04 47 02 FF"), "on");
+                    control.SetAutoTracking(false);
+                    Assert.That(cam.WaitFor("81 01 7E 04 47 03 FF"), "off");
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
         public void PanasonicTypeIsDrivenOverHttpWithDecimalSpeeds()
         {
             using (var cam = new FakeAwCamera())

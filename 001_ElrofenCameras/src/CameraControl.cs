@@ -1323,7 +1323,10 @@ namespace Elrofen.Cameras
 
         public void SetAutoTracking(bool on)
         {
-            _ = this.CameraType;
+            if (CamerasOn && _cameraActive <= NumberofCameras)
+            {
+                ViscaDriver.SetAutoTracking(_cameraActive, on);
+            }
         }
 
         public void UploadMedia(byte[] rgbValues)
