@@ -118,9 +118,9 @@ namespace Elrofen.Tests
                 form.SetItems(items);
                 form.Show();
                 ListView list = form.Controls.OfType<ListView>().Single();
-                // The buttons' names are hidden texts, so they are found by tab order: remove 2,
-                // OK 3, up 7, down 8.
-                Button remove = ButtonAt(form, 2), ok = ButtonAt(form, 3), up = ButtonAt(form, 7), down = ButtonAt(form, 8);
+                // The buttons' names are hidden texts, so they are found by tab order: add 1,
+                // remove 2, OK 3, up 7, down 8.
+                Button add = ButtonAt(form, 1), remove = ButtonAt(form, 2), ok = ButtonAt(form, 3), up = ButtonAt(form, 7), down = ButtonAt(form, 8);
 
                 Select(list, 0);
                 down.PerformClick();   // Left, Chair, Right, Guest
@@ -130,10 +130,13 @@ namespace Elrofen.Tests
                 list.Items[0].Text = "Left wing";
                 Select(list, 3);
                 remove.PerformClick(); // Left wing, Guest, Chair
+                add.PerformClick();    // Left wing, Guest, Chair, (new, selected)
+                Assert.That(list.SelectedIndices.Cast<int>(), Is.EqualTo(new[] { 3 }));
+                list.Items[3].Text = "Clerk";
                 Assert.That(items, Is.EqualTo(new[] { "Chair", "Left", "Right", "Guest" }));
 
                 ok.PerformClick();
-                Assert.That(items, Is.EqualTo(new[] { "Left wing", "Guest", "Chair" }));
+                Assert.That(items, Is.EqualTo(new[] { "Left wing", "Guest", "Chair", "Clerk" }));
                 Assert.That(form.GetItems(), Is.SameAs(items));
             }
         }

@@ -115,7 +115,11 @@ public sealed class ListEditorForm : Form // Dialog for editing a list of string
     addButton.Text = StringTable.GetString(786503740);
     addButton.UseVisualStyleBackColor = true;
     addButton.Click += new System.EventHandler(delegate
-    { });
+    {
+      ListViewItem added = itemsListView.Items.Add(string.Empty);// add an empty item
+      added.Selected = true;// select it
+      added.BeginEdit();// and let the user type its text
+    });
     removeButton.Location = new System.Drawing.Point(326, 70);
     removeButton.Name = StringTable.GetString(786503732);
     removeButton.Size = new System.Drawing.Size(21, 23);
