@@ -179,9 +179,10 @@ namespace Elrofen.Tests
         }
 
         /// <summary>
-        /// Opens the mic mapping table from the form's link, types ids into it and presses OK.
+        /// Opens the mic mapping table from the form's link, types ids into it (null empties a
+        /// cell) and presses OK.
         /// </summary>
-        void EditMicMapping(EditLayoutForm form, bool global, int[] typed)
+        void EditMicMapping(EditLayoutForm form, bool global, int?[] typed)
         {
             Field<RadioButton>(form, global ? "_radioButtonGlobalMappingTable" : "_radioButtonLocalMappingTable").Checked = true;
             Timer fill = new Timer { Interval = 50 };
@@ -204,15 +205,16 @@ namespace Elrofen.Tests
         }
 
         [Test]
-        public void MicMappingPerSeatGoesToTheSeats()
+        public void MicMappingPerSeatGoesToTheSeatsAndAnEmptiedCellKeepsItsId()
         {
             RoomExt room = NewRoom("Hall", 3);
+            room.getSeat(2).MappingId = 202;
             EditLayoutForm form = EditForm(EditLayoutMode.Edit, new Room[] { room }, null);
             form.Room = room;
 
-            Show(form, () => { EditMicMapping(form, false, new[] { 11, 12, 13 }); form.Close(); });
+            Show(form, () => { EditMicMapping(form, false, new int?[] { 11, null, 13 }); form.Close(); });
 
-            Assert.AreEqual(new[] { 11, 12, 13 }, room.SeatArray.Cast<Seat>().Select(seat => seat.MappingId).ToArray());
+            Assert.AreEqual(new[] { 11, 202, 13 }, room.SeatArray.Cast<Seat>().Select(seat => seat.MappingId).ToArray());
             Assert.IsFalse(File.Exists(mapFile));
         }
 
@@ -224,7 +226,7 @@ namespace Elrofen.Tests
             EditLayoutForm form = EditForm(EditLayoutMode.Edit, new Room[] { room }, null);
             form.Room = room;
 
-            Show(form, () => { EditMicMapping(form, true, new[] { 7, 8 }); form.Close(); });
+            Show(form, () => { EditMicMapping(form, true, new int?[] { 7, 8 }); form.Close(); });
 
             Assert.AreEqual(new[] { "7", "8" }, File.ReadAllLines(mapFile));
             Assert.AreEqual(-1, room.getSeat(1).MappingId);
@@ -268,6 +270,28 @@ namespace Elrofen.Tests
             Assert.AreEqual(2, messages.Count);
             Assert.AreEqual(1, form.RoomIndex);
             Assert.AreEqual("Court 2", form.LayoutName);
+        }
+
+        [Test]
+        public void LayoutIconsStayWithTheirRoomsAfterAMissingPicture()
+        {
+            Room[] rooms = { new Room { Id = 1, Name = "Hall" }, new Room { Id = 2, Name = "Court", PictureName = "missing.bmp" }, new Room { Id = 3, Name = "Annex" } };
+            rooms[0].Picture = new Bitmap(4, 4);
+            Bitmap blue = new Bitmap(4, 4);
+            using (Graphics g = Graphics.FromImage(blue)) g.Clear(Color.Blue);
+            rooms[2].Picture = blue;
+            List<string> messages = new List<string>();
+            Timer answer = AnswerMessageBoxes(DialogResult.OK, messages);
+
+            ExistingLayoutForm form = new ExistingLayoutForm(rooms, graphics, false, 1);
+            answer.Dispose();
+
+            ListView list = Field<ListView>(Field<ExistingLayoutsControl>(form, "cmcLayout"), "lvRooms");
+            Assert.AreEqual(1, messages.Count);
+            Assert.AreEqual(-1, list.Items[1].ImageIndex);
+            Bitmap third = (Bitmap)list.LargeImageList.Images[list.Items[2].ImageIndex];
+            Assert.AreEqual(Color.Blue.ToArgb(), third.GetPixel(32, 32).ToArgb());
+            form.Dispose();
         }
 
         [TestCase(DialogResult.Yes, DialogResult.OK)]

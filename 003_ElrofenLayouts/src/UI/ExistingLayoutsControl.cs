@@ -75,6 +75,7 @@ namespace Elrofen.Layouts.UI
 			{
 				// A failed image load is reported and the room is still listed, so one bad file
 				// does not stop the list.
+				int image = lvRooms.LargeImageList.Images.Count;
 				try
 				{
 					if (room.Picture != null)
@@ -95,10 +96,11 @@ namespace Elrofen.Layouts.UI
 
 					Console.WriteLine(e.ToString());
 					MessageBox.Show(string.Format(filenotfound, room.PictureName), "Elrofen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					image = -1;
 
 				}
 
-				lvRooms.Items.Add(room.Name, i);
+				lvRooms.Items.Add(room.Name, image);
 
 				//Selected the saved room
 				if (currentID == room.Id)

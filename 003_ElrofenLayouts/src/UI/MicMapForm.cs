@@ -14,10 +14,12 @@ namespace Elrofen.Layout
         private Button okButton = new Button();
         private Button cancelButton = new Button();
         private List<int> _ids = new List<int>();
+        private bool _global;
 
         public MicMapForm(string mappingText, string layoutID, string micIdText, bool global)
         {
             Text = mappingText;
+            _global = global;
             grid.Dock = DockStyle.Fill;
             grid.AllowUserToAddRows = grid.AllowUserToDeleteRows = global;
             grid.Columns.Add("layoutID", layoutID);
@@ -67,9 +69,14 @@ namespace Elrofen.Layout
             List<int> ids = new List<int>();
             foreach (DataGridViewRow row in grid.Rows)
             {
-                if (!row.IsNewRow && row.Cells[1].Value != null)
+                if (!row.IsNewRow && row.Cells[1].Value is int id)
                 {
-                    ids.Add(Convert.ToInt32(row.Cells[1].Value));
+                    ids.Add(id);
+                }
+                else if (!_global)
+                {
+                    // A layout's row stands for its seat: an emptied cell keeps the seat's id.
+                    ids.Add(_ids[row.Index]);
                 }
             }
             _ids = ids;
