@@ -141,8 +141,8 @@ namespace Elrofen.Tests
                 moves.WaitFor("move 5 Ann\vLee True");
                 Assert.AreEqual("$c2", AskWebService(port, "$72|0|"));
                 moves.WaitFor("wide 17");
-                // The caption part of $72 is the third field.
-                AskWebService(port, "$72|6|6*Bo&#42;b*Ray|");
+                // The caption part of $72 is the third field, taken up to the message's end.
+                AskWebService(port, "$72|6|6*Bo&#42;b*Ray");
                 moves.WaitFor("move 6 Bo*b\vRay True");
                 Assert.AreEqual("$c3", AskWebService(port, "$73"));
             }

@@ -209,8 +209,8 @@ namespace Elrofen.Cameras.MikeAutomation
                 SocketPacket state = (SocketPacket)asyn.AsyncState;
                 int num = state.m_currentSocket.EndReceive(asyn);
                 char[] chars = new char[num + 1];
-                Encoding.UTF8.GetDecoder().GetChars(state.dataBuffer, 0, num, chars, 0);
-                string s = new string(chars);
+                int count = Encoding.UTF8.GetDecoder().GetChars(state.dataBuffer, 0, num, chars, 0);
+                string s = new string(chars, 0, count);
                 this.OnLog(s + " *", MikeMessageType.Rx);
                 this.OnLog(string.Empty, MikeMessageType.RxEnd);
                 Console.WriteLine(s);
