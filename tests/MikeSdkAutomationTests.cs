@@ -69,6 +69,29 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void Tcc2DeviceHandler_ReportsLocationAndGeneralDeviceData()
+        {
+            using (var device = new FakeTcpDevice())
+            {
+                var tcc2 = new Tcc2();
+                var handler = new Tcc2DeviceHandler(tcc2);
+                var events = new BlockingCollection<string>();
+                handler.Events += (sender, e) => events.Add(e.EventType + " " + e.Value);
+                tcc2.Connect("127.0.0.1", device.Port);
+                device.Accept();
+                SendLine(device, "{\"device\":{\"location\":\"Hall\"}}");
+                SendLine(device, "{\"device\":{\"name\":\"Front array\"}}");
+                string seen;
+                Assert.IsTrue(events.TryTake(out seen, 3000));
+                Assert.AreEqual("Location Hall", seen);
+                Assert.IsTrue(events.TryTake(out seen, 3000));
+                Assert.AreEqual("Name Front array", seen);
+                tcc2.Close();
+                tcc2.Dispose();
+            }
+        }
+
+        [Test]
         public void SennheiserTCC2_TalkerAboveElevationCentre_MovesToPresetAfterSlices()
         {
             var tcc2 = new SennheiserTCC2("127.0.0.1", 1, 50, 20, 75, 8);
@@ -193,13 +216,13 @@ namespace Elrofen.Tests
                     {
                         HttpListenerContext context = listener.GetContext();
                         string path = context.Request.Url.AbsolutePath;
-                        if (path.EndsWith("/login") && context.Request.HttpMethod == "POST")
+                        if (path == "/api/login" && context.Request.HttpMethod == "POST")
                             Reply(context, 200, "{\"sid\":\"" + SessionId + "\"}");
                         else if (context.Request.Headers["x-dcs-sid"] != SessionId)
                             Reply(context, 401, "{\"code\":1,\"description\":\"no session\"}");
-                        else if (path.EndsWith("/speakers"))
+                        else if (path == "/api/speakers")
                             Reply(context, 200, Speakers);
-                        else if (path.EndsWith("/votes/active") && Votes != null)
+                        else if (path == "/api/votes/active" && Votes != null)
                             Reply(context, 200, Votes);
                         else
                             Reply(context, 404, "{\"code\":2,\"description\":\"no active vote\"}");

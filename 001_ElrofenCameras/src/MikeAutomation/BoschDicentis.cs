@@ -372,8 +372,7 @@ namespace Elrofen.Cameras.MikeAutomation {
         }
 
         protected virtual HttpWebAdapters.IHttpWebRequest getHttpWebRequest(string apiKey, bool is_post, bool timeout) {
-            // An extra slash is added even though the base URL ends in one.
-            Uri requestUri = new Uri(apiUrl + "/" + apiKey);
+            Uri requestUri = new Uri(apiUrl + apiKey);
             HttpWebAdapters.IHttpWebRequest iHttpWebRequest = HttpWebRequestFactory.Create(requestUri);
             iHttpWebRequest.CookieContainer = cookies;
             iHttpWebRequest.Proxy = WebRequest.DefaultWebProxy;
