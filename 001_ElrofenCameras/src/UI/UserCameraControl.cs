@@ -7,7 +7,8 @@ namespace Elrofen.Cameras.UI
     /// <summary>
     /// Steers the cameras of a CameraControl from the stick and camera-select events that
     /// MainWindow hands on: the plain handlers drive the program camera, the ...Preview ones the
-    /// camera on the switcher's preview.
+    /// camera on the switcher's preview. Until init hands in a CameraControl (MainWindow skips it
+    /// when the start fails) they do nothing.
     /// </summary>
     public class UserCameraControl : UserControl
     {
@@ -21,38 +22,38 @@ namespace Elrofen.Cameras.UI
             NumberOfCams = cameraControl.NumberofCameras;
         }
 
-        public void XYJoystickControl_OnMouseLeftDownButtonPressed(object o, MoveDirectionEventArgs m) { cameraControl.moveRelative(m.Direction, m.Speed); }
+        public void XYJoystickControl_OnMouseLeftDownButtonPressed(object o, MoveDirectionEventArgs m) { cameraControl?.moveRelative(m.Direction, m.Speed); }
 
-        public void XYJoystickControl_OnMouseLeftUpButtonPressed(object o, MoveDirectionEventArgs m) { cameraControl.moveStop(); }
+        public void XYJoystickControl_OnMouseLeftUpButtonPressed(object o, MoveDirectionEventArgs m) { cameraControl?.moveStop(); }
 
-        public void XYJoystickControl_OnMoveDirection(object o, MoveDirectionEventArgs m) { cameraControl.moveRelative(m.Direction, m.Speed); }
+        public void XYJoystickControl_OnMoveDirection(object o, MoveDirectionEventArgs m) { cameraControl?.moveRelative(m.Direction, m.Speed); }
 
-        public void XYJoystickControl_OnMouseLeftDownButtonPressedPreview(object o, MoveDirectionEventArgs m) { cameraControl.moveRelativePreview(m.Direction, m.Speed); }
+        public void XYJoystickControl_OnMouseLeftDownButtonPressedPreview(object o, MoveDirectionEventArgs m) { cameraControl?.moveRelativePreview(m.Direction, m.Speed); }
 
-        public void XYJoystickControl_OnMouseLeftUpButtonPressedPreview(object o, MoveDirectionEventArgs m) { cameraControl.moveStopPreview(); }
+        public void XYJoystickControl_OnMouseLeftUpButtonPressedPreview(object o, MoveDirectionEventArgs m) { cameraControl?.moveStopPreview(); }
 
-        public void XYJoystickControl_OnMoveDirectionPreview(object o, MoveDirectionEventArgs m) { cameraControl.moveRelativePreview(m.Direction, m.Speed); }
+        public void XYJoystickControl_OnMoveDirectionPreview(object o, MoveDirectionEventArgs m) { cameraControl?.moveRelativePreview(m.Direction, m.Speed); }
 
         public void ZJoystickControl_OnZoomStickMouseLeftDownButtonPressed(object o, ZoomEventArgs z) { zoom(z, false); }
 
-        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressed(object o, ZoomEventArgs z) { cameraControl.ZoomStop(); }
+        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressed(object o, ZoomEventArgs z) { cameraControl?.ZoomStop(); }
 
         public void ZJoystickControl_OnZoomStickMouseMove(object o, ZoomEventArgs z) { zoom(z, false); }
 
         public void ZJoystickControl_OnZoomStickMouseLeftDownButtonPressedPreview(object o, ZoomEventArgs z) { zoom(z, true); }
 
-        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressedPreview(object o, ZoomEventArgs z) { cameraControl.ZoomStopPreview(); }
+        public void ZJoystickControl_OnZoomStickMouseLeftUpButtonPressedPreview(object o, ZoomEventArgs z) { cameraControl?.ZoomStopPreview(); }
 
         public void ZJoystickControl_OnZoomStickMouseMovePreview(object o, ZoomEventArgs z) { zoom(z, true); }
 
         public void SelectCam(int cam)
         {
-            cameraControl.SelectCamera = cam;
+            if (cameraControl != null) cameraControl.SelectCamera = cam;
         }
 
         public void SelectPreviewCam(int cam)
         {
-            cameraControl.SelectCameraPreview = cam;
+            if (cameraControl != null) cameraControl.SelectCameraPreview = cam;
         }
 
         /// <summary>
@@ -60,7 +61,7 @@ namespace Elrofen.Cameras.UI
         /// </summary>
         public void ProgramPreviewCam()
         {
-            cameraControl.SelectCamera = cameraControl.SelectCameraPreview;
+            if (cameraControl != null) cameraControl.SelectCamera = cameraControl.SelectCameraPreview;
         }
 
         /// <summary>
@@ -68,6 +69,7 @@ namespace Elrofen.Cameras.UI
         /// </summary>
         void zoom(ZoomEventArgs z, bool preview)
         {
+            if (cameraControl == null) return;
             int speed = Math.Abs(z.NewVirtJoyZoomSpeed) - 1;
             if (z.NewVirtJoyZoomSpeed > 0)
             {
