@@ -106,8 +106,9 @@ namespace Elrofen.Tests
         [Test]
         public void EditLayoutFormWritesItsFieldsIntoTheRoom()
         {
-            RoomExt room = NewRoom("Hall", 10);
-            EditLayoutForm form = EditForm(EditLayoutMode.Edit, new Room[] { room }, null);
+            RoomExt room = NewRoom("Hall", 120);
+            room.Chairman = 10;
+            EditLayoutForm form = EditForm(EditLayoutMode.Edit, new Room[] { room }, new[] { "Bosch", "Shure" });
             form.Room = room;
 
             DialogResult result = Show(form, () =>
@@ -116,7 +117,8 @@ namespace Elrofen.Tests
                 Field<NumericUpDown>(form, "_numericMaxPresetValue").Value = 3;
                 Field<CheckBox>(form, "checkBoxWide").Checked = true;
                 Field<NumericUpDown>(form, "numericUpDownWide").Value = 7;
-                Field<NumericUpDown>(form, "numericUpDown2").Value = 4;
+                Field<NumericUpDown>(form, "numericUpDown2").Value = 40;
+                Field<ComboBox>(form, "cbMicSys").SelectedIndex = 2;
                 Field<CheckBox>(form, "checkBox_mappingTable").Checked = true;
                 Field<RadioButton>(form, "_radioButtonLocalMappingTable").Checked = true;
                 Field<CheckBox>(form, "chkBoxShowCaptions").Checked = true;
@@ -130,23 +132,23 @@ namespace Elrofen.Tests
             RoomExt edited = form.Room;
             Assert.AreSame(room, edited);
             Assert.AreEqual("Council", edited.Name);
-            Assert.AreEqual(10, edited.NumberOfSeats);
+            Assert.AreEqual(120, edited.NumberOfSeats);
             Assert.AreEqual(3, edited.NumCameras);
             Assert.AreEqual("room.bmp", edited.PictureName);
             Assert.IsTrue(edited.WideshotOn);
             Assert.AreEqual(7, edited.Wideshot);
-            Assert.AreEqual(4, edited.Chairman);
+            Assert.AreEqual(40, edited.Chairman);
             Assert.IsTrue(edited.MicMapping);
             Assert.IsFalse(edited.MicMappingGlobal);
             Assert.IsTrue(edited.ShowCaption);
             Assert.AreEqual(60, edited.SeatsWidth);
             Assert.AreEqual(30, edited.SeatsHeight);
             Assert.IsTrue(edited.DropShadow);
-            Assert.AreEqual(-1, edited.MicSystemIndex);
+            Assert.AreEqual(1, edited.MicSystemIndex);
         }
 
         [Test]
-        public void NewLayoutNeedsAFreeNameAndTakesSeatsAndMicSystem()
+        public void NewLayoutNeedsAFreeNameAndTakesSeatsButNoMicSystem()
         {
             Room[] rooms = { NewRoom("Hall", 1) };
             EditLayoutForm form = EditForm(EditLayoutMode.New, rooms, new[] { "Bosch", "Shure" });
@@ -154,6 +156,7 @@ namespace Elrofen.Tests
             List<string> messages = new List<string>();
             Timer answer = AnswerMessageBoxes(DialogResult.OK, messages);
             bool stayedOpen = false;
+            int micSystems = 0;
 
             DialogResult result = Show(form, () =>
             {
@@ -165,7 +168,7 @@ namespace Elrofen.Tests
                 stayedOpen = form.DialogResult == DialogResult.None;
                 name.Text = "Court";
                 Field<NumericUpDown>(form, "numericUpDown1").Value = 25;
-                Field<ComboBox>(form, "cbMicSys").SelectedIndex = 2;
+                micSystems = Field<ComboBox>(form, "cbMicSys").Items.Count;
                 Click(form, "button1");
             });
             answer.Dispose();
@@ -175,7 +178,50 @@ namespace Elrofen.Tests
             Assert.AreEqual(2, messages.Count);
             Assert.AreEqual("Court", form.Room.Name);
             Assert.AreEqual(25, form.Room.NumberOfSeats);
-            Assert.AreEqual(1, form.Room.MicSystemIndex);
+            Assert.AreEqual(1, micSystems);
+            Assert.AreEqual(-1, form.Room.MicSystemIndex);
+        }
+
+        /// <summary>
+        /// Picks a file with the form's browse button, pressing its file dialog's open button. Mono's
+        /// dialog hangs when closed while it still draws the pictures' thumbnails, hence the wait.
+        /// </summary>
+        void Browse(EditLayoutForm form, string file)
+        {
+            Field<OpenFileDialog>(form, "openFileDialog1").FileName = file;
+            Timer pick = new Timer { Interval = 500 };
+            pick.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open != form);
+                if (dialog == null) return;
+                pick.Stop();
+                ((Button)dialog.AcceptButton).PerformClick();
+            };
+            pick.Start();
+            MethodInfo browse = typeof(EditLayoutForm).GetMethod("btnBrowse_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+            browse.Invoke(form, new object[] { null, null });
+            pick.Dispose();
+        }
+
+        [Test]
+        public void BrowsedPictureFromTheGraphicsFolderIsTakenAndOneOfATakenNameLeftOut()
+        {
+            string other = Path.Combine(graphics, "other");
+            Directory.CreateDirectory(other);
+            using (Bitmap picture = new Bitmap(8, 8))
+            {
+                picture.Save(Path.Combine(other, "room.bmp"), ImageFormat.Bmp);
+                picture.Save(Path.Combine(graphics, "blue.bmp"), ImageFormat.Bmp);
+            }
+            RoomExt room = NewRoom("Hall", 3);
+            EditLayoutForm form = new EditLayoutForm(graphics + Path.DirectorySeparatorChar, true, true, EditLayoutMode.Edit, new Room[] { room }, mapFile, "Elrofen", null);
+            form.Room = room;
+
+            Browse(form, Path.Combine(other, "room.bmp"));
+            Browse(form, Path.Combine(graphics, "blue.bmp"));
+
+            Assert.AreEqual("blue.bmp", form.Room.PictureName);
+            form.Dispose();
         }
 
         /// <summary>

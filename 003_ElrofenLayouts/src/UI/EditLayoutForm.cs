@@ -111,9 +111,9 @@ namespace Elrofen.Layouts.UI
             // index, and RoomExt.MicSystemIndex -1 means unchanged.
             cbMicSys.Items.Add("oförändrad");
             cbMicSys.SelectedIndex = 0;
-            // The list is offered only for new layouts and only when there is a real choice of two
-            // or more systems.
-            if (_mode == EditLayoutMode.New && micSystemList != null && micSystemList.Length > 1)
+            // The list is offered only when editing a layout, in the place of the hidden seat
+            // count, and only when there is a real choice of two or more systems.
+            if (_mode == EditLayoutMode.Edit && micSystemList != null && micSystemList.Length > 1)
             {
                 cbMicSys.Visible = lblMicSys.Visible = true;
                 _micSystemList = micSystemList;
@@ -212,6 +212,8 @@ namespace Elrofen.Layouts.UI
 				try
 				{
 					numericUpDown1.Value = value.NumberOfSeats;
+					// An unchanged seat count raises no ValueChanged, so the maxima are set here too.
+					numericUpDown1_ValueChanged(this, EventArgs.Empty);
 					_numericMaxPresetValue.Value = value.NumCameras;
 					numericUpDownWide.Value = value.Wideshot;
 				}
@@ -293,17 +295,17 @@ namespace Elrofen.Layouts.UI
                 FileInfo file = new FileInfo(openFileDialog1.FileName);
                 DirectoryInfo folder = new DirectoryInfo(_graphicsFolder);
 
-                // Pictures from other folders are copied into the graphics folder because only the
-                // file name is stored and later resolved against that folder.
-                if (!file.DirectoryName.Equals(folder.FullName))
-                {
-                    // overwrite is false, so a file of the same name already in the graphics
-                    // folder makes CopyTo throw, and that exception is not caught here.
-                    file = file.CopyTo(folder.FullName + Path.DirectorySeparatorChar + file.Name, false);
-                }
-
                 try
                 {
+                    // Pictures from other folders are copied into the graphics folder because only
+                    // the file name is stored and later resolved against that folder.
+                    if (!file.DirectoryName.Equals(folder.FullName.TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
+                    {
+                        // overwrite is false, so a file of the same name already in the graphics
+                        // folder makes CopyTo throw and the previous picture stays.
+                        file = file.CopyTo(folder.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + file.Name, false);
+                    }
+
                     pictureBoxGraphic.Image = Image.FromFile(file.FullName);
                     // The name is kept only after the image loads, so an unreadable file leaves
                     // the previous picture name.

@@ -5,7 +5,7 @@ using System.Windows.Media;
 namespace Elrofen.Layouts.UI
 {
     /// <summary>
-    /// Convert ignores the input value and returns the same red brush every time.
+    /// Convert ignores the input value and returns the same white brush every time.
     /// </summary>
     [ValueConversion(typeof(Colors), typeof(Brush))]
     public class EnumToWhiteBrushConverter : IValueConverter
@@ -14,7 +14,7 @@ namespace Elrofen.Layouts.UI
             targetType, object parameter,
             System.Globalization.CultureInfo culture)
         {
-            return Brushes.Red;
+            return Brushes.White;
         }
         public object ConvertBack(object value, Type targetType,
             object parameter, System.Globalization.CultureInfo culture)
