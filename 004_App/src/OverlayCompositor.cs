@@ -47,6 +47,8 @@ public sealed class OverlayCompositor : IVMRImageCompositor9, IDisposable
     }
     public int CompositeImage(IntPtr d3dDevice, IntPtr renderTarget, AMMediaType renderTargetType, long startTime, long endTime, int backgroundColorValue, VMR9VideoStreamInfo[] videoStreamInfo, int streamCount)
     {
+        Surface targetSurface = null;
+        Surface videoSurface = null;
         try
         {
             // A different device pointer means the sprite and font belong to another device and
@@ -58,12 +60,12 @@ public sealed class OverlayCompositor : IVMRImageCompositor9, IDisposable
             // The wrapper's Dispose releases a reference, so one is added first to keep the
             // renderer's own reference intact.
             Marshal.AddRef(renderTarget);
-            Surface targetSurface = CppObject.FromPointer<Surface>(renderTarget);
+            targetSurface = CppObject.FromPointer<Surface>(renderTarget);
             SurfaceDescription targetDescription = targetSurface.Description;
             RawRectangle targetRectangle = new RawRectangle(0, 0, targetDescription.Width, targetDescription.Height);
             // Only stream 0 is composited. An empty array throws and lands in the general catch.
             Marshal.AddRef(videoStreamInfo[0].pddsVideoSurface);
-            Surface videoSurface = CppObject.FromPointer<Surface>(videoStreamInfo[0].pddsVideoSurface);
+            videoSurface = CppObject.FromPointer<Surface>(videoStreamInfo[0].pddsVideoSurface);
             SurfaceDescription videoDescription = videoSurface.Description;
             RawRectangle videoRectangle = new RawRectangle(0, 0, videoDescription.Width, videoDescription.Height);
             lock (syncRoot)
@@ -114,9 +116,6 @@ public sealed class OverlayCompositor : IVMRImageCompositor9, IDisposable
                 }
                 sprite.End();
                 device.EndScene();
-                // These release the references added before wrapping.
-                videoSurface.Dispose();
-                targetSurface.Dispose();
             }
         }
         catch (AccessViolationException)
@@ -147,6 +146,12 @@ public sealed class OverlayCompositor : IVMRImageCompositor9, IDisposable
         }
         catch (Exception)
         {
+        }
+        finally
+        {
+            // These release the references added before wrapping, after a failed frame too.
+            videoSurface?.Dispose();
+            targetSurface?.Dispose();
         }
         // Always reports success, so the renderer keeps calling even after a failed frame.
         return 0;

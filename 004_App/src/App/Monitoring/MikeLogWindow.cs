@@ -44,10 +44,12 @@ namespace App.Monitoring
         string m_MISString = string.Empty;
 
         /// <summary>
-        /// Running character count per target. Only these two targets have an entry.
+        /// Running character count per target.
         /// </summary>
         Dictionary<LogTarget, int> m_dcControlsReplaceChars = new Dictionary<LogTarget, int>()
         {
+            {LogTarget.txtMISDisplay, 0 },
+            {LogTarget.txtElrofenDisplay, 0 },
             {LogTarget.listBoxMicAuto, 0 },
             {LogTarget.textBoxCameras, 0 }
 
@@ -206,6 +208,12 @@ namespace App.Monitoring
                     break;
                 case LogTarget.textBoxCameras:
                     Textbox = CamerasBox;
+                    break;
+                case LogTarget.txtMISDisplay:
+                    Textbox = MisDisplayBox;
+                    break;
+                case LogTarget.txtElrofenDisplay:
+                    Textbox = ElrofenDisplayBox;
                     break;
             }
 

@@ -19,9 +19,10 @@ namespace App.Monitoring
         /// </summary>
         void updateMessageDisplay(object sender, System.EventArgs e)
         {
-            // The "ss" format shows only the seconds component of the difference, so 1 min 05 s
-            // displays "05".
-            CountdownText.Text = "Message box x: " + (m_timeBegin - System.DateTime.Now).ToString(@"ss");
+            // Hours, minutes and seconds left, so 1 min 05 s displays "0:01:05"; a passed time is
+            // shown with a minus sign.
+            System.TimeSpan left = m_timeBegin - System.DateTime.Now;
+            CountdownText.Text = "Message box x: " + (left < System.TimeSpan.Zero ? "-" : "") + left.ToString(@"h\:mm\:ss");
         }
 
         public void ShowSplash(string sCulture, string sLocalizedStringAbount, bool bHideable, string sVermsg, System.Drawing.Image image, LicenseInfo branding, bool UseMessage, System.DateTime TimeBegin)
