@@ -130,7 +130,7 @@ namespace LanguageCore
         public static string strexpanderNetwork = "Other Devices";
         public static string strbtnBrowse = "Browse License...";
         public static string noteMacAdress = "Note: when you request a license file, you will be asked for a MAC-address." +
-                                            "Please provide the following value: { 0}";
+                                            "Please provide the following value: {0}";
         /// <summary>
         /// {0} and {1} are format items, and a translation must keep both. String.Format throws
         /// FormatException when an item index exceeds the arguments given. With 4 and 6 the English

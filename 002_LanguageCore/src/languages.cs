@@ -38,7 +38,15 @@ namespace LanguageCore
 			XmlTextReader  xtReader = new XmlTextReader(stream);
 			xtReader.XmlResolver = null;
 			XmlDocument doc = new XmlDocument();
-			doc.Load(xtReader);
+			try
+			{
+				doc.Load(xtReader);
+			}
+			finally
+			{
+				// Closing the reader also closes the resource stream it reads.
+				xtReader.Close();
+			}
 			XmlNodeList nodelist  = doc.SelectNodes("//languages/lang");
 			ArrayList langs = new ArrayList();
 			foreach (XmlNode node in nodelist)
