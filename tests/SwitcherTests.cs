@@ -78,6 +78,9 @@ namespace Elrofen.Tests
                 // Any input above 8 that is not the S-Video one goes to switcher input 9.
                 control.SelectCamera = 10;
                 Assert.That(ReadAvFrame(listener), Is.EqualTo("\x02SBUS:01:09\x03"));
+                // Input 10 is sent as its two digits.
+                SwitcherOf(control).Index = 10;
+                Assert.That(ReadAvFrame(listener), Is.EqualTo("\x02SBUS:01:10\x03"));
             }
             finally { control.closeControl(false); cam.Dispose(); listener.Stop(); }
         }

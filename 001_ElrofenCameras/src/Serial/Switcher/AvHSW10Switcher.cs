@@ -61,12 +61,12 @@ namespace Elrofen.Cameras.Serial.Switcher
 
 		#region Private functions
 		/// <summary>
-		/// Builds a fixed 12-byte command whose only varying byte is 0x30 plus the input number, so
-		/// input 3 gives 0x33.
+		/// Builds a fixed 12-byte command whose only varying bytes are the input number's two
+		/// decimal digits, so input 3 gives 0x30 0x33 and input 10 gives 0x31 0x30.
 		/// </summary>
 		private byte[] getCmd(int v)
 		{
-			return new byte[] { 0x02, 0x53, 0x42, 0x55, 0x53, 0x3A, 0x30, 0x31, 0x3A, 0x30, ((byte)(0x30 + v)), 0x03 };
+			return new byte[] { 0x02, 0x53, 0x42, 0x55, 0x53, 0x3A, 0x30, 0x31, 0x3A, ((byte)(0x30 + v / 10)), ((byte)(0x30 + v % 10)), 0x03 };
 		}
 		#endregion
 
