@@ -211,6 +211,8 @@ namespace Elrofen.Tests
                 Assert.That(log, Has.None.StartsWith("Tx: cut"));
                 control.SelectCamera = 2;
                 Assert.That(log, Has.Some.EqualTo("Tx: cut to input 2"));
+                // A card whose graph was never built has nothing to release.
+                Assert.That(() => new OspreySVideo("card").CloseInterfaces(), Throws.Nothing);
             }
             finally { control.closeControl(false); cam.Dispose(); }
         }

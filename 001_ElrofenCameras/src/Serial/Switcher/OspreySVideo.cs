@@ -51,9 +51,9 @@ namespace Elrofen.Cameras.Serial.Switcher
         /// <param name="cardName">Capture card name</param>
         public OspreySVideo(string cardName)
         {
-            // Selects the native driver path only for OS version 5.0; every other version uses the
-            // DirectShow graph.
-            this.winXP = (Environment.OSVersion.Version.Major == 5 && Environment.OSVersion.Version.Minor == 0);
+            // Selects the native driver path only for OS version 5.1 (Windows XP); every other
+            // version uses the DirectShow graph.
+            this.winXP = (Environment.OSVersion.Version.Major == 5 && Environment.OSVersion.Version.Minor == 1);
             this.cardName = cardName;
         }
 
@@ -176,7 +176,7 @@ namespace Elrofen.Cameras.Serial.Switcher
                                 {
                                     if (s == cur)
                                     {
-                                        this.SVideoOn = false;
+                                        this.sVideoOn = true;
                                         break;
                                     }
                                 }
@@ -199,20 +199,20 @@ namespace Elrofen.Cameras.Serial.Switcher
         /// </summary>
         public void CloseInterfaces()
         {
-            // Assumes init built the DirectShow graph; the crossbar reference is not released
-            // here.
-            Marshal.ReleaseComObject(this.mediaCtrl);
+            // Releases only what init built of the DirectShow graph; the crossbar reference is
+            // not released here.
+            if (this.mediaCtrl != null) Marshal.ReleaseComObject(this.mediaCtrl);
             this.mediaCtrl = null;
 
             // Release DirectShow interfaces
-            Marshal.ReleaseComObject(this.mediaEvt);
+            if (this.mediaEvt != null) Marshal.ReleaseComObject(this.mediaEvt);
             this.mediaEvt = null;
 
-            Marshal.ReleaseComObject(this.graphBuilder);
+            if (this.graphBuilder != null) Marshal.ReleaseComObject(this.graphBuilder);
             this.graphBuilder = null;
 
             // Release DirectShow interfaces
-            Marshal.ReleaseComObject(this.capBuilder);
+            if (this.capBuilder != null) Marshal.ReleaseComObject(this.capBuilder);
             this.capBuilder = null;
         }
         #endregion
