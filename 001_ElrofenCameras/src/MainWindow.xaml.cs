@@ -16,7 +16,7 @@ namespace Elrofen.Cameras
     {
         /// <summary>
         /// Created in Window_Loaded, so it stays null if the constructor there throws;
-        /// Window_Closing then calls closeControl on null.
+        /// Window_Closing then has nothing to close.
         /// </summary>
         CameraControl cameraControl;
 
@@ -97,7 +97,7 @@ namespace Elrofen.Cameras
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            cameraControl.closeControl(true);
+            cameraControl?.closeControl(true);
         }
     }
 
