@@ -52,7 +52,7 @@ namespace Elrofen.Cameras.Serial.Switcher
 			{
 				responseQueue = null;
 			}
-			responseQueue = new Queue();
+			responseQueue = Queue.Synchronized(new Queue());
 		}
 
 		public void Open(bool reconnect = false)
@@ -215,7 +215,7 @@ namespace Elrofen.Cameras.Serial.Switcher
 						}
 						// Replacing the queue before sending drops leftover replies so the next
 						// dequeued reply belongs to this command.
-						responseQueue = new Queue();
+						responseQueue = Queue.Synchronized(new Queue());
 						// Switch output 1 of the selector to input 1 to output 1 of the switcher.
 						byte[] b = new byte[] { 0x01, (byte)(0x80 + value), 0x80, 0x81 };
 						sp.Write(b, 0, b.Length);
@@ -235,7 +235,7 @@ namespace Elrofen.Cameras.Serial.Switcher
 							   " Valid device indices are 1-8");
 						}
 						// Not waiting for response for now.
-						responseQueue = new Queue();
+						responseQueue = Queue.Synchronized(new Queue());
 						// Switch output 1 of the selector to input 1 to output 1 of the switcher.
 						byte[] d = new byte[] { 0x01, (byte)(0x80 + value), 0x80, 0x81 };
 						sp.Write(d, 0, d.Length);
@@ -278,7 +278,7 @@ namespace Elrofen.Cameras.Serial.Switcher
 
 						// Input 2 gives the characters '2' and '!'; the reply must contain "Out2".
 						char[] extrCmd = new char[] { (char)(0x30 + value), '!' };
-						this.responseQueue = new Queue();
+						this.responseQueue = Queue.Synchronized(new Queue());
 						sp.Write(extrCmd, 0, extrCmd.Length);
 						this.waitForResponse("Out" + value.ToString());
 						index = value;
@@ -314,7 +314,7 @@ namespace Elrofen.Cameras.Serial.Switcher
 
 		private void switchKramer(int value, int opt)
 		{
-			responseQueue = new Queue();
+			responseQueue = Queue.Synchronized(new Queue());
 			// Switch output 1 of the selector to input 1 to output 1 of the switcher.
 			byte[] b = new byte[] { 0x01, (byte)(0x80 + value), (byte)(0x80 + opt), 0x81 };
 			sp.Write(b, 0, b.Length);
@@ -325,7 +325,7 @@ namespace Elrofen.Cameras.Serial.Switcher
 		}
 		private void switchKramerAV(int value)
 		{
-			responseQueue = new Queue();
+			responseQueue = Queue.Synchronized(new Queue());
 			// Switch output 1 of the selector to input 1 to output 1 of the switcher.
 			byte[] b = new byte[] { 0x04, (byte)(0x80 + value), 0x80, 0x88 };
 			sp.Write(b, 0, b.Length);
@@ -348,7 +348,7 @@ namespace Elrofen.Cameras.Serial.Switcher
 						throw new Exception("Kramer Switcher: Invalid index: " + value.ToString() +
 						   " Valid device indices are 1-8");
 					}
-					responseQueue = new Queue();
+					responseQueue = Queue.Synchronized(new Queue());
 					// Switch output 1 of the selector to input 1 to output 1 of the switcher.
 					byte[] b = new byte[] { 0x01, (byte)(0x80 + value), 0x82, 0x81 };
 					sp.Write(b, 0, b.Length);
