@@ -78,6 +78,9 @@ namespace Elrofen.Tests
                 // Any input above 8 that is not the S-Video one goes to switcher input 9.
                 control.SelectCamera = 10;
                 Assert.That(ReadAvFrame(listener), Is.EqualTo("\x02SBUS:01:09\x03"));
+                // Input 10 is sent as its two digits.
+                SwitcherOf(control).Index = 10;
+                Assert.That(ReadAvFrame(listener), Is.EqualTo("\x02SBUS:01:10\x03"));
             }
             finally { control.closeControl(false); cam.Dispose(); listener.Stop(); }
         }
@@ -208,6 +211,8 @@ namespace Elrofen.Tests
                 Assert.That(log, Has.None.StartsWith("Tx: cut"));
                 control.SelectCamera = 2;
                 Assert.That(log, Has.Some.EqualTo("Tx: cut to input 2"));
+                // A card whose graph was never built has nothing to release.
+                Assert.That(() => new OspreySVideo("card").CloseInterfaces(), Throws.Nothing);
             }
             finally { control.closeControl(false); cam.Dispose(); }
         }
