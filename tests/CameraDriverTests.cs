@@ -173,6 +173,7 @@ namespace Elrofen.Tests
                         Assert.That(cam.WaitFor(c), c);
                 }
                 finally { control.closeControl(false); }
+                Assert.That(cam.WaitFor("#O0"), "power off on close");
             }
         }
 
@@ -216,7 +217,7 @@ namespace Elrofen.Tests
                 try
                 {
                     Assert.That(cam.WaitFor("#DPR"), "status check with the listener port");
-                    cam.NotifyState("OSE:02ABCD1234");
+                    Assert.That(cam.NotifyState("OSE:02ABCD1234"), "connection closed once read");
                     cam.NotifyState("OSE:03666777");
                     var camera = (AwCamera)driver.Cam(1);
                     for (int t = 0; t < 3000 && camera.Zoom != 0x666; t += 20) Thread.Sleep(20);

@@ -249,11 +249,12 @@ namespace Elrofen.Tests
                 var reader = new System.IO.StreamReader(client.GetStream());
                 string line = reader.ReadLine();
                 while (reader.ReadLine() != "") { }
-                string query = Uri.UnescapeDataString(line.Split(' ')[1].Split(new[] { '?' }, 2).Last());
+                string[] target = line.Split(' ')[1].Split(new[] { '?' }, 2);
+                string query = Uri.UnescapeDataString(target.Last());
                 var args = query.Split('&').Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "");
                 string body = "OK";
                 if (args.ContainsKey("port")) notifyPort = int.Parse(args["port"]);
-                if (args.ContainsKey("cmd"))
+                if (args.ContainsKey("cmd") && target[0] == "/cgi-bin/aw_ptz")
                 {
                     string cmd = args["cmd"];
                     lock (Commands) Commands.Add(cmd);
@@ -268,16 +269,17 @@ namespace Elrofen.Tests
 
         /// <summary>
         /// A state notification such as "OSE:02" + pan + tilt, in the layout that the driver's
-        /// pattern reads: the text follows the carriage return after Content-Length.
+        /// pattern reads: the text follows the carriage return after Content-Length. True when the
+        /// driver closes the connection within a second.
         /// </summary>
-        public void NotifyState(string text)
+        public bool NotifyState(string text)
         {
-            Notify("HTTP/1.1 200 OK\r\rContent-Type: text/plain\rContent-Length: " + text.Length + "\r" + text);
+            return Notify("HTTP/1.1 200 OK\r\rContent-Type: text/plain\rContent-Length: " + text.Length + "\r" + text);
         }
 
-        void Notify(string message)
+        bool Notify(string message)
         {
-            if (notifyPort == 0) return;
+            if (notifyPort == 0) return false;
             try
             {
                 using (var c = new TcpClient())
@@ -285,10 +287,11 @@ namespace Elrofen.Tests
                     c.Connect(IPAddress.Loopback, notifyPort);
                     byte[] bytes = Encoding.ASCII.GetBytes(message);
                     c.GetStream().Write(bytes, 0, bytes.Length);
-                    Thread.Sleep(50);
+                    c.ReceiveTimeout = 1000;
+                    return c.GetStream().Read(new byte[1], 0, 1) == 0;
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { return false; }
         }
 
         public void Dispose() { http.Stop(); }

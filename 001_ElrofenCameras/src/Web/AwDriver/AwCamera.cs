@@ -626,11 +626,14 @@ namespace Elrofen.Cameras.Web.AwDriver
                     _tcpClient.Close();
                     return;
                 }
-
+                // Only one message is read from a connection, so it is closed once handled.
+                _tcpClient.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                throw e;
+                // Reached when Close stops the listener while this callback runs, or the accept
+                // cannot be re-armed. Thrown on, it would be unhandled on this thread-pool thread
+                // and end the process.
             }
         }
 
@@ -859,7 +862,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         /// </summary>
         public void Close()
         {
-            _httpClient.GetAsync(string.Format(@"?cmd=%23O0&res=1&cam=1", _cmdURI, _myPort, _camNum));//Power Off
+            _httpClient.GetAsync(string.Format(@"{0}?cmd=%23O0&res=1&cam=1", _cmdURI, _myPort, _camNum));//Power Off
             // This must be cleared before Stop, which completes the pending accept and calls
             // ProcessMessage.
             _received = false;
