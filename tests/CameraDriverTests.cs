@@ -217,11 +217,16 @@ namespace Elrofen.Tests
                 try
                 {
                     Assert.That(cam.WaitFor("#DPR"), "status check with the listener port");
-                    Assert.That(cam.NotifyState("OSE:02ABCD1234"), "connection closed once read");
-                    cam.NotifyState("OSE:03666777");
+                    Assert.That(cam.NotifyState("OSE:03666777", "OSE:02ABCD1234"), "each connection closed once read");
                     var camera = (AwCamera)driver.Cam(1);
                     for (int t = 0; t < 3000 && camera.Zoom != 0x666; t += 20) Thread.Sleep(20);
                     Assert.That(new[] { camera.Xpos, camera.Ypos, camera.Zoom, camera.Focus }, Is.EqualTo(new[] { 0xABCD, 0x1234, 0x666, 0x777 }));
+                    // A busy camera is not checked again after a second of silence.
+                    cam.NotifyState("OSE:74:1");
+                    Thread.Sleep(1100);
+                    driver.MoveStop(1);
+                    Assert.That(cam.WaitFor("#PTS5050"), "stop");
+                    lock (cam.Commands) Assert.That(cam.Commands.Count(c => c == "#DPR"), Is.EqualTo(1));
                 }
                 finally { driver.CloseCameras(); }
             }

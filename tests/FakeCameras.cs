@@ -269,15 +269,17 @@ namespace Elrofen.Tests
 
         /// <summary>
         /// A state notification such as "OSE:02" + pan + tilt, in the layout that the driver's
-        /// pattern reads: the text follows the carriage return after Content-Length. True when the
-        /// driver closes the connection within a second.
+        /// pattern reads: the text follows the carriage return after Content-Length. A text given
+        /// as meanwhile is sent on a second connection while this one is open. True when the
+        /// driver closes each connection within a second.
         /// </summary>
-        public bool NotifyState(string text)
+        public bool NotifyState(string text, string meanwhile = null)
         {
-            return Notify("HTTP/1.1 200 OK\r\rContent-Type: text/plain\rContent-Length: " + text.Length + "\r" + text);
+            return Notify("HTTP/1.1 200 OK\r\rContent-Type: text/plain\rContent-Length: " + text.Length + "\r" + text,
+                meanwhile == null ? (Func<bool>)null : () => NotifyState(meanwhile));
         }
 
-        bool Notify(string message)
+        bool Notify(string message, Func<bool> meanwhile = null)
         {
             if (notifyPort == 0) return false;
             try
@@ -285,10 +287,11 @@ namespace Elrofen.Tests
                 using (var c = new TcpClient())
                 {
                     c.Connect(IPAddress.Loopback, notifyPort);
+                    bool others = meanwhile == null || meanwhile();
                     byte[] bytes = Encoding.ASCII.GetBytes(message);
                     c.GetStream().Write(bytes, 0, bytes.Length);
                     c.ReceiveTimeout = 1000;
-                    return c.GetStream().Read(new byte[1], 0, 1) == 0;
+                    return c.GetStream().Read(new byte[1], 0, 1) == 0 && others;
                 }
             }
             catch (Exception) { return false; }

@@ -56,16 +56,6 @@ namespace Elrofen.Cameras.Web.AwDriver
         TcpListener _tcpListener;
 
         /// <summary>
-        /// TCP Client that accepts the connection of the camera.
-        /// </summary>
-        TcpClient _tcpClient;
-
-        /// <summary>
-        /// The network stream of the camera.
-        /// </summary>
-        NetworkStream _networkStream;
-
-        /// <summary>
         /// The string that indicates the sent message.
         /// </summary>
         string SendMsg = string.Empty;
@@ -484,12 +474,12 @@ namespace Elrofen.Cameras.Web.AwDriver
             }
             try
             {
-                _tcpClient = _tcpListener.EndAcceptTcpClient(ar);
+                TcpClient tcpClient = _tcpListener.EndAcceptTcpClient(ar);
                 // The accept is re-armed before this message is handled, so the camera's next
                 // connection is accepted even if this one fails or is rejected.
                 _tcpListener.BeginAcceptTcpClient(new AsyncCallback(ProcessMessage), null);
 
-                IPAddress remoteAddress = ((IPEndPoint)_tcpClient.Client.RemoteEndPoint).Address;
+                IPAddress remoteAddress = ((IPEndPoint)tcpClient.Client.RemoteEndPoint).Address;
                 // A listener bound to IPAddress.Any may report IPv4 peers as IPv4-mapped IPv6
                 // addresses. Both sides are normalized so that Equals compares like with like.
                 if (remoteAddress.IsIPv4MappedToIPv6)
@@ -500,11 +490,11 @@ namespace Elrofen.Cameras.Web.AwDriver
                 if (!remoteAddress.Equals(cameraAddress))
                 {
                     //Only the configured camera may report its state on this port.
-                    _tcpClient.Close();
+                    tcpClient.Close();
                     return;
                 }
 
-                _networkStream = _tcpClient.GetStream();
+                NetworkStream networkStream = tcpClient.GetStream();
 
                 string responseText;
 
@@ -518,9 +508,9 @@ namespace Elrofen.Cameras.Web.AwDriver
                 try
                 {
                     // Only one read of at most 556 bytes is made. A message split across reads is
-                    // parsed in part, and unused buffer bytes decode as NUL characters.
-                    _networkStream.Read(bytes, 0, 556);
-                    string message = Encoding.UTF8.GetString(bytes);
+                    // parsed in part. Only the bytes read are decoded.
+                    int length = networkStream.Read(bytes, 0, 556);
+                    string message = Encoding.UTF8.GetString(bytes, 0, length);
 
                     if (!_trailBackReceived)
                     {
@@ -536,7 +526,7 @@ namespace Elrofen.Cameras.Web.AwDriver
                             // Group 1 is the value after "Content-Length: ", and it is logged as
                             // it is.
                             string transmittingIP = TrailingMatches.Groups[1].Value;
-                            OnLog(string.Format("TrailBackReceived opens up Camera #{0} at IP {1} for messaging (trail said {2}).", _camNum, ((IPEndPoint)_tcpClient.Client.RemoteEndPoint).Address, transmittingIP), LogMessageType.Rx);
+                            OnLog(string.Format("TrailBackReceived opens up Camera #{0} at IP {1} for messaging (trail said {2}).", _camNum, ((IPEndPoint)tcpClient.Client.RemoteEndPoint).Address, transmittingIP), LogMessageType.Rx);
                         }
                     }
 
@@ -623,11 +613,11 @@ namespace Elrofen.Cameras.Web.AwDriver
                 {
                     // A read or parse failure drops only this connection. The next accept is
                     // already armed.
-                    _tcpClient.Close();
+                    tcpClient.Close();
                     return;
                 }
                 // Only one message is read from a connection, so it is closed once handled.
-                _tcpClient.Close();
+                tcpClient.Close();
             }
             catch (Exception)
             {
