@@ -169,7 +169,8 @@ namespace Elrofen.Tests
                     control.ZoomWide(4);
                     control.moveRelative(MoveDirection.Stop, 0);
                     control.ChangeToPreset(1, 5);
-                    foreach (string c in new[] { "#O1", "#D11", "#PTS5099", "#Z22", "#PTS5050", "#R05" })
+                    control.Position = new[] { 0x8000, 0x8000, 0x555 };
+                    foreach (string c in new[] { "#O1", "#D11", "#PTS5099", "#Z22", "#PTS5050", "#R05", "#APS800080001d2" })
                         Assert.That(cam.WaitFor(c), c);
                 }
                 finally { control.closeControl(false); }

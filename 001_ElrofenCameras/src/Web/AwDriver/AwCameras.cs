@@ -822,10 +822,10 @@ namespace Elrofen.Cameras.Web.AwDriver
             
             // The average of the two speeds is scaled from 1..24 to 0..29. For example, 24 gives
             // 24*30/24 - 1 = 29 ("1d") and 9 gives 11 - 1 = 10. msg[6] is 2 only for scaled speeds
-            // 20..29, and 1 otherwise.
+            // 20..29, and 1 otherwise, sent as one digit.
             int speed = ((panSpeed + tiltSpeed) / 2) * 30 / 24 - 1;
             msg[5] = speed.ToString("x2");
-            msg[6] = (speed / 10 == 2 ? 2 : 1).ToString("x2");
+            msg[6] = (speed / 10 == 2 ? 2 : 1).ToString();
 
             // Pan and tilt are clamped to plus or minus the camera's maximum before encoding.
             if (panVal < -_cameras[camNum-1].CameraMaxX) panVal = -_cameras[camNum-1].CameraMaxX;
