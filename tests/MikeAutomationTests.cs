@@ -69,6 +69,9 @@ namespace Elrofen.Tests
             {
                 using (var udp = new UdpClient())
                 {
+                    // A packet whose serial is not hex is skipped; the next one is still read.
+                    byte[] bad = Encoding.ASCII.GetBytes("{\"topic\":\"touchscreen_mics\",\"serial\":\"zz\",\"status\":1}");
+                    udp.Send(bad, bad.Length, "127.0.0.1", port);
                     byte[] on = Encoding.ASCII.GetBytes("{\"topic\":\"touchscreen_mics\",\"serial\":\"1A\",\"status\":1}");
                     udp.Send(on, on.Length, "127.0.0.1", port);
                     moves.WaitFor("move 26  False");

@@ -186,8 +186,8 @@ namespace Elrofen.Cameras.MikeAutomation
         /// <param name="ar">The IAsyncResult to get response from</param>
         public void ReceiveCallback(IAsyncResult ar)
         {
-            // Any exception here, including a malformed packet, ends the receive loop, because the
-            // BeginReceive at the bottom is then never reached.
+            // An exception while receiving ends the receive loop, because the BeginReceive at the
+            // bottom is then never reached; a malformed packet is caught on its own below.
             try
             {
                 //Gets the UdpClient from the asyncState of the ar parameter.
@@ -202,25 +202,33 @@ namespace Elrofen.Cameras.MikeAutomation
                 Console.WriteLine("Received: {0}", strReceived);
                 OnLog(strReceived, MikeMessageType.Rx);
                 OnLog(string.Empty, MikeMessageType.RxEnd);
-                // The topic match ignores case, but in this branch the JSON itself is parsed as
-                // received.
-                if(!_G3Mode && strReceived.ToLower().StartsWith("{\"topic\":\"touchscreen_mics\""))
+                try
                 {
-                    TouchscreenMicResponse response2 = JsonConvert.DeserializeObject<TouchscreenMicResponse>(strReceived);
-                    // The serial is hex text, so "1A" gives mic 26; a serial that is not hex
-                    // throws and ends the receive loop.
-                    int mic = int.Parse(response2.Serial, System.Globalization.NumberStyles.HexNumber);
-                    bool microphoneStatus = response2.Status == 1;
-                    MicSwitched(mic, microphoneStatus);
+                    // The topic match ignores case, but in this branch the JSON itself is parsed as
+                    // received.
+                    if(!_G3Mode && strReceived.ToLower().StartsWith("{\"topic\":\"touchscreen_mics\""))
+                    {
+                        TouchscreenMicResponse response2 = JsonConvert.DeserializeObject<TouchscreenMicResponse>(strReceived);
+                        // The serial is hex text, so "1A" gives mic 26; a serial that is not hex
+                        // throws and the packet is skipped.
+                        int mic = int.Parse(response2.Serial, System.Globalization.NumberStyles.HexNumber);
+                        bool microphoneStatus = response2.Status == 1;
+                        MicSwitched(mic, microphoneStatus);
+                    }
+                    if(_G3Mode && strReceived.ToLower().StartsWith("{\"topic\":\"mic_status\""))
+                    {
+                        // The whole packet is lower-cased before parsing, and "uid" and "status" are
+                        // matched in that lower-case form.
+                        MicResponse response3 = JsonConvert.DeserializeObject<MicResponse>(strReceived.ToLower());
+                        int mic = response3.Uid;
+                        bool microphoneStatus = response3.Status == 1;
+                        MicSwitched(mic, microphoneStatus);
+                    }
                 }
-                if(_G3Mode && strReceived.ToLower().StartsWith("{\"topic\":\"mic_status\""))
+                catch (Exception ex)
                 {
-                    // The whole packet is lower-cased before parsing, and "uid" and "status" are
-                    // matched in that lower-case form.
-                    MicResponse response3 = JsonConvert.DeserializeObject<MicResponse>(strReceived.ToLower());
-                    int mic = response3.Uid;
-                    bool microphoneStatus = response3.Status == 1;
-                    MicSwitched(mic, microphoneStatus);
+                    Console.WriteLine("Exception = " + ex);
+                    OnLog(ex.Message, MikeMessageType.Error);
                 }
                 //Go back to listening for a UDP packet
                 udpServer.BeginReceive(new AsyncCallback(ReceiveCallback), new object[] { e, u });
