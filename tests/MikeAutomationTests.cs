@@ -147,6 +147,11 @@ namespace Elrofen.Tests
                 // The caption part of $72 is the third field, taken up to the message's end.
                 AskWebService(port, "$72|6|6*Bo&#42;b*Ray");
                 moves.WaitFor("move 6 Bo*b\vRay True");
+                // Or it follows the preset in the second field, as in $71.
+                Assert.AreEqual("$c2", AskWebService(port, "$72|7*Cy*Dee|"));
+                moves.WaitFor("move 7 Cy\vDee True");
+                // A seat that is no number gets no answer, but the client is let go at once.
+                Assert.AreEqual(string.Empty, AskWebService(port, "$72|x|"));
                 Assert.AreEqual("$c3", AskWebService(port, "$73"));
             }
             finally { mic.Close(); }

@@ -202,11 +202,11 @@ namespace Elrofen.Cameras.MikeAutomation
 
         public void OnDataReceived(IAsyncResult asyn)
         {
+            SocketPacket state = (SocketPacket)asyn.AsyncState;
             try
             {
                 string[] strArray2;
                 string[] strArray4;
-                SocketPacket state = (SocketPacket)asyn.AsyncState;
                 int num = state.m_currentSocket.EndReceive(asyn);
                 char[] chars = new char[num + 1];
                 int count = Encoding.UTF8.GetDecoder().GetChars(state.dataBuffer, 0, num, chars, 0);
@@ -244,7 +244,8 @@ namespace Elrofen.Cameras.MikeAutomation
                     strArray2 = s.Split(new[] { '|' });
                     if (strArray2.Length > 1)
                     {
-                        int num2 = int.Parse(strArray2[1]);
+                        // The preset may carry the captions after it, as in "6*first*last".
+                        int num2 = int.Parse(strArray2[1].Split(new[] { '*' })[0]);
                         if ((num2 == 0) && this._wideshotOn)
                         {
                             this.OnWideshotMove(this._wideshot, string.Empty, false);
@@ -256,7 +257,7 @@ namespace Elrofen.Cameras.MikeAutomation
                     }
                     if (strArray2.Length > 2)
                     {
-                        strArray4 = strArray2[2].Split(new[] { '*' });
+                        strArray4 = strArray2[strArray2[1].IndexOf('*') > -1 ? 1 : 2].Split(new[] { '*' });
                         if (strArray4.Length == 3)
                         {
                             int preset = int.Parse(strArray4[0]);
@@ -276,7 +277,6 @@ namespace Elrofen.Cameras.MikeAutomation
                 {
                     this.SendResponse(state.m_currentSocket, "$c3");
                 }
-                this._clientSockets[state.index] = null;
             }
             catch (ObjectDisposedException exception)
             {
@@ -285,6 +285,12 @@ namespace Elrofen.Cameras.MikeAutomation
             catch (Exception exception2)
             {
                 this.OnLog(("Error: " + exception2), MikeMessageType.Error);
+            }
+            finally
+            {
+                // Whatever the message, its client is closed and its slot freed.
+                state.m_currentSocket.Close();
+                this._clientSockets[state.index] = null;
             }
         }
 
