@@ -97,6 +97,13 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void MicDefinitionsFilteredByNamesLeaveTheFullListWhole()
+        {
+            Assert.IsTrue(MicDefinition.Definitions(true).All(d => d.SaveNames));
+            Assert.IsTrue(MicDefinition.Definitions().Any(d => !d.SaveNames));
+        }
+
+        [Test]
         public void DIS5900ReadsTheLedReplyThenTheLowLine()
         {
             using (var device = new FakeTcpDevice())

@@ -75,23 +75,25 @@ namespace Elrofen.Cameras.MikeAutomation
 
         public static MicDefinition[] Definitions(bool withNamesOnly)
         {
-            if (_definitions != null)
+            if (_definitions != null && !withNamesOnly)
             {
                 return _definitions;
             }
 
             MicDefinition[] allDefinitions = Definitions();
+            MicDefinition[] definitions;
 
+            // The shared cache keeps the full list; a filtered list is the caller's own.
             if (withNamesOnly)
             {
-                _definitions = allDefinitions.Where(a => a.SaveNames).ToArray();
+                definitions = allDefinitions.Where(a => a.SaveNames).ToArray();
             }
             else
             {
-                _definitions = allDefinitions.ToArray();
+                definitions = allDefinitions.ToArray();
             }
 
-            return _definitions;
+            return definitions;
         }
 
         public static MicDefinition[] Definitions()
