@@ -117,9 +117,10 @@ namespace Elrofen.Tests
                     device.ReadUntil("getled");
                     device.Send("AVER-LED2" + Environment.NewLine + "LED 4 LOW" + Environment.NewLine + "LED 5 HIGH" + Environment.NewLine);
                     moves.WaitFor("move 5  False");
-                    // DIS5900 empties its receive text only after the move: the next line waits.
-                    System.Threading.Thread.Sleep(200);
-                    device.Send("LED 5 LOW" + Environment.NewLine);
+                    // One chunk switches 6 on and 5 off: 6 stays the only mic on.
+                    device.Send("LED 6 HIGH" + Environment.NewLine + "LED 5 LOW" + Environment.NewLine);
+                    moves.WaitFor("move 6  False");
+                    device.Send("LED 6 LOW" + Environment.NewLine);
                     moves.WaitFor("wide 17");
                 }
                 finally { mic.Close(); }

@@ -395,19 +395,12 @@ namespace Elrofen.Cameras.MikeAutomation
             {
                 // Retrieve the socket from the state object.
                 Socket client = (Socket)ar.AsyncState;
-                // Complete the connection.
-                client.EndConnect(ar);
                 // Set before the heartbeat starts, since the heartbeat and ReconnectIfDisconnected
                 // do nothing while this is false.
                 _connected = true;
-
-                // Begin receiving the data from the remote device.
-                Receive(client);
-
-                // Signal that the connection has been made
-                // Start of connection test.
-                SendGetMessage();
-                // Stops the old timer on reconnect, so only one heartbeat runs at a time.
+                // Stops the old timer on reconnect, so only one heartbeat runs at a time. It starts
+                // before the connection completes, so a panel that cannot be reached at the first
+                // connect is tried again like one that was lost.
                 if (_heartbeat != null)
                 {
                     _heartbeat.Stop();
@@ -429,6 +422,15 @@ namespace Elrofen.Cameras.MikeAutomation
                     }
                 });
                 _heartbeat.Start();
+                // Complete the connection.
+                client.EndConnect(ar);
+
+                // Begin receiving the data from the remote device.
+                Receive(client);
+
+                // Signal that the connection has been made
+                // Start of connection test.
+                SendGetMessage();
             }
             catch (Exception ex)
             {
@@ -480,8 +482,9 @@ namespace Elrofen.Cameras.MikeAutomation
                         // There  might be more data, so store the data received so far.
                         state.sb.Append(Encoding.ASCII.GetString(state.buffer, 0, bytesRead));
 
-                        // Get the rest of the data.
-                        client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), state);
+                        // Get the rest of the data into a new state object, so the next chunk is
+                        // not added to the text this one is still reading.
+                        Receive(client);
 
                         string[] resultString = null;
                         int micNbr = 0;
@@ -524,7 +527,8 @@ namespace Elrofen.Cameras.MikeAutomation
                                 //If changed mic, collect mic and move view
                                 if (content.IndexOf(_disRxMicStatus) > -1)
                                 {
-                                    Regex reg = new Regex(@"(\d+)");
+                                    // The number just before the marker, as in "LED 5 HIGH".
+                                    Regex reg = new Regex(@"(\d+)\D*" + _disRxMicStatus);
                                     micNbr = int.Parse(reg.Match(content).Groups[1].Value);
                                     if (!_listOfTurnedOnMics.Contains(micNbr))
                                     {
@@ -538,7 +542,7 @@ namespace Elrofen.Cameras.MikeAutomation
                                 //remove mic from list
                                 if (content.IndexOf(_disRxMicStatus2) > -1)
                                 {
-                                    Regex reg = new Regex(@"(\d+)");
+                                    Regex reg = new Regex(@"(\d+)\D*" + _disRxMicStatus2);
                                     micNbr = int.Parse(reg.Match(content).Groups[1].Value);
                                     if (_listOfTurnedOnMics.Contains(micNbr))
                                     {
