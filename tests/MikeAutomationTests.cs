@@ -31,6 +31,12 @@ namespace Elrofen.Tests
                     moves.WaitFor("move 5 Ann Lee True");
                     device.Send("<microphoneOffEvent id=\"5\" />");
                     moves.WaitFor("wide 17");
+                    // An event cut off by the end of a read, inside a two-byte letter of the name, is read whole.
+                    byte[] cut = Encoding.UTF8.GetBytes("<microphoneOnEvent id=\"6\"><speaker>Ren\u00e9 Roy</speaker></microphoneOnEvent>");
+                    device.Send(cut.Take(39).ToArray());
+                    System.Threading.Thread.Sleep(100);
+                    device.Send(cut.Skip(39).ToArray());
+                    moves.WaitFor("move 6 Ren\u00e9 Roy True");
                 }
                 finally { mic.Close(); }
             }

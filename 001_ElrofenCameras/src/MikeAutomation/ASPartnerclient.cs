@@ -22,6 +22,9 @@ namespace Elrofen.Cameras.MikeAutomation
         private List<microphoneOnEvent> mikesOn = new List<microphoneOnEvent>();
         private bool mikeAutoOn = true;
         private string currentVoteCommands = String.Empty;
+        // Text of an event cut off by the end of a read, and the bytes of a cut-off character.
+        private string rxPending = String.Empty;
+        private Decoder rxDecoder = Encoding.UTF8.GetDecoder();
         #endregion
         #region public Events
 
@@ -100,9 +103,12 @@ namespace Elrofen.Cameras.MikeAutomation
                 }
 
                 mySck = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                rxPending = String.Empty;
+                rxDecoder.Reset();
 
                 // server'e bağlanma isteği
-                IPEndPoint remoteEnd = new IPEndPoint(Dns.GetHostEntry(myAddress).AddressList[0], myPort);
+                // The socket is IPv4, so the first IPv4 address of the host is taken.
+                IPEndPoint remoteEnd = new IPEndPoint(Array.Find(Dns.GetHostEntry(myAddress).AddressList, a => a.AddressFamily == AddressFamily.InterNetwork), myPort);
 
                 mySck.Connect(remoteEnd);
 
@@ -168,9 +174,9 @@ namespace Elrofen.Cameras.MikeAutomation
                     int nBytesRec = sock.EndReceive(ar);
                     if (nBytesRec > 0)
                     {
-                        // Decoding one chunk at a time: a message or multi-byte character split
-                        // across two reads arrives in two parts.
-                        string sRecieved = Encoding.UTF8.GetString(rxBufferA, 0, nBytesRec);
+                        // The decoder keeps the bytes of a character split across two reads.
+                        char[] rxChars = new char[nBytesRec];
+                        string sRecieved = new string(rxChars, 0, rxDecoder.GetChars(rxBufferA, 0, nBytesRec, rxChars, 0));
 
                         Console.WriteLine(sRecieved);
                         OnLog(MikeMessageType.Rx, sRecieved);
@@ -181,7 +187,9 @@ namespace Elrofen.Cameras.MikeAutomation
                             System.Xml.XmlDocument xml = new XmlDocument();
                             // Wrapped in a root element so that several top-level events in one
                             // chunk parse as one document; a chunk ending mid-element fails to
-                            // parse and is logged below.
+                            // parse and is kept below, to be read again with the next one.
+                            sRecieved = rxPending + sRecieved;
+                            rxPending = String.Empty;
                             xml.LoadXml("<root>" + sRecieved + "</root>");
 
                             foreach (System.Xml.XmlNode node in xml.DocumentElement.ChildNodes)
@@ -243,6 +251,16 @@ namespace Elrofen.Cameras.MikeAutomation
                             // Runs after every parsed chunk, even one without microphone events,
                             // so the camera move or wide shot is sent again each time.
                             this.ComputeIt();
+                        }
+                        catch (XmlException ex)
+                        {
+                            // Text cut off by the end of the read fails past its last '>'; other
+                            // faults are logged and dropped.
+                            string[] lines = ("<root>" + sRecieved).Split('\n');
+                            if (ex.LineNumber == lines.Length && ex.LinePosition > lines[lines.Length - 1].LastIndexOf('>') + 1)
+                                rxPending = sRecieved;
+                            else
+                                OnLog(MikeMessageType.Error, ex.ToString());
                         }
                         catch (Exception ex)
                         {
