@@ -109,9 +109,13 @@ namespace Elrofen.Cameras.MikeAutomation
             if (e.Parameter && _api.IsOpen) 
             {
                 // Connecting is attempted only from the Disconnected state. The handlers below are
-                // attached at this point, so each successful pass adds another subscription.
+                // attached at this point; the speaker handlers are taken off first, so a second
+                // pass does not attach them twice.
                 if ((_deviceApi.CanConnectAsDevice) && (_deviceApi.CurrentDeviceConnectionState == DcnmDeviceConnectionState.Disconnected))
                 {
+                    MainWindowsApi.ControlSpeaker.SpeakersListChanged -= OnRequestSpeakersListChanged;
+                    MainWindowsApi.ControlSpeaker.ImportantSpeakersListChanged -= OnRequesAlertListChanged;
+                    MainWindowsApi.ControlSpeaker.PriorityListChanged -= OnRequestVoteOnListChanged;
                     _deviceApi.ConnectionStateChanged += OnDeviceConnectAsDeviceStatusChanged;
                      _deviceApi.ApplicationModeStateChanged += OnDeviceApplicationModeStateChanged;
                     _deviceApi.ActionCommandReceived += (s, e) => {OnLog(MikeMessageType.RxEnd, "COMMAND RECEIVED " + e.Parameter.Command);     };
@@ -301,11 +305,11 @@ namespace Elrofen.Cameras.MikeAutomation
         }
 
         /// <summary>
-        /// t.Result blocks, and it rethrows if the open task faulted.
+        /// An open task that faulted or was cancelled counts as a failed open; its error is logged.
         /// </summary>
         private void OnMeetingOpenStateChanged(Task<bool> t)
         {
-            bool result = t.Result;
+            bool result = t.Status == TaskStatus.RanToCompletion && t.Result;
             OnLog(MikeMessageType.Tx, "Bosch: API Opening...");
             if (result)
             {
@@ -313,6 +317,10 @@ namespace Elrofen.Cameras.MikeAutomation
             }
             else
             {
+                if (t.Exception != null)
+                {
+                    OnLog(MikeMessageType.Error, "Bosch: API Open failed " + t.Exception.GetBaseException().Message);
+                }
                 // On a failed open, the handlers are removed so a later Connect does not run them
                 // against a closed API.
                 _deviceApi.OpenStateChanged -= OnDeviceOpenStateChanged;
