@@ -31,6 +31,12 @@ namespace Elrofen.Tests
                     moves.WaitFor("move 5 Ann Lee True");
                     device.Send("<microphoneOffEvent id=\"5\" />");
                     moves.WaitFor("wide 17");
+                    // An event cut off by the end of a read, inside a two-byte letter of the name, is read whole.
+                    byte[] cut = Encoding.UTF8.GetBytes("<microphoneOnEvent id=\"6\"><speaker>Ren\u00e9 Roy</speaker></microphoneOnEvent>");
+                    device.Send(cut.Take(39).ToArray());
+                    System.Threading.Thread.Sleep(100);
+                    device.Send(cut.Skip(39).ToArray());
+                    moves.WaitFor("move 6 Ren\u00e9 Roy True");
                 }
                 finally { mic.Close(); }
             }
@@ -69,6 +75,9 @@ namespace Elrofen.Tests
             {
                 using (var udp = new UdpClient())
                 {
+                    // A packet whose serial is not hex is skipped; the next one is still read.
+                    byte[] bad = Encoding.ASCII.GetBytes("{\"topic\":\"touchscreen_mics\",\"serial\":\"zz\",\"status\":1}");
+                    udp.Send(bad, bad.Length, "127.0.0.1", port);
                     byte[] on = Encoding.ASCII.GetBytes("{\"topic\":\"touchscreen_mics\",\"serial\":\"1A\",\"status\":1}");
                     udp.Send(on, on.Length, "127.0.0.1", port);
                     moves.WaitFor("move 26  False");
@@ -94,6 +103,13 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void MicDefinitionsFilteredByNamesLeaveTheFullListWhole()
+        {
+            Assert.IsTrue(MicDefinition.Definitions(true).All(d => d.SaveNames));
+            Assert.IsTrue(MicDefinition.Definitions().Any(d => !d.SaveNames));
+        }
+
+        [Test]
         public void DIS5900ReadsTheLedReplyThenTheLowLine()
         {
             using (var device = new FakeTcpDevice())
@@ -107,9 +123,10 @@ namespace Elrofen.Tests
                     device.ReadUntil("getled");
                     device.Send("AVER-LED2" + Environment.NewLine + "LED 4 LOW" + Environment.NewLine + "LED 5 HIGH" + Environment.NewLine);
                     moves.WaitFor("move 5  False");
-                    // DIS5900 empties its receive text only after the move: the next line waits.
-                    System.Threading.Thread.Sleep(200);
-                    device.Send("LED 5 LOW" + Environment.NewLine);
+                    // One chunk switches 6 on and 5 off: 6 stays the only mic on.
+                    device.Send("LED 6 HIGH" + Environment.NewLine + "LED 5 LOW" + Environment.NewLine);
+                    moves.WaitFor("move 6  False");
+                    device.Send("LED 6 LOW" + Environment.NewLine);
                     moves.WaitFor("wide 17");
                 }
                 finally { mic.Close(); }
@@ -144,6 +161,11 @@ namespace Elrofen.Tests
                 // The caption part of $72 is the third field, taken up to the message's end.
                 AskWebService(port, "$72|6|6*Bo&#42;b*Ray");
                 moves.WaitFor("move 6 Bo*b\vRay True");
+                // Or it follows the preset in the second field, as in $71.
+                Assert.AreEqual("$c2", AskWebService(port, "$72|7*Cy*Dee|"));
+                moves.WaitFor("move 7 Cy\vDee True");
+                // A seat that is no number gets no answer, but the client is let go at once.
+                Assert.AreEqual(string.Empty, AskWebService(port, "$72|x|"));
                 Assert.AreEqual("$c3", AskWebService(port, "$73"));
             }
             finally { mic.Close(); }
