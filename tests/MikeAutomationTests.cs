@@ -312,6 +312,8 @@ namespace Elrofen.Tests
             {
                 var mic = new ShureMXCW("127.0.0.1", device.Port, true, false) { WideshotOn = true, Wideshot = 17 };
                 var moves = new MoveRecorder(mic);
+                // A Move handler that throws does not end reading: the wide shot still comes.
+                mic.Move += (preset, caption, saveCaption) => { if (caption == "Ann Lee") throw new InvalidOperationException("camera busy"); };
                 mic.Connect();
                 device.Accept();
                 try
@@ -322,6 +324,10 @@ namespace Elrofen.Tests
                     moves.WaitFor("move 5 Ann Lee True");
                     device.Send("< REP 5 ATTR ALL ON ANLG=0 >");
                     moves.WaitFor("wide 17");
+                    // The controller drops the link: one decision, then no read loop on it.
+                    device.Dispose();
+                    moves.WaitFor("wide 17");
+                    Assert.AreEqual("none", moves.Next(300));
                 }
                 finally { mic.Close(); }
             }
@@ -342,6 +348,8 @@ namespace Elrofen.Tests
             {
                 var mic = new TaidenDCSSocket("127.0.0.1", device.Port, true) { WideshotOn = true, Wideshot = 17 };
                 var moves = new MoveRecorder(mic);
+                // A Move handler that throws does not end reading: the wide frame still comes.
+                mic.Move += (preset, caption, saveCaption) => { if (caption == "Ann") throw new InvalidOperationException("camera busy"); };
                 mic.Connect();
                 device.Accept();
                 try

@@ -204,8 +204,8 @@ namespace Elrofen.Cameras.MikeAutomation
             }
         }
         /// <summary>
-        /// Each completed read re-arms the next read at the end. An exception skips that re-arm, so
-        /// reading stops until Connect runs again.
+        /// Each completed read re-arms the next read at the end, and so does an exception while the
+        /// link stays up; a zero-byte read does not.
         /// </summary>
         private void ReceiveCallback(IAsyncResult AR)
         {
@@ -280,12 +280,17 @@ namespace Elrofen.Cameras.MikeAutomation
 
                 OnLog(data, MikeMessageType.Rx);
                 OnLog(string.Empty, MikeMessageType.RxEnd);
-                SetupRecieveCallback(_socket);
+                // A zero-byte read means the peer closed the link, which the watchdog reconnects.
+                if (received > 0)
+                    SetupRecieveCallback(_socket);
             }
             catch (Exception ex)
             {
 
                 OnLog("Chyba při editování: " + ex.Message, MikeMessageType.Error);
+                // A fault in a reply or a Move handler does not end reading on the live link.
+                if (AR.AsyncState == _socket && IsConnected())
+                    SetupRecieveCallback(_socket);
             }
 
         }

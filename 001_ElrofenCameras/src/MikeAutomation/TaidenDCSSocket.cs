@@ -75,8 +75,9 @@ namespace Elrofen.Cameras.MikeAutomation
 					Console.WriteLine(ex.ToString());
 				}
 			}
-			else
+			else if (Monitor.TryEnter(timer))
 			{
+				// A connect that outlasts the 2 s interval is not joined by another from the next tick.
 				try
 				{
 					Connect();
@@ -84,6 +85,10 @@ namespace Elrofen.Cameras.MikeAutomation
 				catch (Exception exc)
 				{
 					OnLog("Chyba ping: " + exc.Message, MikeMessageType.Error);
+				}
+				finally
+				{
+					Monitor.Exit(timer);
 				}
 			}
 		}
@@ -361,6 +366,11 @@ namespace Elrofen.Cameras.MikeAutomation
 			catch (Exception exception)
 			{
 				OnLog("TaidenDCSSocket OnRecievedData Chyba při editování: " + exception.Message, MikeMessageType.Error);
+				// A fault in a frame or a Move handler does not end reading on the live link.
+				if (ar.AsyncState == clientSocket && IsConnected())
+				{
+					SetupRecieveCallback(clientSocket);
+				}
 			}
 		}
 		public void SetupRecieveCallback(Socket sock)
