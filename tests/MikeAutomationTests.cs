@@ -272,9 +272,9 @@ namespace Elrofen.Tests
                 try
                 {
                     // Whole-second time stamps: a channel wins within two seconds.
-                    device.Send("< REP DEVICE 3 FADER MUT >");
-                    moves.WaitFor("move 3  False", 4000);
                     device.Send("< REP DEVICE 3 FADER UNM >");
+                    moves.WaitFor("move 3  False", 4000);
+                    device.Send("< REP DEVICE 3 FADER MUT >");
                     moves.WaitFor("wide 17", 4000);
                 }
                 finally { mic.Close(); }

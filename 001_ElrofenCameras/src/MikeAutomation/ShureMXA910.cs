@@ -229,8 +229,8 @@ namespace Elrofen.Cameras.MikeAutomation
 							foreach(Match m in Regex.Matches(str, @"< REP DEVICE (?<num>\d) FADER (?<value>[A-Z]{3}) >"))
 							{
 								int i = int.Parse(m.Groups["num"].Value);
-								// A fader reported as "MUT" counts here as an active microphone.
-								bool active = m.Groups["value"].Value == "MUT";
+								// A fader reported as "UNM" (unmuted) is an active microphone.
+								bool active = m.Groups["value"].Value == "UNM";
 
 								lock(_currentCameraStateLock)
 								{
