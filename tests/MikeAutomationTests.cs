@@ -306,6 +306,24 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void ShureMXA910WithLapelClosesTheOldLapelLinkWhileTheBaseIsDown()
+        {
+            using (var lapel = new FakeTcpDevice())
+            {
+                var mic = new ShureMXA910WithLapel("127.0.0.1", FakeTcpDevice.FreePort(), "127.0.0.1", lapel.Port);
+                try
+                {
+                    Assert.Throws<Exception>(mic.Connect);
+                    lapel.Accept();
+                    Assert.Throws<Exception>(mic.Connect);
+                    // The first lapel link ends (read returns 0) instead of timing out open.
+                    Assert.DoesNotThrow(() => lapel.ReadUntil("never sent"));
+                }
+                finally { mic.Close(); }
+            }
+        }
+
+        [Test]
         public void ShureMXCWMovesToTheNamedChannelThenWide()
         {
             using (var device = new FakeTcpDevice())

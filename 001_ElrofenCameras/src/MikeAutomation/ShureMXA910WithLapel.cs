@@ -77,7 +77,8 @@ namespace Elrofen.Cameras.MikeAutomation
 		{
 			try
 			{
-				if(IsConnected() == true)
+				// The lapel link alone decides: IsConnected() is also false while the base link is down.
+				if((m_Listener_LapelDetect != null) && (m_Listener_LapelDetect.Connected))
 				{
 					m_Listener_LapelDetect.Shutdown(SocketShutdown.Both);
 					Thread.Sleep(10);
