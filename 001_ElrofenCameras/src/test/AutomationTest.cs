@@ -141,7 +141,7 @@ namespace Elrofen.Cameras.test
         /// Tests the Quinta with other commands
         /// </summary>
         [Test]
-        [Ignore("Expects no move from the frame ^4a1*#^ on which QuintaTestOff expects one, and 327220")]
+        [Ignore("327220 follows from no rule in the code; QuintaRS232 reads the address 4a as hex, preset 74")]
         public void QuintaTestOtherData()
         {
             QuintaTestDevice quintaUnitTest = GetNewQuintaUnitTest();
@@ -151,8 +151,9 @@ namespace Elrofen.Cameras.test
             Assert.AreEqual(presetEvento, 0);
             //complete the message
             Send(quintaUnitTest, "*#^");
-            // Completing that frame in a second call must still leave the preset at 0.
-            Assert.AreEqual(presetEvento, 0);
+            // The parser sees the same characters as for the whole frame, so it raises the move
+            // as in QuintaTestOff.
+            Assert.AreEqual(presetEvento, 327220);
 
             // This frame is split at a different point and must raise the move.
             Send(quintaUnitTest, "^4a");
