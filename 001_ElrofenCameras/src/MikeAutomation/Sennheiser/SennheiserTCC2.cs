@@ -109,8 +109,8 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser
                 _Tcc2.Responding -= _Tcc2_Responding;
                 _Tcc2.Dispose();
                 _Tcc2 = null;
-                // Reset here so a later responding loss starts a fresh reconnect loop.
-                _closing = false;
+                // Stops a running reconnect loop; a later responding loss clears it and starts anew.
+                _closing = true;
             }
         }
 
@@ -179,7 +179,7 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser
 
         /// <summary>
         /// On loss, reconnect on a background task up to 30 times, 10 s apart. _closing doubles as
-        /// a stop flag: the responding event sets it true, which ends the loop.
+        /// a stop flag: the responding event or Close sets it true, which ends the loop.
         /// </summary>
         private void _Tcc2_Responding(object sender, SscRespondingEventArgs e)
         {

@@ -280,7 +280,7 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Devices
             {
                 mLedBrightness = i;
                 // There is no int overload of Events_Invoke, so the event is raised directly.
-                if (m_Events != null) m_Events(this, new Tcc2DeviceEventArgs(Tcc2DeviceEventArgs.eTcc2DeviceEventType.LedBrightness, i));
+                m_Events?.Invoke(this, new Tcc2DeviceEventArgs(Tcc2DeviceEventArgs.eTcc2DeviceEventType.LedBrightness, i));
             }
         }
 
@@ -322,23 +322,23 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Devices
         /// </summary>
         protected override void TrigEvent(DeviceEventArgs.eDeviceEventType type, string value)
         {
-            if (m_Events != null) m_Events(this, new Tcc2DeviceEventArgs(type, value));
+            m_Events?.Invoke(this, new Tcc2DeviceEventArgs(type, value));
         }
 
         #region OnEvents
         private void Events_Invoke(Tcc2DeviceEventArgs.eTcc2DeviceEventType type, string value)
         {
-            if (m_Events != null) m_Events(this, new Tcc2DeviceEventArgs(type, value));
+            m_Events?.Invoke(this, new Tcc2DeviceEventArgs(type, value));
         }
 
         private void Events_Invoke(Tcc2DeviceEventArgs.eTcc2DeviceEventType type, bool value)
         {
-            if (m_Events != null) m_Events(this, new Tcc2DeviceEventArgs(type, value));
+            m_Events?.Invoke(this, new Tcc2DeviceEventArgs(type, value));
         }
 
         private void Events_Invoke(Tcc2DeviceEventArgs.eTcc2DeviceEventType type, eLedColor value)
         {
-            if (m_Events != null) m_Events(this, new Tcc2DeviceEventArgs(type, value));
+            m_Events?.Invoke(this, new Tcc2DeviceEventArgs(type, value));
         }
         #endregion
     }
