@@ -294,9 +294,9 @@ namespace Elrofen.Tests
                 try
                 {
                     // Whole-second time stamps: a channel wins within two seconds.
-                    device.Send("< REP DEVICE 3 FADER MUT >");
-                    moves.WaitFor("move 3  False", 4000);
                     device.Send("< REP DEVICE 3 FADER UNM >");
+                    moves.WaitFor("move 3  False", 4000);
+                    device.Send("< REP DEVICE 3 FADER MUT >");
                     moves.WaitFor("wide 17", 4000);
                 }
                 finally { mic.Close(); }
@@ -328,12 +328,32 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void ShureMXA910WithLapelClosesTheOldLapelLinkWhileTheBaseIsDown()
+        {
+            using (var lapel = new FakeTcpDevice())
+            {
+                var mic = new ShureMXA910WithLapel("127.0.0.1", FakeTcpDevice.FreePort(), "127.0.0.1", lapel.Port);
+                try
+                {
+                    Assert.Throws<Exception>(mic.Connect);
+                    lapel.Accept();
+                    Assert.Throws<Exception>(mic.Connect);
+                    // The first lapel link ends (read returns 0) instead of timing out open.
+                    Assert.DoesNotThrow(() => lapel.ReadUntil("never sent"));
+                }
+                finally { mic.Close(); }
+            }
+        }
+
+        [Test]
         public void ShureMXCWMovesToTheNamedChannelThenWide()
         {
             using (var device = new FakeTcpDevice())
             {
                 var mic = new ShureMXCW("127.0.0.1", device.Port, true, false) { WideshotOn = true, Wideshot = 17 };
                 var moves = new MoveRecorder(mic);
+                // A Move handler that throws does not end reading: the wide shot still comes.
+                mic.Move += (preset, caption, saveCaption) => { if (caption == "Ann Lee") throw new InvalidOperationException("camera busy"); };
                 mic.Connect();
                 device.Accept();
                 try
@@ -344,6 +364,10 @@ namespace Elrofen.Tests
                     moves.WaitFor("move 5 Ann Lee True");
                     device.Send("< REP 5 ATTR ALL ON ANLG=0 >");
                     moves.WaitFor("wide 17");
+                    // The controller drops the link: one decision, then no read loop on it.
+                    device.Dispose();
+                    moves.WaitFor("wide 17");
+                    Assert.AreEqual("none", moves.Next(300));
                 }
                 finally { mic.Close(); }
             }
@@ -364,6 +388,8 @@ namespace Elrofen.Tests
             {
                 var mic = new TaidenDCSSocket("127.0.0.1", device.Port, true) { WideshotOn = true, Wideshot = 17 };
                 var moves = new MoveRecorder(mic);
+                // A Move handler that throws does not end reading: the wide frame still comes.
+                mic.Move += (preset, caption, saveCaption) => { if (caption == "Ann") throw new InvalidOperationException("camera busy"); };
                 mic.Connect();
                 device.Accept();
                 try
