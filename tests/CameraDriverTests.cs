@@ -45,6 +45,47 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void AvonicReconnectsOnceWhenTheCameraDropsTheLink()
+        {
+            using (var cam = new FakeTcpVisca(5678))
+            {
+                CameraControl control = Open(CameraType.CM60);
+                try
+                {
+                    cam.Drop(false);
+                    for (int t = 0; t < 3000 && cam.Connections < 2; t += 20) Thread.Sleep(20);
+                    Assert.That(cam.Connections, Is.EqualTo(2), "reconnects after the camera closes");
+                    cam.Drop(true);
+                    Thread.Sleep(100);
+                    control.moveStop();
+                    Thread.Sleep(50);
+                    control.moveStop();
+                    Thread.Sleep(1500);
+                    Assert.That(cam.Connections, Is.EqualTo(3), "the stop's reconnect is kept");
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void AvonicPowerOffOfOneCameraKeepsTheOthersListening()
+        {
+            using (var cam = new FakeTcpVisca(5678))
+            {
+                var driver = new Elrofen.Cameras.Serial.ViscaDriver.AvonicViscaCamerasOverIP(new[] { IPAddress.Loopback, IPAddress.Loopback }, 1000, CameraType.CM60);
+                driver.InitCameras();
+                try
+                {
+                    cam.Pan = 0x123;
+                    driver.setPower(1, false, false);
+                    Assert.That(driver.getPosition(2)[0], Is.EqualTo(0x123));
+                    Assert.That(driver.getPosition(2)[0], Is.EqualTo(0x123));
+                }
+                finally { driver.CloseCameras(); }
+            }
+        }
+
+        [Test]
         public void PanTiltMovesByDirectionAndSpeedAndStopDoesNotSendHome()
         {
             using (var cam = new FakeUdpVisca())

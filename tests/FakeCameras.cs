@@ -154,6 +154,8 @@ namespace Elrofen.Tests
     {
         readonly TcpListener listener;
         readonly List<TcpClient> clients = new List<TcpClient>();
+        /// <summary>How many connections the driver has made.</summary>
+        public int Connections;
 
         public FakeTcpVisca(int port)
         {
@@ -167,7 +169,7 @@ namespace Elrofen.Tests
                     {
                         TcpClient client = listener.AcceptTcpClient();
                         client.NoDelay = true;
-                        lock (clients) clients.Add(client);
+                        lock (clients) { clients.Add(client); Connections++; }
                         new Thread(() => Serve(client.GetStream())) { IsBackground = true }.Start();
                     }
                 }
@@ -194,6 +196,17 @@ namespace Elrofen.Tests
                 }
             }
             catch (Exception) { }
+        }
+
+        /// <summary>Closes the open connections (with a reset if asked); new ones are still taken.</summary>
+        public void Drop(bool reset)
+        {
+            lock (clients)
+            {
+                if (reset) clients.ForEach(c => c.LingerState = new LingerOption(true, 0));
+                clients.ForEach(c => c.Close());
+                clients.Clear();
+            }
         }
 
         public void Dispose()

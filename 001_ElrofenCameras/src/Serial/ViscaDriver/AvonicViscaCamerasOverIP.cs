@@ -56,17 +56,13 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
       }
     }
     /// <summary>
-    /// Powering off any one camera stops the receive and keep-alive loops on every connection, not
-    /// just the one for CamNum.
+    /// Powering off a camera stops the receive and keep-alive loops on its own connection.
     /// </summary>
     public override void setPower(int CamNum, bool power, bool wait)
     {
       if (!power)
       {
-        for (int i = 0; i < _connections.Length; i++)
-        {
-          _connections[i].tcpListenerTaskRunning = false;
-        }
+        _connections[CamNum - 1].tcpListenerTaskRunning = false;
       }
       if (!power)
       {
@@ -252,7 +248,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
       // A completion arriving before any ack is skipped and the next reply is read in its place.
       if (HiMask(rx[1]) == 0x50)
       {
-        GetResponse(camNum, null);
+        GetResponse(camNum, originalmsg);
         return;
       }
       if (HiMask(rx[1]) == 0x60 && rx[2] == 3)

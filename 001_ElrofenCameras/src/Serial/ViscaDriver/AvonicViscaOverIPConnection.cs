@@ -64,13 +64,15 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         ns = _client.GetStream();
 
         byte[] bytes = new byte[0];
+        var stream = ns;
         tcpListenerTaskRunning = true;
-        // Writes the CamPowerOn message every 30 s for as long as the listener flag stays set.
+        // Writes the CamPowerOn message every 30 s for as long as the listener flag stays set and
+        // this connection has not been replaced by a later Open.
         KeepAliveTask = Task.Run(() =>
         {
           try
           {
-            while (tcpListenerTaskRunning)
+            while (tcpListenerTaskRunning && stream == ns)
             {
               this.Write(Convert_Hex_Message.getMessage(ViscaCommands.CamPowerOn));
               Thread.Sleep(30 * 1000);
@@ -85,12 +87,15 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         {
           try
           {
-            while (tcpListenerTaskRunning)
+            while (tcpListenerTaskRunning && stream == ns)
             {
               bytes = new byte[1024];
               // Each chunk is cut after its last non-zero byte, so trailing zero bytes in a reply
-              // are lost.
-              ns.Read(bytes, 0, bytes.Length);
+              // are lost. A zero-byte read means the camera closed the link.
+              if (stream.Read(bytes, 0, bytes.Length) == 0)
+              {
+                throw new System.IO.IOException("Connection closed by the camera");
+              }
               int lastNonZeroByteIndex = Array.FindLastIndex(bytes, (x) => x != 0);
               // The check is greater than 0, so a chunk whose only non-zero byte is its first is
               // dropped.
@@ -104,14 +109,18 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
           }
           catch (Exception e)
           {
-            // Reconnects only if the loop was not stopped on purpose; after Close() the flag is
-            // false and the exception is ignored.
-            if (tcpListenerTaskRunning)
+            // Reconnects only if the loop was not stopped on purpose and no later Open replaced
+            // this connection; after Close() the flag is false and the exception is ignored.
+            if (tcpListenerTaskRunning && stream == ns)
             {
               Log("Error in monitoring tcp stream -- closing and restarting connection. '" + e.Message, LogMessageType.RxError);
               Thread.Sleep(500);
-              Close();
-              Open();
+              // Checked again, since Close or a reconnecting Write may have run during the pause.
+              if (tcpListenerTaskRunning && stream == ns)
+              {
+                Close();
+                Open();
+              }
             }
           }
         });
@@ -125,8 +134,8 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     }
     public void Close()
     {
-      if (_client != null) _client.Close();
       tcpListenerTaskRunning = false;
+      if (_client != null) _client.Close();
     }
     /// <summary>
     /// Reconnects first if the socket has dropped. The write is asynchronous and not awaited, so
@@ -170,9 +179,8 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     {
       lock (this.recvBuffer.SyncRoot)
       {
-        // The buffer is replaced rather than cleared, so later locks use the new list's SyncRoot
-        // while this lock is still on the old one.
-        this.recvBuffer = new ArrayList();
+        // Cleared in place, so the listener and read keep locking the same SyncRoot.
+        this.recvBuffer.Clear();
       }
     }
 
