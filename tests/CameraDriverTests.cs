@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -83,6 +84,32 @@ namespace Elrofen.Tests
                 }
                 finally { driver.CloseCameras(); }
             }
+        }
+
+        [Test]
+        public void TcpConnectionJoinsSplitLinesAndReadsOnPastABadOne()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var lines = new BlockingCollection<string>();
+            var tcp = new System.Net.Sockets.TcpConnection(m => { if (m == "bad") throw new FormatException(); lines.Add(m); }, up => { });
+            try
+            {
+                Assert.That(tcp.TcpConnect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+                using (var device = listener.AcceptTcpClient())
+                {
+                    foreach (string part in new[] { "{\"a\":", "1}\r\nbad\r\n", "ok\r\n" })
+                    {
+                        byte[] bytes = System.Text.Encoding.ASCII.GetBytes(part);
+                        device.GetStream().Write(bytes, 0, bytes.Length);
+                        Thread.Sleep(100);
+                    }
+                    string line;
+                    Assert.That(lines.TryTake(out line, 3000) ? line : null, Is.EqualTo("{\"a\":1}"));
+                    Assert.That(lines.TryTake(out line, 3000) ? line : null, Is.EqualTo("ok"));
+                }
+            }
+            finally { tcp.Dispose(); listener.Stop(); }
         }
 
         [Test]

@@ -18,6 +18,7 @@ namespace System.Net.Sockets
         private bool _connected = false;
         private Socket _client;
         private readonly byte[] _buffer = new byte[4096];
+        private string _rxTail = string.Empty;
         private Encoding enc =Encoding.GetEncoding("utf-8");
         Action<string> _receiveAction;
         Action<bool> _connectAction;
@@ -61,6 +62,7 @@ namespace System.Net.Sockets
                     _client.Close();                    
                 }
                 _client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                _rxTail = string.Empty;
                 // Uses the first address the lookup returns; an empty result throws and the method
                 // returns false.
                 var ep = new IPEndPoint(Dns.GetHostAddresses(ipaddress)[0], port);
@@ -217,17 +219,29 @@ namespace System.Net.Sockets
                     int rxBytes = socket.EndReceive(ar);
                     if (rxBytes > 0)
                     {
-                        var rxMsg = ASCIIEncoding.ASCII.GetString(_buffer, 0, rxBytes);
+                        var rxMsg = _rxTail + enc.GetString(_buffer, 0, rxBytes);
 
                         //Process message
                         int startingIndex = 0;
                         // Only text ending in CRLF is delivered; a trailing fragment without CRLF
-                        // in this read is dropped, not carried into the next read.
+                        // is kept and put in front of the next read.
                         for (int index; (index = rxMsg.IndexOf("\r\n", startingIndex)) >= 0; startingIndex = index + 2)
                         {
                             string completeMsg = rxMsg.Substring(startingIndex, index - startingIndex);
-                            _receiveAction(completeMsg);
+                            // A line the receiver cannot take must not end reception.
+                            try
+                            {
+                                _receiveAction(completeMsg);
+                            }
+                            catch (Exception e)
+                            {
+                                if (TcpIsOutputting())
+                                {
+                                    Console.WriteLine(e.Message);
+                                }
+                            }
                         }
+                        _rxTail = rxMsg.Substring(startingIndex);
 
                         // Another receive is posted only after a non-empty read, so exactly one
                         // receive is pending per socket.
@@ -253,6 +267,12 @@ namespace System.Net.Sockets
                 if (TcpIsOutputting())
                 {
                     Console.WriteLine(e.Message);
+                }
+
+                // A failed receive ends the link as a zero-byte read does, so the owner is told.
+                if (ar.AsyncState == _client)
+                {
+                    _connectAction(false);
                 }
             }
         }
