@@ -311,6 +311,26 @@ namespace Elrofen.Tests
         }
 
         [Test]
+        public void CommandFailingAgainOnEveryRetryIsReportedAsFailed()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                var driver = new Elrofen.Cameras.Serial.ViscaDriver.LumensViscaCamerasOverIP(new[] { IPAddress.Loopback }, 1000, CameraType.VC_A50P);
+                driver.InitCameras();
+                try
+                {
+                    int failed = 0;
+                    driver.Log += (m, t) => { if (m.Contains("SEND FAILED")) failed++; };
+                    cam.FailCommands = 3;
+                    driver.setZoom(1, 0x400);
+                    // The command and its two retries each end as failed.
+                    Assert.That(failed, Is.EqualTo(3));
+                }
+                finally { driver.CloseCameras(); }
+            }
+        }
+
+        [Test]
         public void InquiryToASilentCameraGivesUpAfterThreeAttempts()
         {
             using (var cam = new FakeUdpVisca())

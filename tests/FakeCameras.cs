@@ -22,6 +22,8 @@ namespace Elrofen.Tests
         public bool Silent;
         /// <summary>How many commands to refuse with "buffer full" (90 60 03 FF).</summary>
         public int RefuseCommands;
+        /// <summary>How many commands to answer with a syntax error (90 60 02 FF).</summary>
+        public int FailCommands;
 
         public bool Saw(string hex)
         {
@@ -83,6 +85,12 @@ namespace Elrofen.Tests
             {
                 RefuseCommands--;
                 replies.Add(new byte[] { 0x90, 0x60, 0x03, 0xFF });
+                return replies;
+            }
+            if (FailCommands > 0)
+            {
+                FailCommands--;
+                replies.Add(new byte[] { 0x90, 0x60, 0x02, 0xFF });
                 return replies;
             }
             switch (m[2] << 8 | m[3])

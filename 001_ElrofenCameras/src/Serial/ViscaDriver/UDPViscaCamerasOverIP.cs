@@ -108,7 +108,10 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
           catch (Exception e)
           {
             OnLog("Exception raised by function PingConnectionTest. Most likely reason: server emidiately sends the same datagram that triggers the trow when we attempt to receive the response to our ping. Ignoring...", LogMessageType.RxError);
-            overIpConnection.Open(_comMode == CameraType.VC_A70P || _comMode == CameraType.VC_TR40);
+            lock (_lock)
+            {
+              overIpConnection.Open(_comMode == CameraType.VC_A70P || _comMode == CameraType.VC_TR40);
+            }
           }
 
           // A numCams of 0 cannot happen here, since camera 1 failing would already have thrown.
@@ -140,8 +143,12 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
       }
       if (!valid)
       {
-        connection.Close();
-        connection.Open(_comMode == CameraType.VC_A70P || _comMode == CameraType.VC_TR40);
+        // Under the lock, so a command or inquiry in progress on this connection is not cut off.
+        lock (_lock)
+        {
+          connection.Close();
+          connection.Open(_comMode == CameraType.VC_A70P || _comMode == CameraType.VC_TR40);
+        }
       }
     }
 
@@ -253,7 +260,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         }
         if (HiMask(rx[1]) == 0x50)
         {
-          GetResponse(camNum, null, null, originalExpectedSequenceNumber, false, 0, false);
+          GetResponse(camNum, originalCommandUDPWrappedBytes, originalmsg, originalExpectedSequenceNumber, false, 0, false);
           return;
         }
         if (HiMask(rx[1]) == 0x60 && rx[2] == 3)
@@ -277,15 +284,12 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
       OnLog("CAMERA RESPONSE ERROR, RESENDING COMMAND " + allowedRetries.ToString() + ". Try closing other software that may be connected to the device.", LogMessageType.RxError);
       // Each retry sends the command again with a new sequence number and one fewer retry; once
-      // none are left, the last error is thrown.
-      if (allowedRetries > 0)
+      // none are left, or the retry fails too, the last error is thrown.
+      if (allowedRetries > 0 && SendCommand(camNum, originalmsg, true, --allowedRetries))
       {
-        SendCommand(camNum, originalmsg, true, --allowedRetries);
+        return;
       }
-      else
-      {
-        throw new Exception("Unhandled Response from Camera!! Response: " + retryMessage);
-      }
+      throw new Exception("Unhandled Response from Camera!! Response: " + retryMessage);
     }
 
     protected override byte[] Inquiry(int camNum, byte[] msg)

@@ -139,9 +139,9 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         {
             lock (inBuffer.SyncRoot)
             {
-                // A fresh list replaces the old one instead of clearing it. A reader waiting on
-                // the old SyncRoot will lock a different object than later callers.
-                inBuffer = new ArrayList();
+                // Cleared in place, so readers and the receive callback keep locking the same
+                // SyncRoot.
+                inBuffer.Clear();
             }
         }
 
@@ -333,8 +333,12 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                 {
                     // Receiving is re-armed in finally so that one bad packet does not stop the
                     // listener. Once receiveData is false the callback does nothing and the loop
-                    // ends.
-                    sender.BeginReceive(ReceiveCallback, null);
+                    // ends; a Close that comes after the check leaves a disposed client here.
+                    try
+                    {
+                        sender.BeginReceive(ReceiveCallback, null);
+                    }
+                    catch (ObjectDisposedException) { }
                 }
             }
         }
