@@ -46,14 +46,14 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             OnLog("ViscaDriver InitCameras: Result of setaddress command is: ", LogMessageType.Rx);
             OnLog("ViscaDriver InitCameras: Sending command: ", LogMessageType.Tx);
             ViscaConnect.Write(VISCAUTIL.ConvertHexToBytes(VISCAUTIL.CamSetAddressB));
+            // Broadcast is restored before the reply is read, so a missing or bad reply does not
+            // leave it on for later commands.
+            broadcast = saveBroadcastSetting;
             // The reply to the address command carries the next free address, which is one past
             // the last camera assigned.
             byte[] newachecked = ViscaConnect.read();
             if (newachecked.Length < 4) throw new Exception("Visca response too short");
             if (HiMask(newachecked[1]) != 48) throw new Exception("ViscaDriver: Error in camera response:" + ResponseError(newachecked));
-            // Broadcast is restored only on success; if either check above throws, broadcast stays
-            // true for later commands.
-            broadcast = saveBroadcastSetting;
             // Example: a reply byte of 4 means cameras 1 to 3 took addresses, so numCams is 3.
             numCams = newachecked[2] - 1;
             OnLog("ViscaDriver InitCameras: I found a total of " + numCams.ToString() + " Visca cameras", LogMessageType.Rx);

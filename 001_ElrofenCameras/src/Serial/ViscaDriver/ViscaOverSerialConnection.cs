@@ -49,7 +49,11 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                         resultByte.Add(tdata);
                         byte[] tres = new byte[resultByte.Count];
                         Array.Copy(resultByte.ToArray(), tres, resultByte.Count);
-                        lvResults.Add(tres);
+                        // The queue is shared with the reading thread, so both sides take SyncRoot.
+                        lock (lvResults.SyncRoot)
+                        {
+                            lvResults.Add(tres);
+                        }
                         resultByte = new ArrayList(16);
                         System.Console.Write(System.Environment.NewLine);
                     }
@@ -99,12 +103,15 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
         }
         /// <summary>
-        /// New lists are swapped in rather than cleared, so any frame or partial frame still held
-        /// is dropped before the next command.
+        /// Any frame or partial frame still held is dropped before the next command; the frame
+        /// queue is cleared in place so that its SyncRoot stays the same.
         /// </summary>
         public void clearBuffers()
         {
-            lvResults = new ArrayList();
+            lock (lvResults.SyncRoot)
+            {
+                lvResults.Clear();
+            }
             resultByte = new ArrayList(16);
         }
         public byte[] read()
@@ -113,12 +120,15 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             for (int i=0;i<timeout;i+=50)
             {
                 //then loop around waiting until we have a result or a timeout
-                if (lvResults != null && lvResults.Count > 0)
+                lock (lvResults.SyncRoot)
                 {
-                    byte[] resBA = (byte[])lvResults[0];
-                    // Frames are taken oldest first, whatever their address.
-                    lvResults.RemoveAt(0);
-                    return resBA;
+                    if (lvResults != null && lvResults.Count > 0)
+                    {
+                        byte[] resBA = (byte[])lvResults[0];
+                        // Frames are taken oldest first, whatever their address.
+                        lvResults.RemoveAt(0);
+                        return resBA;
+                    }
                 }
                 System.Threading.Thread.Sleep(50);
             }
@@ -131,22 +141,25 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             for (int i = 0; i < timeout; i += 50)
             {
                 //then loop around waiting until we have a result or a timeout
-                if (lvResults != null && lvResults.Count > 0)
+                lock (lvResults.SyncRoot)
                 {
-                    int c=0;
-                    // Frames that do not match are left queued in order for later reads.
-                    foreach (byte[] resBA in lvResults)
+                    if (lvResults != null && lvResults.Count > 0)
                     {
-                        if (firstbyte == resBA[0])
+                        int c=0;
+                        // Frames that do not match are left queued in order for later reads.
+                        foreach (byte[] resBA in lvResults)
                         {
-                            // Returning right after RemoveAt keeps the enumeration from continuing
-                            // over the changed list.
-                            lvResults.RemoveAt(c);
-                            return resBA;
+                            if (firstbyte == resBA[0])
+                            {
+                                // Returning right after RemoveAt keeps the enumeration from
+                                // continuing over the changed list.
+                                lvResults.RemoveAt(c);
+                                return resBA;
+                            }
+                            c++;
                         }
-                        c++;
+                        
                     }
-                    
                 }
                 System.Threading.Thread.Sleep(50);
             }
