@@ -1142,10 +1142,10 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             int tiltGoal;
   
 
-            //Compensates for negative numbers
-            if (panVal < 0) { panGoal = maxVisca - Math.Abs(panVal); } else { panGoal = panVal; }
+            //Compensates for negative numbers (two's complement, as getPosition reads them back)
+            if (panVal < 0) { panGoal = maxVisca + 1 - Math.Abs(panVal); } else { panGoal = panVal; }
 
-            if (tiltVal < 0) { tiltGoal = maxVisca - Math.Abs(tiltVal); } else { tiltGoal = tiltVal; }
+            if (tiltVal < 0) { tiltGoal = maxVisca + 1 - Math.Abs(tiltVal); } else { tiltGoal = tiltVal; }
 
 
 
@@ -1225,8 +1225,8 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             ushort tiltGoal;
 
             //Compensate for negative numbers
-            if (panVal < 0) { panGoal = (ushort)(0xFFFF - (ushort)Math.Abs(panVal)); } else { panGoal = (ushort)panVal; }
-            if (tiltVal < 0) { tiltGoal = (ushort)(0xFFFF - (ushort)Math.Abs(tiltVal)); } else { tiltGoal = (ushort)tiltVal; }
+            if (panVal < 0) { panGoal = (ushort)(0x10000 - (ushort)Math.Abs(panVal)); } else { panGoal = (ushort)panVal; }
+            if (tiltVal < 0) { tiltGoal = (ushort)(0x10000 - (ushort)Math.Abs(tiltVal)); } else { tiltGoal = (ushort)tiltVal; }
 
             //Make short into bytes
             byte[] data = new byte[4];
