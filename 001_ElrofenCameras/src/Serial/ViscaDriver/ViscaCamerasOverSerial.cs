@@ -145,8 +145,8 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                 else if (HiMask(result[1]) == 0x50) // complete
                 {
                     // A completion arrived before the ack, so the ack is read next; writeCommand
-                    // is null here, so a collision reply at this point cannot be resent.
-                    waitReadResult(camNum, null); // recurse for ack
+                    // is passed on, so a collision reply at this point is resent.
+                    waitReadResult(camNum, writeCommand); // recurse for ack
                     return;
                 }
                 else if (HiMask(result[1]) == 0x60 && result[2] == 3) // syntax error, probably second PTZ
