@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -42,6 +43,73 @@ namespace Elrofen.Tests
                 }
                 finally { control.closeControl(false); }
             }
+        }
+
+        [Test]
+        public void AvonicReconnectsOnceWhenTheCameraDropsTheLink()
+        {
+            using (var cam = new FakeTcpVisca(5678))
+            {
+                CameraControl control = Open(CameraType.CM60);
+                try
+                {
+                    cam.Drop(false);
+                    for (int t = 0; t < 3000 && cam.Connections < 2; t += 20) Thread.Sleep(20);
+                    Assert.That(cam.Connections, Is.EqualTo(2), "reconnects after the camera closes");
+                    cam.Drop(true);
+                    Thread.Sleep(100);
+                    control.moveStop();
+                    Thread.Sleep(50);
+                    control.moveStop();
+                    Thread.Sleep(1500);
+                    Assert.That(cam.Connections, Is.EqualTo(3), "the stop's reconnect is kept");
+                }
+                finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void AvonicPowerOffOfOneCameraKeepsTheOthersListening()
+        {
+            using (var cam = new FakeTcpVisca(5678))
+            {
+                var driver = new Elrofen.Cameras.Serial.ViscaDriver.AvonicViscaCamerasOverIP(new[] { IPAddress.Loopback, IPAddress.Loopback }, 1000, CameraType.CM60);
+                driver.InitCameras();
+                try
+                {
+                    cam.Pan = 0x123;
+                    driver.setPower(1, false, false);
+                    Assert.That(driver.getPosition(2)[0], Is.EqualTo(0x123));
+                    Assert.That(driver.getPosition(2)[0], Is.EqualTo(0x123));
+                }
+                finally { driver.CloseCameras(); }
+            }
+        }
+
+        [Test]
+        public void TcpConnectionJoinsSplitLinesAndReadsOnPastABadOne()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var lines = new BlockingCollection<string>();
+            var tcp = new System.Net.Sockets.TcpConnection(m => { if (m == "bad") throw new FormatException(); lines.Add(m); }, up => { });
+            try
+            {
+                Assert.That(tcp.TcpConnect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+                using (var device = listener.AcceptTcpClient())
+                {
+                    foreach (string part in new[] { "{\"a\":", "1}\r\nbad\r\n", "ok\r\n" })
+                    {
+                        byte[] bytes = System.Text.Encoding.ASCII.GetBytes(part);
+                        device.GetStream().Write(bytes, 0, bytes.Length);
+                        Thread.Sleep(100);
+                    }
+                    string line;
+                    Assert.That(lines.TryTake(out line, 3000) ? line : null, Is.EqualTo("{\"a\":1}"));
+                    Assert.That(lines.TryTake(out line, 3000) ? line : null, Is.EqualTo("ok"));
+                }
+            }
+            finally { tcp.Dispose(); listener.Stop(); }
         }
 
         [Test]
@@ -246,6 +314,26 @@ namespace Elrofen.Tests
                     lock (cam.Received) Assert.That(cam.Received.Count(m => m == "81 01 04 3F 02 02 FF"), Is.EqualTo(2));
                 }
                 finally { control.closeControl(false); }
+            }
+        }
+
+        [Test]
+        public void CommandFailingAgainOnEveryRetryIsReportedAsFailed()
+        {
+            using (var cam = new FakeUdpVisca())
+            {
+                var driver = new Elrofen.Cameras.Serial.ViscaDriver.LumensViscaCamerasOverIP(new[] { IPAddress.Loopback }, 1000, CameraType.VC_A50P);
+                driver.InitCameras();
+                try
+                {
+                    int failed = 0;
+                    driver.Log += (m, t) => { if (m.Contains("SEND FAILED")) failed++; };
+                    cam.FailCommands = 3;
+                    driver.setZoom(1, 0x400);
+                    // The command and its two retries each end as failed.
+                    Assert.That(failed, Is.EqualTo(3));
+                }
+                finally { driver.CloseCameras(); }
             }
         }
 

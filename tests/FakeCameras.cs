@@ -22,6 +22,8 @@ namespace Elrofen.Tests
         public bool Silent;
         /// <summary>How many commands to refuse with "buffer full" (90 60 03 FF).</summary>
         public int RefuseCommands;
+        /// <summary>How many commands to answer with a syntax error (90 60 02 FF).</summary>
+        public int FailCommands;
 
         public bool Saw(string hex)
         {
@@ -83,6 +85,12 @@ namespace Elrofen.Tests
             {
                 RefuseCommands--;
                 replies.Add(new byte[] { 0x90, 0x60, 0x03, 0xFF });
+                return replies;
+            }
+            if (FailCommands > 0)
+            {
+                FailCommands--;
+                replies.Add(new byte[] { 0x90, 0x60, 0x02, 0xFF });
                 return replies;
             }
             switch (m[2] << 8 | m[3])
@@ -154,6 +162,8 @@ namespace Elrofen.Tests
     {
         readonly TcpListener listener;
         readonly List<TcpClient> clients = new List<TcpClient>();
+        /// <summary>How many connections the driver has made.</summary>
+        public int Connections;
 
         public FakeTcpVisca(int port)
         {
@@ -167,7 +177,7 @@ namespace Elrofen.Tests
                     {
                         TcpClient client = listener.AcceptTcpClient();
                         client.NoDelay = true;
-                        lock (clients) clients.Add(client);
+                        lock (clients) { clients.Add(client); Connections++; }
                         new Thread(() => Serve(client.GetStream())) { IsBackground = true }.Start();
                     }
                 }
@@ -194,6 +204,17 @@ namespace Elrofen.Tests
                 }
             }
             catch (Exception) { }
+        }
+
+        /// <summary>Closes the open connections (with a reset if asked); new ones are still taken.</summary>
+        public void Drop(bool reset)
+        {
+            lock (clients)
+            {
+                if (reset) clients.ForEach(c => c.LingerState = new LingerOption(true, 0));
+                clients.ForEach(c => c.Close());
+                clients.Clear();
+            }
         }
 
         public void Dispose()
