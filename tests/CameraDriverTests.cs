@@ -69,7 +69,7 @@ namespace Elrofen.Tests
         }
 
         [Test]
-        public void AvonicPowerOffOfOneCameraKeepsTheOthersListening()
+        public void AvonicPowerOffOfOneCameraKeepsTheOthersListeningAndPowerOnListensAgain()
         {
             using (var cam = new FakeTcpVisca(5678))
             {
@@ -81,6 +81,8 @@ namespace Elrofen.Tests
                     driver.setPower(1, false, false);
                     Assert.That(driver.getPosition(2)[0], Is.EqualTo(0x123));
                     Assert.That(driver.getPosition(2)[0], Is.EqualTo(0x123));
+                    driver.setPower(1, true, false);
+                    Assert.That(driver.getPosition(1)[0], Is.EqualTo(0x123));
                 }
                 finally { driver.CloseCameras(); }
             }

@@ -56,13 +56,19 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
       }
     }
     /// <summary>
-    /// Powering off a camera stops the receive and keep-alive loops on its own connection.
+    /// Powering off a camera stops the receive and keep-alive loops on its own connection;
+    /// powering it on again reconnects, which starts them again.
     /// </summary>
     public override void setPower(int CamNum, bool power, bool wait)
     {
       if (!power)
       {
         _connections[CamNum - 1].tcpListenerTaskRunning = false;
+      }
+      else if (!_connections[CamNum - 1].tcpListenerTaskRunning)
+      {
+        _connections[CamNum - 1].Close();
+        _connections[CamNum - 1].Open();
       }
       if (!power)
       {
