@@ -293,17 +293,17 @@ namespace Elrofen.Layouts.UI
             if (DialogResult.OK == openFileDialog1.ShowDialog())
             {
                 FileInfo file = new FileInfo(openFileDialog1.FileName);
-                DirectoryInfo folder = new DirectoryInfo(_graphicsFolder);
+                DirectoryInfo folder = new DirectoryInfo(_graphicsFolder.TrimEnd(Path.DirectorySeparatorChar));
 
                 try
                 {
                     // Pictures from other folders are copied into the graphics folder because only
                     // the file name is stored and later resolved against that folder.
-                    if (!file.DirectoryName.Equals(folder.FullName.TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
+                    if (!file.DirectoryName.Equals(folder.FullName, StringComparison.OrdinalIgnoreCase))
                     {
                         // overwrite is false, so a file of the same name already in the graphics
                         // folder makes CopyTo throw and the previous picture stays.
-                        file = file.CopyTo(folder.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + file.Name, false);
+                        file = file.CopyTo(folder.FullName + Path.DirectorySeparatorChar + file.Name, false);
                     }
 
                     pictureBoxGraphic.Image = Image.FromFile(file.FullName);
