@@ -20,7 +20,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     /// <summary>
     /// VISCA error codes, carried in byte 2 of an error reply (y0 6z ee FF).
     /// </summary>
-    public enum Is1000 : byte
+    public enum ViscaError : byte
     {
         ErrSyntax = 0x02,
         ErrBufferFull = 0x03,

@@ -1598,22 +1598,22 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             {
                 int n = HighNibble(res[0]) - 8;
                 string text = null;
-                Is1000 z = (Is1000)res[2];
-                switch (z)
+                ViscaError error = (ViscaError)res[2];
+                switch (error)
                 {
-                    case Is1000.ErrSyntax:
+                    case ViscaError.ErrSyntax:
                         text = "Syntax";
                         break;
-                    case Is1000.ErrBufferFull:
+                    case ViscaError.ErrBufferFull:
                         text = "Full";
                         break;
-                    case Is1000.ErrCanceled:
+                    case ViscaError.ErrCanceled:
                         text = "Canceled";
                         break;
-                    case Is1000.ErrNoSocket:
+                    case ViscaError.ErrNoSocket:
                         text = "No Socket";
                         break;
-                    case Is1000.ErrNotExecutable:
+                    case ViscaError.ErrNotExecutable:
                         text = "Not executable";
                         break;
                     default:
