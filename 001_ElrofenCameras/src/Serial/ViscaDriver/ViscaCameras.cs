@@ -425,22 +425,22 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                 // Output
                 if (_comMode == CameraType.CM60 || _comMode == CameraType.CM70 || _comMode == CameraType.CM93)
                 {
-                    byte[] buf2 = ViscaCommands.CamBrightness.ToByteArray();
-                    byte[] data2 = new byte[1];
-                    data2[0] = BitConverter.GetBytes(level)[0];
-                    buf2 = concatData(buf2, data2, 7);
+                    byte[] buf = ViscaCommands.CamBrightness.ToByteArray();
+                    byte[] data = new byte[1];
+                    data[0] = BitConverter.GetBytes(level)[0];
+                    buf = concatData(buf, data, 7);
                     OnLog("Camera #" + camNum.ToString() + " set " + ViscaCommands.CamBrightness.ToString() + " to " + level.ToString(), LogMessageType.Tx);
-                    SendCommand(camNum, buf2, true);
+                    SendCommand(camNum, buf, true);
                     return;
                 }
                 else if (_comMode == CameraType.SRG || _comMode == CameraType.SRG360 || _comMode == CameraType.SABER_X || _comMode == CameraType.SABER_IP20)
                 {
-                    byte[] buf2 = ViscaCommands.CamBrightnessSRG.ToByteArray();
-                    byte[] data2 = new byte[4];
-                    data2 = convertHex2Byte((ushort)level);
-                    buf2 = concatData(buf2, data2, 4);
+                    byte[] buf = ViscaCommands.CamBrightnessSRG.ToByteArray();
+                    byte[] data = new byte[4];
+                    data = convertHex2Byte(level);
+                    buf = concatData(buf, data, 4);
                     OnLog("Camera #" + camNum.ToString() + " set " + ViscaCommands.CamBrightnessSRG.ToString() + " to " + level.ToString(), LogMessageType.Tx);
-                    SendCommand(camNum, buf2, true);
+                    SendCommand(camNum, buf, true);
                     return;
 
                 }
@@ -449,7 +449,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                 //Set Iris
                 byte[] irisbuf = ViscaCommands.CamIrisDirect.ToByteArray();
                 byte[] irisData = new byte[4];
-                irisData = convertHex2Byte((ushort)iris);
+                irisData = convertHex2Byte(iris);
                 irisbuf = concatData(irisbuf, irisData, 4);
                 OnLog("Camera #" + camNum.ToString() + " set " + ViscaCommands.CamIrisDirect.ToString() + " to " + iris.ToString(), LogMessageType.Tx);
                 // The iris command is sent before gain, and each waits for completion.
@@ -458,7 +458,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                 // Set Gain
                 byte[] gainbuf = ViscaCommands.CamGainDirect.ToByteArray();
                 byte[] gainData = new byte[4];
-                gainData = convertHex2Byte((ushort)gainmax);
+                gainData = convertHex2Byte(gainmax);
                 gainbuf = concatData(gainbuf, gainData, 4);
                 OnLog("Camera #" + camNum.ToString() + " set " + ViscaCommands.CamGainDirect.ToString() + " to " + gainmax.ToString(), LogMessageType.Tx);
                 SendCommand(camNum, gainbuf, true);
@@ -589,7 +589,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
             byte[] buf = ViscaCommands.CamFocusDirect.ToByteArray();
             byte[] data = new byte[4];
-            data = convertHex2Byte((ushort)level);
+            data = convertHex2Byte(level);
             buf = concatData(buf, data, 4);
             OnLog("Camera #" + camNum.ToString() + " " + ViscaCommands.CamFocusDirect.ToString() + " " + level.ToString(), LogMessageType.Tx);
             SendCommand(camNum, buf, true);
@@ -767,7 +767,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
             byte[] buf = ViscaCommands.CamZoomDirect.ToByteArray();
             byte[] data = new byte[4];
-            data = convertHex2Byte((ushort)level);
+            data = convertHex2Byte(level);
             buf = concatData(buf, data, 4);
             OnLog("Camera #" + camNum.ToString() + " " + ViscaCommands.CamZoomDirect.ToString() + " " + level.ToString(), LogMessageType.Tx);
             SendChangeZoomCommand(camNum, buf, true, level);
@@ -794,12 +794,12 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             SendCommand(camNum, buf, true);
         }
 
-        public void setWBMode(int camNum, CameraWhiteBalance msg2)
+        public void setWBMode(int camNum, CameraWhiteBalance mode)
         {
 
             // The Auto template is the fallback for any value not listed.
             byte[] buf = ViscaCommands.CamWBAuto.ToByteArray();
-            switch (msg2)
+            switch (mode)
             {
                 case CameraWhiteBalance.CamWBAuto:
                     buf = ViscaCommands.CamWBAuto.ToByteArray();
@@ -817,15 +817,15 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                     buf = ViscaCommands.CamWBOutdoor.ToByteArray();
                     break;
             }
-            OnLog("Camera #" + camNum.ToString() + " " + msg2.ToString(), LogMessageType.Tx);
+            OnLog("Camera #" + camNum.ToString() + " " + mode.ToString(), LogMessageType.Tx);
             SendCommand(camNum, buf, true);
         }
 
-        public void setGammaMode(int camNum, CameraGamma msg2)
+        public void setGammaMode(int camNum, CameraGamma mode)
         {
             // CINEMA1 is the fallback for any value not listed.
             byte[] buf = ViscaCommands.CamGammaCINEMA1.ToByteArray();
-            switch (msg2)
+            switch (mode)
             {
                 case CameraGamma.CamGammaCINEMA1:
                     buf = ViscaCommands.CamGammaCINEMA1.ToByteArray();
@@ -852,7 +852,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
                     buf = ViscaCommands.CamGammaSTD4.ToByteArray();
                     break;
             }
-            OnLog("Camera #" + camNum.ToString() + " " + msg2.ToString(), LogMessageType.Tx);
+            OnLog("Camera #" + camNum.ToString() + " " + mode.ToString(), LogMessageType.Tx);
             SendCommand(camNum, buf, true);
         }
 
@@ -1134,9 +1134,9 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
 
             // PAN & TILT
-            int maxVisca = Convert.ToInt32(0xffff);
+            int maxVisca = 0xffff;
             if (_comMode == CameraType.BRCH900 || _comMode == CameraType.SRG360 || _comMode == CameraType.BRCX1000 || _comMode == CameraType.CR_N500 || _comMode == CameraType.CR_N300)
-                maxVisca = Convert.ToInt32(0xfffff); // Newer cameras need different leters...
+                maxVisca = 0xfffff; // Newer cameras need different leters...
 
             int panGoal;
             int tiltGoal;
