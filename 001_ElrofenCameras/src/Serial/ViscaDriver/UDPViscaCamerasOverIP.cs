@@ -156,11 +156,11 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     /// Example: a 3-byte message with sequence 258 gets bytes 2 and 3 set to 00 03 and bytes 4 to 7
     /// set to 00 00 01 02.
     /// </summary>
-    private byte[] UDPPayloadHeaderBytes(byte[] message, ViscaPayloadType ViscaPayloadType, long sequenceNumber)
+    private byte[] UDPPayloadHeaderBytes(byte[] message, ViscaPayloadType payloadType, long sequenceNumber)
     {
       var udpBytes = new byte[(message.Length + 8)];
-      udpBytes[0] = Convert_Hex_Message.getUDPViscaPayloadTypeBytes(ViscaPayloadType)[0];
-      udpBytes[1] = Convert_Hex_Message.getUDPViscaPayloadTypeBytes(ViscaPayloadType)[1];
+      udpBytes[0] = Convert_Hex_Message.getUDPViscaPayloadTypeBytes(payloadType)[0];
+      udpBytes[1] = Convert_Hex_Message.getUDPViscaPayloadTypeBytes(payloadType)[1];
       udpBytes[2] = (byte)(message.Length >> 8);
       udpBytes[3] = (byte)(message.Length);
       udpBytes[4] = (byte)(sequenceNumber >> 24);
@@ -229,9 +229,9 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
         if (EXPECTED_CONTROL_RESPONSE)
         {
-          var exptedReplyHeader = new byte[] { rx[0], rx[1] };
-          var actualReplyheader = Convert_Hex_Message.getUDPViscaPayloadTypeBytes(ViscaPayloadType.VISCAControlReply);
-          if (exptedReplyHeader[0] == actualReplyheader[0] && exptedReplyHeader[1] == actualReplyheader[1])
+          var replyHeader = new byte[] { rx[0], rx[1] };
+          var controlReplyHeader = Convert_Hex_Message.getUDPViscaPayloadTypeBytes(ViscaPayloadType.VISCAControlReply);
+          if (replyHeader[0] == controlReplyHeader[0] && replyHeader[1] == controlReplyHeader[1])
           {
             // This is a response to our control request.
             // The final byte should be 01 which is the accepted version of VISCA
@@ -304,7 +304,6 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     protected byte[] InquiryNoCheckNumCams(int camNum, byte[] msg)
     {
       int maxFailureCount = 3;
-      byte[] rbyte;
       lock (_lock)
       {
         try
@@ -317,8 +316,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             throw new Exception("Camera response error! " + ResponseError(msg));
           }
 
-          rbyte = msg;
-          return rbyte;
+          return msg;
         }
         catch (Exception e)
         {
@@ -331,7 +329,6 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     protected byte[] Inquiry(int camNum, byte[] msg, int failureCount)
     {
       int maxFailureCount = 3;
-      byte[] rbyte;
       lock (_lock)
       {
         if (!broadcast && camNum > numCams)
@@ -349,8 +346,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             throw new Exception("Camera response error! " + ResponseError(response));
           }
 
-          rbyte = response;
-          return rbyte;
+          return response;
         }
         catch (Exception e)
         {
