@@ -108,18 +108,16 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             }
         }
 
-        void LogRawData(byte[] data, LogMessageType logMessageType)
+        void LogRawData(byte[] data, LogMessageType messageType)
         {
-            LogMessageType messageType = logMessageType;
-
-            string experimentMessage = "Visca over IP " + 
+            string prefix = "Visca over IP " + 
                                         ((messageType == LogMessageType.Rx) ? "Rx" : "Tx") + " ";
 
             string log = "Connection with Visca device @ " + senderIP.ToString() + " has Rx'ed the data: ";
             foreach (byte b in data)
                 log += b.ToString("X2") + " ";
 
-            Console.WriteLine(experimentMessage + log);
+            Console.WriteLine(prefix + log);
 
             // Log listeners are invoked on a worker thread, so messages can arrive out of order
             // and off the caller's thread.
