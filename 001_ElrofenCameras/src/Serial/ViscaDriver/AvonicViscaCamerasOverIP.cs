@@ -26,7 +26,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
         // The per-read timeout is 1000 ms for CM60 and 2000 ms for every other type; the port is
         // 1259 for CM70 and CM93 and 5678 otherwise.
         _connections[i] = new AvonicViscaOverIPConnection(
-          (IPAddress)ips[i],
+          ips[i],
           ((comMode == CameraType.CM60) ? 1000 : 2000),
           ((comMode == CameraType.CM70 || comMode == CameraType.CM93) ? 1259 : 5678),
           logAllData);
@@ -279,7 +279,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
     /// </summary>
     protected byte[] Inquiry(int camNum, byte[] sendMsg, int failureCount)
     {
-      var query = new byte[0];
+      var reply = new byte[0];
       bool successFlag = false;
 
       lock (_lock)
@@ -298,7 +298,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             var readVal = _connections[camNum - 1].read();
             if (readVal[0] == 0x90 && readVal[1] == 0x50)
             {
-              query = readVal;
+              reply = readVal;
               successFlag = true;
             }
           }
@@ -310,7 +310,7 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
       }
       if (successFlag)
       {
-        return query;
+        return reply;
       }
       OnLog("Failure Count: " + failureCount.ToString(), LogMessageType.Rx);
       failureCount++;

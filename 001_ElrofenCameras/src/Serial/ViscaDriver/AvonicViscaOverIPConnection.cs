@@ -160,18 +160,18 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
 
     private void LogAllData(byte[] data, LogMessageType type)
     {
-      var str = "AVO_OVER_IP " + ((type == LogMessageType.Rx) ? "Rec" : "Snt") + ": ";
-      string str2 = "IP: " + _ip.ToString() + " message: ";
+      var prefix = "AVO_OVER_IP " + ((type == LogMessageType.Rx) ? "Rec" : "Snt") + ": ";
+      string message = "IP: " + _ip.ToString() + " message: ";
       foreach (var b in data)
       {
-        str2 += b.ToString("x2") + ":";
+        message += b.ToString("x2") + ":";
       }
-      Console.WriteLine(str + str2);
+      Console.WriteLine(prefix + message);
       if(_logAllData && Log!=null)
       {
         // The Log event is raised on a pool thread, so handlers must not assume they run on the
         // caller's thread.
-        Task.Run(() => Log(str2, type));
+        Task.Run(() => Log(message, type));
       }
     }
 
