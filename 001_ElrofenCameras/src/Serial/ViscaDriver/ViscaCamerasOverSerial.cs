@@ -20,9 +20,9 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             _cameras = new ViscaCamera[] { new ViscaCamera(1, comMode), new ViscaCamera(2, comMode), new ViscaCamera(3, comMode), new ViscaCamera(4, comMode), new ViscaCamera(5, comMode), new ViscaCamera(6, comMode), new ViscaCamera(7, comMode) };
             this.timeout = timeout;
         }
-        private void ViscaConnect_Log(string a, LogMessageType c)
+        private void ViscaConnect_Log(string message, LogMessageType type)
         {
-            this.OnLog(a, c);
+            this.OnLog(message, type);
         }
         public override void CloseCameras()
         {
@@ -51,11 +51,11 @@ namespace Elrofen.Cameras.Serial.ViscaDriver
             broadcast = saveBroadcastSetting;
             // The reply to the address command carries the next free address, which is one past
             // the last camera assigned.
-            byte[] newachecked = ViscaConnect.read();
-            if (newachecked.Length < 4) throw new Exception("Visca response too short");
-            if (HiMask(newachecked[1]) != 48) throw new Exception("ViscaDriver: Error in camera response:" + ResponseError(newachecked));
+            byte[] addressReply = ViscaConnect.read();
+            if (addressReply.Length < 4) throw new Exception("Visca response too short");
+            if (HiMask(addressReply[1]) != 48) throw new Exception("ViscaDriver: Error in camera response:" + ResponseError(addressReply));
             // Example: a reply byte of 4 means cameras 1 to 3 took addresses, so numCams is 3.
-            numCams = newachecked[2] - 1;
+            numCams = addressReply[2] - 1;
             OnLog("ViscaDriver InitCameras: I found a total of " + numCams.ToString() + " Visca cameras", LogMessageType.Rx);
             return numCams;
 
