@@ -61,7 +61,7 @@ namespace Elrofen.Cameras.Serial.Switcher
 			// byte be processed more than once.
 			sp.DataReceived += new SerialDataReceivedEventHandler((object sender, SerialDataReceivedEventArgs e) =>
 			{
-				byte rx = 0; byte rxL = 0;
+				byte rx = 0;
 				while (sp.BytesToRead > 0)
 				{
 					rx = (byte)sp.ReadByte();
@@ -76,11 +76,10 @@ namespace Elrofen.Cameras.Serial.Switcher
 					}
 					else if (st == switcherType.ExtronMSW4VSRS)
 					{
-						rxL = rx;
 						// Variable length responses
 						inByteStore.Add(rx);
 						// The stored frame includes the 0x0A terminator.
-						if (rxL == 0x0A)
+						if (rx == 0x0A)
 						{
 							byte[] inBytes = new byte[inByteStore.Count];
 							Array.Copy(inByteStore.ToArray(), inBytes, inByteStore.Count);
@@ -135,21 +134,21 @@ namespace Elrofen.Cameras.Serial.Switcher
 		#region Private functions
 		private string hexBytes(byte[] inBytes)
 		{
-			string o = string.Empty;
+			string hex = string.Empty;
 			foreach (byte b in inBytes)
 			{
-				o += " 0x" + b.ToString("X");
+				hex += " 0x" + b.ToString("X");
 			}
-			return o;
+			return hex;
 		}
 		private string textBytes(byte[] inBytes)
 		{
-			string o = string.Empty;
+			string text = string.Empty;
 			foreach (byte b in inBytes)
 			{
-				o += ((char)b).ToString();
+				text += ((char)b).ToString();
 			}
-			return o;
+			return text;
 		}
 		/// <summary>
 		/// Arrays of different lengths never match, so a short or long reply fails.
@@ -220,11 +219,10 @@ namespace Elrofen.Cameras.Serial.Switcher
 						byte[] b = new byte[] { 0x01, (byte)(0x80 + value), 0x80, 0x81 };
 						sp.Write(b, 0, b.Length);
 						OnLog("Tx: " + hexBytes(b), LogMessageType.Tx);
-						// e is the same array as b, so b is overwritten too; this happens after b
-						// has been sent. The expected echo is the command with its first byte
-						// changed to 0x41.
-						byte[] e = b; e[0] = 0x41;
-						this.waitForResponse(e);
+						// b is overwritten after it has been sent: the expected echo is the
+						// command with its first byte changed to 0x41.
+						b[0] = 0x41;
+						this.waitForResponse(b);
 						index = value;
 						break;
 
@@ -320,8 +318,8 @@ namespace Elrofen.Cameras.Serial.Switcher
 			sp.Write(b, 0, b.Length);
 			OnLog("Tx: " + hexBytes(b), LogMessageType.Tx);
 			System.Console.WriteLine("Write request " + this.hexBytes(b));
-			byte[] e = b; e[0] = 0x41;
-			this.waitForResponse(e);
+			b[0] = 0x41;
+			this.waitForResponse(b);
 		}
 		private void switchKramerAV(int value)
 		{
@@ -331,8 +329,8 @@ namespace Elrofen.Cameras.Serial.Switcher
 			sp.Write(b, 0, b.Length);
 			OnLog("Tx: " + hexBytes(b), LogMessageType.Tx);
 			System.Console.WriteLine("Write request " + this.hexBytes(b));
-			byte[] e = b; e[0] = 0x44;
-			this.waitForResponse(e);
+			b[0] = 0x44;
+			this.waitForResponse(b);
 		}
 
 
@@ -353,8 +351,8 @@ namespace Elrofen.Cameras.Serial.Switcher
 					byte[] b = new byte[] { 0x01, (byte)(0x80 + value), 0x82, 0x81 };
 					sp.Write(b, 0, b.Length);
 					OnLog("Tx: " + hexBytes(b), LogMessageType.Tx);
-					byte[] e = b; e[0] = 0x41;
-					this.waitForResponse(e);
+					b[0] = 0x41;
+					this.waitForResponse(b);
 					index2 = value;
 				}
 				else
