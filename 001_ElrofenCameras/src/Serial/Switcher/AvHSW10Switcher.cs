@@ -64,9 +64,9 @@ namespace Elrofen.Cameras.Serial.Switcher
 		/// Builds a fixed 12-byte command whose only varying bytes are the input number's two
 		/// decimal digits, so input 3 gives 0x30 0x33 and input 10 gives 0x31 0x30.
 		/// </summary>
-		private byte[] getCmd(int v)
+		private byte[] getCmd(int input)
 		{
-			return new byte[] { 0x02, 0x53, 0x42, 0x55, 0x53, 0x3A, 0x30, 0x31, 0x3A, ((byte)(0x30 + v / 10)), ((byte)(0x30 + v % 10)), 0x03 };
+			return new byte[] { 0x02, 0x53, 0x42, 0x55, 0x53, 0x3A, 0x30, 0x31, 0x3A, ((byte)(0x30 + input / 10)), ((byte)(0x30 + input % 10)), 0x03 };
 		}
 		#endregion
 
