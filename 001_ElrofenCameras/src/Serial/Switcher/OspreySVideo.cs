@@ -37,8 +37,8 @@ namespace Elrofen.Cameras.Serial.Switcher
         private bool sVideoOn = false;
         private bool initialized = false;
         private string cardName = string.Empty;
-        private List<int> s_pins = new List<int>();
-        private List<int> c_pins = new List<int>();
+        private List<int> compositePins = new List<int>();
+        private List<int> sVideoPins = new List<int>();
         private int output = -1;
         private bool winXP = false;
         #endregion
@@ -146,17 +146,17 @@ namespace Elrofen.Cameras.Serial.Switcher
                             iac.get_CrossbarPinInfo(true, i, out id, out PhysicalConnectorType ct);
                             if (ct == PhysicalConnectorType.Video_SVideo)
                             {
-                                this.c_pins.Add(i);
+                                this.sVideoPins.Add(i);
                             }
                             if (ct == PhysicalConnectorType.Video_Composite)
                             {
-                                this.s_pins.Add(i);
+                                this.compositePins.Add(i);
                             }
                         }
 
                         // Throwing here leaves initialized false, so later SVideoOn sets do
                         // nothing.
-                        if (this.c_pins.Count == 0)
+                        if (this.sVideoPins.Count == 0)
                         {
                             throw new ApplicationException("No S-VIDEO inputs found: Falling back to Composite");
                         }
@@ -172,7 +172,7 @@ namespace Elrofen.Cameras.Serial.Switcher
                                 int cur = - 1;
                                 iac.get_IsRoutedTo(i, out cur);
                                 System.Console.WriteLine("Current source: " + cur.ToString());
-                                foreach (int s in this.c_pins)
+                                foreach (int s in this.sVideoPins)
                                 {
                                     if (s == cur)
                                     {
@@ -246,11 +246,11 @@ namespace Elrofen.Cameras.Serial.Switcher
                         {
                             // Always routes the first pin found in each list; an empty list throws
                             // here.
-                            this.crossbar.Route(this.output, this.c_pins[0]);
+                            this.crossbar.Route(this.output, this.sVideoPins[0]);
                         }
                         else
                         {
-                            this.crossbar.Route(this.output, this.s_pins[0]);
+                            this.crossbar.Route(this.output, this.compositePins[0]);
                         }
                         this.sVideoOn = value;
                     }
