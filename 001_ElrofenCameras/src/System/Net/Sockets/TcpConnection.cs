@@ -15,7 +15,7 @@ namespace System.Net.Sockets
     /// </summary>
     sealed class TcpConnection : IDisposable
     {
-        private bool _connected = false;
+        private bool _outputting = false;
         private Socket _client;
         private readonly byte[] _buffer = new byte[4096];
         private string _rxTail = string.Empty;
@@ -36,17 +36,17 @@ namespace System.Net.Sockets
         }
 
         /// <summary>
-        /// Despite the name, this flag only turns console logging on or off; it is set through
+        /// This flag only turns console logging on or off; it is set through
         /// PanicMode.
         /// </summary>
         public bool TcpIsOutputting()
 		{
-            return _connected;
+            return _outputting;
 		}
 
         public void PanicMode(bool mode)
 		{
-            _connected = mode;
+            _outputting = mode;
         }
 
         public bool TcpConnect(string ipaddress,int port)
