@@ -77,7 +77,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             else
                 OnLog(String.Format("Camera {0} {1}", camNum, cmd), LogMessageType.Tx); 
             
-            string[] msg = Commands.ec(cmd);
+            string[] msg = Commands.getMessage(cmd);
             SendCommand(camNum, msg, true, 0, longTimeout);
             
         }
@@ -88,7 +88,7 @@ namespace Elrofen.Cameras.Web.AwDriver
                 OnLog(String.Format("{0}", cmd), LogMessageType.Tx);
             else
                 OnLog(String.Format("Camera {0} {1}", camNum, cmd), LogMessageType.Tx);
-            string[] msg = Commands.ec(cmd);
+            string[] msg = Commands.getMessage(cmd);
             SendCommand(camNum, msg, false ,0);
         }
 
@@ -96,7 +96,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         private string[] Inq(int camNum, CameraInquiryCodeExtended cmd) {
             OnLog(String.Format("Camera {0} {1}", camNum, cmd), LogMessageType.Tx);
 
-            string[] msg = Commands.ed(cmd);
+            string[] msg = Commands.getInqMsg(cmd);
             return Inquiry(camNum, msg);
         }
 
@@ -149,9 +149,9 @@ namespace Elrofen.Cameras.Web.AwDriver
         {
             _cameras[CamNum-1].Power = power;
             if (power)
-                SendCommand(CamNum, Commands.ec(AwCommands.CamPowerOn), wait);
+                SendCommand(CamNum, Commands.getMessage(AwCommands.CamPowerOn), wait);
             else
-                SendCommand(CamNum, Commands.ec(AwCommands.CamPowerOff), wait);
+                SendCommand(CamNum, Commands.getMessage(AwCommands.CamPowerOff), wait);
         }
 
         /// <summary>
@@ -351,12 +351,12 @@ namespace Elrofen.Cameras.Web.AwDriver
                 }
 
                 //set the iris value
-                msg = Commands.ec(AwCommands.CamIrisDirect);
+                msg = Commands.getMessage(AwCommands.CamIrisDirect);
                 msg[3] = iris.ToString("x2");
                 SendCommand(camNum, msg, false);
 
                 //set the gain value
-                msg = Commands.ec(AwCommands.CamGainDirect);
+                msg = Commands.getMessage(AwCommands.CamGainDirect);
                 // Gain is sent with an offset of 8. getGain subtracts 8 after parsing, so the two
                 // must stay in step.
                 msg[3] = (gain + 8).ToString("x2");
@@ -386,7 +386,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
             if (mode != AEMode.None)
             {
-                string[] msg = Commands.ec(AwCommands.CamGainDirect);
+                string[] msg = Commands.getMessage(AwCommands.CamGainDirect);
 
                 
                 msg[3] = ((byte)mode == 0 ? "584" : "160");
@@ -395,7 +395,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
                 SendCommand(camNum, msg, false);
 
-                msg = Commands.ec(AwCommands.CamAEIris);
+                msg = Commands.getMessage(AwCommands.CamAEIris);
 
                 // The iris-mode value here is chosen by the same byte-0 test as the gain value
                 // above. Both commands are sent so that iris and gain always switch together.
@@ -523,7 +523,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             else
                 _cameras[camNum - 1].CheckFocus = false;
             _cameras[camNum - 1].Focus = level;
-            string[] msg = Commands.ec(AwCommands.CamFocusDirect);
+            string[] msg = Commands.getMessage(AwCommands.CamFocusDirect);
             // Focus is sent as four hex digits, for example 1000 becomes "03e8".
             msg[3] = level.ToString("x4");
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamFocusDirect, level), LogMessageType.Tx);
@@ -532,13 +532,13 @@ namespace Elrofen.Cameras.Web.AwDriver
         public void FocusStop(int camNum)
         {
             _cameras[camNum - 1].OnAbsMove = false;
-            string[] msg = Commands.ec(AwCommands.CamFocusStop);
+            string[] msg = Commands.getMessage(AwCommands.CamFocusStop);
             SendCommand(camNum, msg, false);
         }
         public void FocusNear(int camNum)
         {
             _cameras[camNum - 1].OnAbsMove = false;
-            string[] msg = Commands.ec(AwCommands.CamFocusNear);
+            string[] msg = Commands.getMessage(AwCommands.CamFocusNear);
             msg[3] = "81";
             OnLog(String.Format("Cam {0} {1}", camNum, AwCommands.CamFocusNear), LogMessageType.Tx);
             
@@ -547,7 +547,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         public void FocusFar(int camNum)
         {
             _cameras[camNum - 1].OnAbsMove = false;
-            string[] msg = Commands.ec(AwCommands.CamFocusFar);
+            string[] msg = Commands.getMessage(AwCommands.CamFocusFar);
             msg[3] = "95";
             OnLog(String.Format("Cam {0} {1}", camNum, AwCommands.CamFocusFar), LogMessageType.Tx);
             SendCommand(camNum, msg, false);
@@ -640,7 +640,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             else
                 _cameras[camNum - 1].CheckZoom = false;
             _cameras[camNum - 1].Zoom = level;
-            string[] msg = Commands.ec( AwCommands.CamZoomDirect);
+            string[] msg = Commands.getMessage( AwCommands.CamZoomDirect);
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamZoomDirect, level), LogMessageType.Tx);
             SendChangeZoomCommand(camNum, msg, true, level);
         }
@@ -686,7 +686,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             }
 
 
-            string[] msg = Commands.ec(AwCommands.CamZoomTeleV);
+            string[] msg = Commands.getMessage(AwCommands.CamZoomTeleV);
             // zoomSpeed 0..7 maps to 50..99 using integer division. For example, 7 gives 50 +
             // 693/7/2 = 50 + 49 = 99, which is sent as "99".
             msg[3] = (50+zoomSpeed*99/7/2).ToString("00");
@@ -719,7 +719,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             }
 
 
-            string[] msg = Commands.ec(AwCommands.CamZoomTeleV);
+            string[] msg = Commands.getMessage(AwCommands.CamZoomTeleV);
             msg[3] = (50 + speed * 99 / 7 / 2).ToString("00");
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamZoomTeleV, speed), LogMessageType.Tx);
 
@@ -734,7 +734,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             }
 
 
-            string[] msg = Commands.ec(AwCommands.CamZoomWideV);
+            string[] msg = Commands.getMessage(AwCommands.CamZoomWideV);
             msg[3] = ((int)(50.5 - zoomSpeed * 99 / 7 / 2)).ToString("00");
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamZoomWideV, zoomSpeed), LogMessageType.Tx);
 
@@ -750,7 +750,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             }
 
 
-            string[] msg = Commands.ec(AwCommands.CamZoomWideV);
+            string[] msg = Commands.getMessage(AwCommands.CamZoomWideV);
             msg[3] = ((int)(50.5 - speed * 99 / 7 / 2)).ToString("00");
             OnLog(String.Format("Cam {0} Set {1} = {2}", camNum, AwCommands.CamZoomWideV, speed), LogMessageType.Tx);
 
@@ -817,7 +817,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
             int gx, gy;
 
-            string[] msg = Commands.ec(AwCommands.CamPTDAbsPos);
+            string[] msg = Commands.getMessage(AwCommands.CamPTDAbsPos);
             int minSpeed;
             
             // The average of the two speeds is scaled from 1..24 to 0..29. For example, 24 gives
@@ -939,7 +939,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             AwCommands srgCommand = cameraCommand(dir);
             if (srgCommand == AwCommands.CamPTDHome)
                 return;
-            string[] msg = Commands.ec(srgCommand);
+            string[] msg = Commands.getMessage(srgCommand);
             msg[3] = newSpeed(msg[3], (1 - ((float)panSpeed / 24)));
             msg[4] = newSpeed(msg[4], (1 - ((float)tiltSpeed / 24)));
             OnLog(String.Format("Cam {0} {1} panSpeed {2} tiltSpeed {3}", camNum, srgCommand, panSpeed, tiltSpeed), LogMessageType.Tx);
@@ -952,7 +952,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             AwCommands srgCommand = cameraCommand(dir);
             if (srgCommand == AwCommands.CamPTDHome)
                 return;
-            string[] msg = Commands.ec(srgCommand);
+            string[] msg = Commands.getMessage(srgCommand);
             msg[3] = newSpeed(msg[3], (1 - ((float)panSlowSpeed / 24)));
             msg[4] = newSpeed(msg[4], (1 - ((float)tiltSlowSpeed / 24)));
             OnLog(String.Format("Cam {0} {1} panSpeed {2} tiltSpeed {3}", camNum, srgCommand, panSlowSpeed, tiltSlowSpeed), LogMessageType.Tx);
@@ -965,7 +965,7 @@ namespace Elrofen.Cameras.Web.AwDriver
             AwCommands srgCommand = cameraCommand(dir);
             if (srgCommand == AwCommands.CamPTDHome)
                 return;
-            string[] msg = Commands.ec(srgCommand);
+            string[] msg = Commands.getMessage(srgCommand);
             msg[3] = newSpeed(msg[3], (2 - ((fastestPanSpeed / 24f) + (speed / 10f))));
             msg[4] = newSpeed(msg[4], (2 - ((fastestTiltSpeed / 24f) + (speed / 10f))));
             SendCommand(camNum, msg, false);
@@ -977,8 +977,8 @@ namespace Elrofen.Cameras.Web.AwDriver
             // Order matters here. The reset is sent without waiting, then the camera is
             // power-cycled, and each power command waits for completion.
             SendCommandQuiet(camNum, AwCommands.CamPTDReset);
-            SendCommand(camNum, Commands.ec(AwCommands.CamPowerOff), true);
-            SendCommand(camNum, Commands.ec(AwCommands.CamPowerOn), true);
+            SendCommand(camNum, Commands.getMessage(AwCommands.CamPowerOff), true);
+            SendCommand(camNum, Commands.getMessage(AwCommands.CamPowerOn), true);
         }
         public void MoveStop(int camNum)
         {
@@ -1010,7 +1010,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         public void RecallPreset(int camNum, int preset)
         {
             _cameras[camNum - 1].OnAbsMove = false;
-            string[] msg = Commands.ec(AwCommands.CamPresetRecall);
+            string[] msg = Commands.getMessage(AwCommands.CamPresetRecall);
             // AW presets are two decimal digits, 00 to 99.
             msg[3] = preset.ToString("00");
             SendCommand(camNum, msg, false);
@@ -1033,7 +1033,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
         public void setShutter(int camNum, int shutter)
         {
-            string[] msg = Commands.ec(AwCommands.CamShutterDirect);
+            string[] msg = Commands.getMessage(AwCommands.CamShutterDirect);
             msg[3] = shutter.ToString("X");
             SendCommand(camNum, msg, false);
         }

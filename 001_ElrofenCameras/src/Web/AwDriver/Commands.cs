@@ -61,13 +61,13 @@ namespace Elrofen.Cameras.Web.AwDriver
             return new[] { cmd, "1", cmd.Replace("%23", "") }.Concat(param).ToArray();
         }
 
-        public static string[] ec(AwCommands cmd)
+        public static string[] getMessage(AwCommands cmd)
         {
             string[] c = commands[cmd];
             return message(c[0], c.Skip(1));
         }
 
-        public static string[] ed(CameraInquiryCodeExtended inq)
+        public static string[] getInqMsg(CameraInquiryCodeExtended inq)
         {
             return message(inquiries[inq], new string[0]);
         }
