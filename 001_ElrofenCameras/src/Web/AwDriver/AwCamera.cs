@@ -498,10 +498,10 @@ namespace Elrofen.Cameras.Web.AwDriver
 
                 string responseText;
 
-                int PanSpeed;
-                int TiltSpeed;
-                ushort ZoomSpeed;
-                ushort FocusSpeed;
+                int panPosition;
+                int tiltPosition;
+                ushort zoomPosition;
+                ushort focusPosition;
 
                 // Read the first message send by the client
                 Byte[] bytes = new Byte[556];
@@ -525,8 +525,8 @@ namespace Elrofen.Cameras.Web.AwDriver
                             _trailBackReceived = true;
                             // Group 1 is the value after "Content-Length: ", and it is logged as
                             // it is.
-                            string transmittingIP = TrailingMatches.Groups[1].Value;
-                            OnLog(string.Format("TrailBackReceived opens up Camera #{0} at IP {1} for messaging (trail said {2}).", _camNum, ((IPEndPoint)tcpClient.Client.RemoteEndPoint).Address, transmittingIP), LogMessageType.Rx);
+                            string contentLength = TrailingMatches.Groups[1].Value;
+                            OnLog(string.Format("TrailBackReceived opens up Camera #{0} at IP {1} for messaging (trail said {2}).", _camNum, ((IPEndPoint)tcpClient.Client.RemoteEndPoint).Address, contentLength), LogMessageType.Rx);
                         }
                     }
 
@@ -540,25 +540,25 @@ namespace Elrofen.Cameras.Web.AwDriver
                         // Content-Length line.
                         responseText = Matches.Groups[2].Value; //Extract Text Message 
 
-                        PanSpeed = 0;
-                        TiltSpeed = 0;
-                        ZoomSpeed = 0;
-                        FocusSpeed = 0;
+                        panPosition = 0;
+                        tiltPosition = 0;
+                        zoomPosition = 0;
+                        focusPosition = 0;
                         if (responseText.StartsWith(@"OSE:02"))//PTZF PT Pos
                         {
                             // example: OSE:02XXXXYYYY
 
-                            PanSpeed = Int32.Parse(responseText.Substring(6, 4), System.Globalization.NumberStyles.HexNumber);
+                            panPosition = Int32.Parse(responseText.Substring(6, 4), System.Globalization.NumberStyles.HexNumber);
 
-                            TiltSpeed = Int32.Parse(responseText.Substring(10, 4), System.Globalization.NumberStyles.HexNumber);
+                            tiltPosition = Int32.Parse(responseText.Substring(10, 4), System.Globalization.NumberStyles.HexNumber);
                             if (OnAbsMove)
                             {
                                 // During an absolute move, the report is only compared with the
                                 // target held in Xpos/Ypos, within ±1. For example, target 0x8000
                                 // accepts 0x7FFF to 0x8001. Otherwise the report becomes the
                                 // stored position.
-                                if (Xpos - 1 <= PanSpeed && Xpos + 1 >= PanSpeed
-                                    && Ypos - 1 <= TiltSpeed && Ypos + 1 >= TiltSpeed)
+                                if (Xpos - 1 <= panPosition && Xpos + 1 >= panPosition
+                                    && Ypos - 1 <= tiltPosition && Ypos + 1 >= tiltPosition)
                                 {
                                     CheckPosition = true;
                                 }
@@ -568,29 +568,29 @@ namespace Elrofen.Cameras.Web.AwDriver
                             }
                             else
                             {
-                                Xpos = PanSpeed;
-                                Ypos = TiltSpeed;
+                                Xpos = panPosition;
+                                Ypos = tiltPosition;
                                 CheckPosition = false;
                             }
                         }
                         else if (responseText.StartsWith(@"OSE:03"))//PTZF Zoom Focus
                         {
-                            ZoomSpeed = UInt16.Parse(responseText.Substring(6, 3), System.Globalization.NumberStyles.HexNumber);
-                            FocusSpeed = UInt16.Parse(responseText.Substring(9, 3), System.Globalization.NumberStyles.HexNumber);
+                            zoomPosition = UInt16.Parse(responseText.Substring(6, 3), System.Globalization.NumberStyles.HexNumber);
+                            focusPosition = UInt16.Parse(responseText.Substring(9, 3), System.Globalization.NumberStyles.HexNumber);
                             if (OnAbsMove)
                             {
                                 // Zoom counts as reached within ±1 of the target in Zoom.
-                                CheckZoom = ((Zoom - 1) > ZoomSpeed || (Zoom + 1) < ZoomSpeed) ? false : true;
+                                CheckZoom = ((Zoom - 1) > zoomPosition || (Zoom + 1) < zoomPosition) ? false : true;
                                 // In auto focus mode, focus always counts as reached, whatever
                                 // value is reported.
-                                CheckFocus = ((Focus - 1) > FocusSpeed || (Focus + 1) < FocusSpeed) && FocusMode != Elrofen.Cameras.FocusMode.Auto ? false : true;
+                                CheckFocus = ((Focus - 1) > focusPosition || (Focus + 1) < focusPosition) && FocusMode != Elrofen.Cameras.FocusMode.Auto ? false : true;
                             }
                             else
                             {
 
-                                Zoom = ZoomSpeed;
+                                Zoom = zoomPosition;
                                 CheckZoom = false;
-                                Focus = FocusSpeed;
+                                Focus = focusPosition;
                                 CheckFocus = false;
                             }
                         }
@@ -809,17 +809,17 @@ namespace Elrofen.Cameras.Web.AwDriver
         /// <param name="retries">Number of non-reception retries.</param>
         public string[] SendRequest(string[] msg, bool wait, int retries)
         {
-            string test = _cmdURI + "?cmd=" + msg?[0] + CalcParam(msg) + "&res=" + msg?[1] + "&cam=";
+            string request = _cmdURI + "?cmd=" + msg?[0] + CalcParam(msg) + "&res=" + msg?[1] + "&cam=";
             // Slot 0 stays "False" unless an OK reply body is read. Slot 1 always holds the
             // request path.
-            string[] response = { "False", test };
+            string[] response = { "False", request };
             if (!CheckForReconnect()) { return response; }
 
             try
             {
-                OnLog(string.Format("Sending Request to Camera #{0} {1}.", _camNum, test), LogMessageType.Tx);
+                OnLog(string.Format("Sending Request to Camera #{0} {1}.", _camNum, request), LogMessageType.Tx);
 
-                Task<System.Net.Http.HttpResponseMessage> result = _httpClient.GetAsync(test);
+                Task<System.Net.Http.HttpResponseMessage> result = _httpClient.GetAsync(request);
 
                 if (wait)
                 {
@@ -839,7 +839,7 @@ namespace Elrofen.Cameras.Web.AwDriver
 
                 if (retries > 0)
                 {
-                    OnLog(string.Format("Camera #{0} failed to transmit, retrying ({1}) msg {2}", _camNum, retries, test), LogMessageType.RxError);
+                    OnLog(string.Format("Camera #{0} failed to transmit, retrying ({1}) msg {2}", _camNum, retries, request), LogMessageType.RxError);
                     // A retry rebuilds the same request and runs the reconnect test again.
                     return SendRequest(msg, wait, retries - 1);
                 }
