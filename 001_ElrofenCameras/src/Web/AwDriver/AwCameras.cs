@@ -263,9 +263,9 @@ namespace Elrofen.Cameras.Web.AwDriver
 
 
                  
-                // The result is Auto only when both the iris mode and the gain mode have byte
-                // value 0. Any mix is reported as Manual.
-                _cameras[CamNum - 1].ExposureMode = ((byte)irisMode == 0 && (byte)gainMode == 0) ? AEMode.Auto : AEMode.Manual;
+                // The result is Auto only when both the iris mode and the gain mode are Auto.
+                // Any mix is reported as Manual.
+                _cameras[CamNum - 1].ExposureMode = (irisMode == AEMode.Auto && gainMode == AEMode.Auto) ? AEMode.Auto : AEMode.Manual;
 
                 OnLog(String.Format("Cam {0} Autoxposure manual = {1}", CamNum, _cameras[CamNum - 1].ExposureMode), LogMessageType.Rx);
 
@@ -377,7 +377,7 @@ namespace Elrofen.Cameras.Web.AwDriver
         {
             int x = ((level - ss) * (te - ts));
             double a = (double)x / (se - ss);
-            double c = (double)a + ts;
+            double c = a + ts;
             return (ushort)c;
         }
 
@@ -389,7 +389,7 @@ namespace Elrofen.Cameras.Web.AwDriver
                 string[] msg = Commands.getMessage(AwCommands.CamGainDirect);
 
                 
-                msg[3] = ((byte)mode == 0 ? "584" : "160");
+                msg[3] = (mode == AEMode.Auto ? "584" : "160");
 
                 
 
@@ -397,9 +397,9 @@ namespace Elrofen.Cameras.Web.AwDriver
 
                 msg = Commands.getMessage(AwCommands.CamAEIris);
 
-                // The iris-mode value here is chosen by the same byte-0 test as the gain value
+                // The iris-mode value here is chosen by the same Auto test as the gain value
                 // above. Both commands are sent so that iris and gain always switch together.
-                msg[3] = ((byte)mode == 0 ? "3151" : "3159");
+                msg[3] = (mode == AEMode.Auto ? "3151" : "3159");
 
                 SendCommand(camNum, msg, false);
 
@@ -574,9 +574,9 @@ namespace Elrofen.Cameras.Web.AwDriver
             }
             // The first four characters are skipped, the rest is parsed as hexadecimal, and the +8
             // transmit offset is removed. A raw value below 8 would wrap in the ushort cast.
-            ushort a = (ushort)(ushort.Parse(msgRes[0].Substring(4), System.Globalization.NumberStyles.HexNumber) - 8);
-            OnLog(String.Format("Cam {0} recv Gain level - {1}", camNum, a), LogMessageType.Rx);
-            return a;
+            ushort gain = (ushort)(ushort.Parse(msgRes[0].Substring(4), System.Globalization.NumberStyles.HexNumber) - 8);
+            OnLog(String.Format("Cam {0} recv Gain level - {1}", camNum, gain), LogMessageType.Rx);
+            return gain;
 
         }
         public ushort getIris(int camNum)
@@ -589,9 +589,9 @@ namespace Elrofen.Cameras.Web.AwDriver
             }
             // Unlike focus and zoom, the iris reply is parsed as decimal after skipping two
             // characters.
-            ushort a = ushort.Parse(msgRes[0].Substring(2));
-            OnLog(String.Format("Cam {0} recv Iris level to - {1}", camNum, a), LogMessageType.Rx);
-            return a;
+            ushort iris = ushort.Parse(msgRes[0].Substring(2));
+            OnLog(String.Format("Cam {0} recv Iris level to - {1}", camNum, iris), LogMessageType.Rx);
+            return iris;
 
         }
         public ushort getRampCurveInqCanon(int camNum)
@@ -815,10 +815,10 @@ namespace Elrofen.Cameras.Web.AwDriver
         {
             _cameras[camNum-1].OnAbsMove = true;
 
-            int gx, gy;
+            int panGoal, tiltGoal;
 
             string[] msg = Commands.getMessage(AwCommands.CamPTDAbsPos);
-            int minSpeed;
+            int maxPosition;
             
             // The average of the two speeds is scaled from 1..24 to 0..29. For example, 24 gives
             // 24*30/24 - 1 = 29 ("1d") and 9 gives 11 - 1 = 10. msg[6] is 2 only for scaled speeds
@@ -841,40 +841,40 @@ namespace Elrofen.Cameras.Web.AwDriver
 
 
 
-            minSpeed = 0xFFFF;
+            maxPosition = 0xFFFF;
 
             // Negative positions are encoded as 0xFFFF minus the magnitude. For example, -100
             // becomes 65435. Positive values are sent unchanged.
             if (panVal < 0)
             {
-                gx = minSpeed - Math.Abs(panVal);
+                panGoal = maxPosition - Math.Abs(panVal);
             }
             else
             {
-                gx = panVal;
+                panGoal = panVal;
             }
 
             if (tiltVal < 0)
             {
-                gy = minSpeed - Math.Abs(tiltVal);
+                tiltGoal = maxPosition - Math.Abs(tiltVal);
             }
             else
             {
-                gy = tiltVal;
+                tiltGoal = tiltVal;
             }
 
             // A stored position of (0,0) is treated as unknown, so the move is counted as already
             // checked.
-            if ((_cameras[camNum-1].Xpos == gx && _cameras[camNum-1].Ypos == gy) || (_cameras[camNum-1].Xpos == 0 && _cameras[camNum-1].Ypos == 0))
+            if ((_cameras[camNum-1].Xpos == panGoal && _cameras[camNum-1].Ypos == tiltGoal) || (_cameras[camNum-1].Xpos == 0 && _cameras[camNum-1].Ypos == 0))
                 _cameras[camNum-1].CheckPosition = true;
             else
                 _cameras[camNum-1].CheckPosition = false;
-            _cameras[camNum-1].Xpos = gx;
-            _cameras[camNum-1].Ypos = gy;
+            _cameras[camNum-1].Xpos = panGoal;
+            _cameras[camNum-1].Ypos = tiltGoal;
 
             OnLog(String.Format("Cam {0} Set {1} pan = {2} tilt = {3} panSpeed {4} tiltSpeed {5}", new object[]{ camNum, AwCommands.CamPTDAbsPos, panVal, tiltVal, panSpeed, tiltSpeed }), LogMessageType.Tx);
 
-            SendChangePositionCommand(camNum, msg, true, gx, gy);
+            SendChangePositionCommand(camNum, msg, true, panGoal, tiltGoal);
         }
 
         public void Move(int camNum, MoveDirection dir, byte panSpeed, byte tiltSpeed)
@@ -890,12 +890,12 @@ namespace Elrofen.Cameras.Web.AwDriver
             Move(camNum, dir);
         }
 
-        private AwCommands cameraCommand(MoveDirection msg)
+        private AwCommands cameraCommand(MoveDirection dir)
         {
             // CamPTDHome is used as the "no mapping" marker. The Move methods return without
             // sending anything when they get it back.
             AwCommands command = AwCommands.CamPTDHome;
-            switch (msg)
+            switch (dir)
             {
                 case MoveDirection.Stop:
                     command = AwCommands.CamPTDStop;
@@ -928,44 +928,44 @@ namespace Elrofen.Cameras.Web.AwDriver
             return command;
         }
 
-        private string newSpeed(string d, float coef)
+        private string newSpeed(string speed, float coef)
         {
-            float firstDomin = float.Parse(d);
-            return (firstDomin - ((firstDomin - 50) * coef)).ToString("00");
+            float current = float.Parse(speed);
+            return (current - ((current - 50) * coef)).ToString("00");
         }
         public void Move(int camNum, MoveDirection dir)
         {
             _cameras[camNum-1].OnAbsMove = false;
-            AwCommands srgCommand = cameraCommand(dir);
-            if (srgCommand == AwCommands.CamPTDHome)
+            AwCommands moveCommand = cameraCommand(dir);
+            if (moveCommand == AwCommands.CamPTDHome)
                 return;
-            string[] msg = Commands.getMessage(srgCommand);
+            string[] msg = Commands.getMessage(moveCommand);
             msg[3] = newSpeed(msg[3], (1 - ((float)panSpeed / 24)));
             msg[4] = newSpeed(msg[4], (1 - ((float)tiltSpeed / 24)));
-            OnLog(String.Format("Cam {0} {1} panSpeed {2} tiltSpeed {3}", camNum, srgCommand, panSpeed, tiltSpeed), LogMessageType.Tx);
+            OnLog(String.Format("Cam {0} {1} panSpeed {2} tiltSpeed {3}", camNum, moveCommand, panSpeed, tiltSpeed), LogMessageType.Tx);
             SendCommand(camNum, msg, false);
         }
 
         public void MoveSlowly(int camNum, MoveDirection dir)
         {
             _cameras[camNum-1].OnAbsMove = false;
-            AwCommands srgCommand = cameraCommand(dir);
-            if (srgCommand == AwCommands.CamPTDHome)
+            AwCommands moveCommand = cameraCommand(dir);
+            if (moveCommand == AwCommands.CamPTDHome)
                 return;
-            string[] msg = Commands.getMessage(srgCommand);
+            string[] msg = Commands.getMessage(moveCommand);
             msg[3] = newSpeed(msg[3], (1 - ((float)panSlowSpeed / 24)));
             msg[4] = newSpeed(msg[4], (1 - ((float)tiltSlowSpeed / 24)));
-            OnLog(String.Format("Cam {0} {1} panSpeed {2} tiltSpeed {3}", camNum, srgCommand, panSlowSpeed, tiltSlowSpeed), LogMessageType.Tx);
+            OnLog(String.Format("Cam {0} {1} panSpeed {2} tiltSpeed {3}", camNum, moveCommand, panSlowSpeed, tiltSlowSpeed), LogMessageType.Tx);
             SendCommand(camNum, msg, false);
         }
 
         public void MoveWithSpeed(int camNum, MoveDirection dir, int speed)
         {
             _cameras[camNum-1].OnAbsMove = false;
-            AwCommands srgCommand = cameraCommand(dir);
-            if (srgCommand == AwCommands.CamPTDHome)
+            AwCommands moveCommand = cameraCommand(dir);
+            if (moveCommand == AwCommands.CamPTDHome)
                 return;
-            string[] msg = Commands.getMessage(srgCommand);
+            string[] msg = Commands.getMessage(moveCommand);
             msg[3] = newSpeed(msg[3], (2 - ((fastestPanSpeed / 24f) + (speed / 10f))));
             msg[4] = newSpeed(msg[4], (2 - ((fastestTiltSpeed / 24f) + (speed / 10f))));
             SendCommand(camNum, msg, false);
