@@ -8,7 +8,7 @@ internal interface ISwitcher
     event SwitchLogHandler Log;
     event SwitchInputHandler InputChanged;
 
-    void Open(bool p0);
+    void Open(bool reconnect);
     void Close();
     /// <summary>
     /// Both properties are read-write, so callers can set them as well as read them.
@@ -19,10 +19,10 @@ internal interface ISwitcher
     int Index2 { get; set; }
     int GetVideoHeight();
     int GetVideoWidth();
-    void SetBlack(bool p0);
+    void SetBlack(bool black);
     /// <summary>
     /// This property is write-only, so the current state cannot be read back here.
     /// </summary>
     bool DSK1OnAir { set; }
-    void UploadMedia(byte[] p0);
+    void UploadMedia(byte[] frameBuffer);
 }

@@ -26,7 +26,7 @@ namespace Elrofen.Cameras
         private NewTek.NDI.Router router;
         private NewTek.NDI.Finder finder;
         int AddedWithoutChanging = 0;
-        public void Open(bool ShowCliff = false)
+        public void Open(bool reconnect = false)
         {
             // Initialization must succeed before any Router or Finder is created. A failure is
             // reported as an exception, never through Log.
