@@ -79,7 +79,7 @@ namespace Elrofen.Cameras.UI
             }
         }
 
-        bool isJoystickFree = true;
+        bool isSnapping = true;
 
         /// <summary>
         /// Setting this to false switches on snapping and shows the sixteen markers; true hides
@@ -89,12 +89,12 @@ namespace Elrofen.Cameras.UI
         {
             get
             {
-                return !isJoystickFree;
+                return !isSnapping;
             }
             set
             {
-                isJoystickFree = !value;
-                if (isJoystickFree)
+                isSnapping = !value;
+                if (isSnapping)
                 {
                     this.directionMarker1.Visibility = Visibility.Visible;
                     this.directionMarker2.Visibility = Visibility.Visible;
@@ -497,7 +497,6 @@ namespace Elrofen.Cameras.UI
             // fast ring over the slow ring in snapping mode.
             double speedPersent = (distance * 100) / (radius / 2 - dragCircle.Width / 2);  // calculate % from total available range to get speed value
             Console.WriteLine(Af.gj(-1211942075) + _speed.ToString());
-            Window win = Window.GetWindow(this);
 
             // Sin(45°) equals cos(45°), about 0.7071; it splits a ring radius into equal X and Y
             // parts for the diagonal snap positions.
@@ -509,10 +508,10 @@ namespace Elrofen.Cameras.UI
             // no branch and moveDirection keeps its previous value.
             if (angle > 360 - 22.5 || angle < 22.5)
             {
-                // isJoystickFree is true when FreeJoystick was set to false, i.e. in snapping
+                // isSnapping is true when FreeJoystick was set to false, i.e. in snapping
                 // mode; otherwise the knob stays where the drag put it and only direction and raw
                 // speed are reported.
-                if (isJoystickFree)
+                if (isSnapping)
                 {
 
                     if (speedPersent > SpeedMargin)
@@ -536,7 +535,7 @@ namespace Elrofen.Cameras.UI
             else if ((angle > 22.5) && (angle < 67.5))
             {
 
-                if (isJoystickFree)
+                if (isSnapping)
                 {
 
                     if (speedPersent > SpeedMargin)
@@ -558,7 +557,7 @@ namespace Elrofen.Cameras.UI
             }
             else if ((angle > 67.5) && (angle < 112.5))
             {
-                if (isJoystickFree)
+                if (isSnapping)
                 {
 
                     if (speedPersent > SpeedMargin)
@@ -581,7 +580,7 @@ namespace Elrofen.Cameras.UI
             else if ((angle > 112.5) && (angle < 157.5))
             {
 
-                if (isJoystickFree)
+                if (isSnapping)
                 {
 
                     if (speedPersent > SpeedMargin)
@@ -602,7 +601,7 @@ namespace Elrofen.Cameras.UI
             }
             else if ((angle > 157.5) && (angle < 202.5))
             {
-                if (isJoystickFree)
+                if (isSnapping)
                 {
 
                     if (speedPersent > SpeedMargin)
@@ -623,7 +622,7 @@ namespace Elrofen.Cameras.UI
             }
             else if ((angle > 202.5) && (angle < 247.5))
             {
-                if (isJoystickFree)
+                if (isSnapping)
                 {
 
                     if (speedPersent > SpeedMargin)
@@ -644,7 +643,7 @@ namespace Elrofen.Cameras.UI
             }
             else if ((angle > 247.5) && (angle < 292.5))
             {
-                if (isJoystickFree)
+                if (isSnapping)
                 {
 
                     if (speedPersent > SpeedMargin)
@@ -666,7 +665,7 @@ namespace Elrofen.Cameras.UI
             else if ((angle > 292.5) && (angle < 337.5))
             {
 
-                if (isJoystickFree)
+                if (isSnapping)
                 {
 
                     if (speedPersent > SpeedMargin)
@@ -733,7 +732,7 @@ namespace Elrofen.Cameras.UI
                     distance = Math.Sqrt(Math.Pow(dx, 2) + Math.Pow(dy, 2)); // distance from joystick center to drag center
                     Console.WriteLine((dx.ToString() + Af.gj(-1211925096) + dy.ToString()));
                     double angle = getAngelBetweenPoints(dx, dy);
-                    double angerToPi = angle * Math.PI / 180;
+                    double angleInRadians = angle * Math.PI / 180;
 
                     //check if drag overlaps outer circle
                     if ((distance < radius / 2 - dragCircle.Width / 2))
@@ -750,8 +749,8 @@ namespace Elrofen.Cameras.UI
                         distance = radius / 2 - dragCircle.Width / 2;
                         // With the angle measured clockwise from up, sin gives X and −cos gives Y
                         // in screen coordinates.
-                        double movey = -(Math.Cos(angerToPi) * ((radius / 2 - dragCircle.Width / 2)));
-                        double movex = Math.Sin(angerToPi) * ((radius / 2 - dragCircle.Width / 2));
+                        double movey = -(Math.Cos(angleInRadians) * ((radius / 2 - dragCircle.Width / 2)));
+                        double movex = Math.Sin(angleInRadians) * ((radius / 2 - dragCircle.Width / 2));
 
                         Point newpos = new Point(movex, movey);
                         trTransformDrag.X = movex;
@@ -790,7 +789,7 @@ namespace Elrofen.Cameras.UI
                     // distance corrected by the point where the puppet was grabbed
                     distance = Math.Sqrt(Math.Pow(dx - _dragStartToCircleCenter.X, 2) + Math.Pow(dy - _dragStartToCircleCenter.Y, 2));
                     double angle = getAngelBetweenPoints(dx, dy);
-                    double angerToPi = angle * Math.PI / 180;
+                    double angleInRadians = angle * Math.PI / 180;
 
                     //check if drag overlaps outer circle
                     if (distance < radius / 2 - dragCircle.Width / 2)
@@ -804,8 +803,8 @@ namespace Elrofen.Cameras.UI
                     else
                     {
                         distance = radius / 2 - dragCircle.Width / 2;
-                        double movey = Math.Cos(angerToPi) * (radius / 2 - dragCircle.Width / 2);
-                        double movex = Math.Sin(angerToPi) * (radius / 2 - dragCircle.Width / 2);
+                        double movey = Math.Cos(angleInRadians) * (radius / 2 - dragCircle.Width / 2);
+                        double movex = Math.Sin(angleInRadians) * (radius / 2 - dragCircle.Width / 2);
                         // The rim point is turned back into window coordinates plus the grab
                         // offset, so the same incremental update below lands the knob on the rim.
                         movex = movex + position.X + radius / 2 + _dragStartToCircleCenter.X;
