@@ -155,7 +155,7 @@ namespace Elrofen.Cameras.UI
 
         #endregion
 
-        private void ZoomRectangle_MouseLeftButtonDown(object writer, MouseButtonEventArgs e)
+        private void ZoomRectangle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if(_isZoomEnabled)
             {
@@ -166,7 +166,7 @@ namespace Elrofen.Cameras.UI
                     ZoomEventArgs args = new ZoomEventArgs(_newVirtJoystickZoomSpeed); OnZoomStickMouseLeftDownButtonPressed(this, args);
                 }
 
-                FrameworkElement fe = writer as FrameworkElement;
+                FrameworkElement fe = sender as FrameworkElement;
                 _firstMousePos = e.GetPosition(null);
                 _Yposition = e.GetPosition(fe).Y;
                 _Yposition = _Yposition - ZoomRectangle.Height / 2;
@@ -178,7 +178,7 @@ namespace Elrofen.Cameras.UI
             }
         }
 
-        private void ZoomRectangle_MouseMove(object writer, MouseEventArgs c)
+        private void ZoomRectangle_MouseMove(object sender, MouseEventArgs e)
         {
             if (_isZoomEnabled)
                 if (_mouseCaptured == true)
@@ -188,7 +188,7 @@ namespace Elrofen.Cameras.UI
                     Point transformRectangleInWindow = Checkbox.TransformToAncestor(parentWindow).Transform(new Point(0, 0));
                     double transformRectangleRelativeHeight = Checkbox.ActualHeight;
 
-                    _currMousePos = c.GetPosition(null);
+                    _currMousePos = e.GetPosition(null);
 
                     double yPosition = (_currMousePos.Y - _Yposition) - transformRectangleInWindow.Y - ZoomRectangle.Height / 2;
                     Console.WriteLine("_Yposition " + yPosition.ToString());
