@@ -80,7 +80,7 @@ namespace Elrofen.Cameras
 
         int _switchport;
         switcherType _switcher;
-        string[] _nidaddresses; //set if switcher using NDI protocol
+        string[] _ndiAddresses; //set if switcher using NDI protocol
         string _ATEMaddress;
         bool _ATEMcutTransistion;
         int _ATEMmixRate;
@@ -89,13 +89,13 @@ namespace Elrofen.Cameras
         CameraType camType;
         bool atem8Input;
 
-        public CameraControl(int viscaPort, int switchPort, int camtimeout, switcherType switchertype, CameraType camMode, string captureCardName, bool useOsprey, string ATEMaddress, bool cutTransisition, int mixRate, bool ATEMPreviewOn, bool switcherOn, IPAddress[] ips, bool ATEMoverlay, bool atem8input = false, string[] nidAdresses = null, bool logAllData = false)
+        public CameraControl(int viscaPort, int switchPort, int camtimeout, switcherType switchertype, CameraType camMode, string captureCardName, bool useOsprey, string ATEMaddress, bool cutTransisition, int mixRate, bool ATEMPreviewOn, bool switcherOn, IPAddress[] ips, bool ATEMoverlay, bool atem8input = false, string[] ndiAddresses = null, bool logAllData = false)
         {
             try
             {
                 _switcherEnabled = switcherOn;
                 _switcher = switchertype;
-                _nidaddresses = nidAdresses;
+                _ndiAddresses = ndiAddresses;
                 _switchport = switchPort;
                 _ATEMaddress = ATEMaddress;
                 _ATEMcutTransistion = cutTransisition;
@@ -400,7 +400,7 @@ namespace Elrofen.Cameras
                 }
                 else if(_switcher == switcherType.NDI)
                 {
-                        Switcher = new NDISourceSwitcher(_nidaddresses);
+                        Switcher = new NDISourceSwitcher(_ndiAddresses);
                 }
                 else
                 {
@@ -655,14 +655,14 @@ namespace Elrofen.Cameras
                 ViscaDriver.setShutter(SelectCamera, value);
             }
         }
-        public void setWBMode(CameraWhiteBalance msg)
+        public void setWBMode(CameraWhiteBalance mode)
         {
-            ViscaDriver.setWBMode(SelectCamera, msg);
+            ViscaDriver.setWBMode(SelectCamera, mode);
         }
 
-        public void setGammaMode(CameraGamma msg)
+        public void setGammaMode(CameraGamma mode)
         {
-            ViscaDriver.setGammaMode(SelectCamera, msg);
+            ViscaDriver.setGammaMode(SelectCamera, mode);
         }
 
         public void setMenuDisplayOn()
