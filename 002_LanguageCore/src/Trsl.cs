@@ -311,16 +311,16 @@ namespace LanguageCore
             // _rm; InitializeService writes the public fields without it.
             lock(loadLock)
             { 
-                string sKey = null;
+                string sText = null;
 
                 try
                 {
                     // When a key is missing from the chosen culture and all its fallbacks,
                     // GetString returns null and the Replace below throws. The catch then leaves
-                    // sKey null. The same happens while _rm is still unset. For any key the
+                    // sText null. The same happens while _rm is still unset. For any key the
                     // resources lack, the caller receives null rather than the English default,
                     // and InitializeService stores that null over the default.
-                    sKey = _rm.GetString(key);
+                    sText = _rm.GetString(key);
                     // The key is written to the console before the brand swap, whether or not the
                     // lookup then fails.
                     Console.WriteLine("Key [" + key + "] : ");
@@ -329,9 +329,9 @@ namespace LanguageCore
                     // as written if InitializeService never runs. Replace is case-sensitive and
                     // also matches inside longer words. The calls run in this order, so each later
                     // call also sees the output of the earlier ones.
-                    sKey = sKey.Replace("Public-i", "Dalvator");
-                    sKey = sKey.Replace("Elrofen", "T-Cam");
-                    sKey = sKey.Replace("Connect", "Dalvator");
+                    sText = sText.Replace("Public-i", "Dalvator");
+                    sText = sText.Replace("Elrofen", "T-Cam");
+                    sText = sText.Replace("Connect", "Dalvator");
                 }
 
                 catch (Exception except) 
@@ -345,7 +345,7 @@ namespace LanguageCore
                     }
                 }
 
-                return sKey;
+                return sText;
 
             }
 

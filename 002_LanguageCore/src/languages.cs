@@ -16,15 +16,15 @@ namespace LanguageCore
             System.IO.Stream stream = null;
 			try
 			{
-                System.Reflection.Assembly aassembly = System.Reflection.Assembly.GetExecutingAssembly();
-                string[] res = aassembly.GetManifestResourceNames();
+                System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+                string[] res = assembly.GetManifestResourceNames();
                 foreach (string resourceName in res)
                 {
                     Console.WriteLine(resourceName);
                 }
                 // This returns null rather than throwing when the name, namespace prefix included,
                 // matches no embedded resource.
-                stream = aassembly.GetManifestResourceStream("LanguageCore.languages.xml");
+                stream = assembly.GetManifestResourceStream("LanguageCore.languages.xml");
                 if (stream == null)
                 {
                     throw new Exception("Could not locate embedded resource 'languages.xml' in assembly ");
