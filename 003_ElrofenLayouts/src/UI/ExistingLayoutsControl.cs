@@ -323,8 +323,8 @@ namespace Elrofen.Layouts.UI
 				}
 
 				// The counts update even when the picture failed to load.
-				this.txtPresetPostions.Text = room.NumberOfSeats.ToString() as string;
-				this.txtTotalCameras.Text = room.NumCameras.ToString() as string;
+				this.txtPresetPostions.Text = room.NumberOfSeats.ToString();
+				this.txtTotalCameras.Text = room.NumCameras.ToString();
 
 				// Raised only with a room selected, so listeners can rely on RoomIndex being a
 				// valid index.
