@@ -231,7 +231,6 @@ namespace Elrofen.Layouts.UI
 				chkBoxShowCaptions.Checked = value.ShowCaption;
 				_numericSeatWidth.Value = value.SeatsWidth;
 				_numericSeatHeight.Value = value.SeatsHeight;
-				_numericSeatHeight.Value = value.SeatsHeight;
                 chkShowDropShadow.Checked = value.DropShadow;
                 _pictureName = value.PictureName;
 				
