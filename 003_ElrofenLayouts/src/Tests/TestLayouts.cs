@@ -15,7 +15,7 @@ namespace Elrofen.Layouts.Tests
     {
         Layouts.Layouts mylayouts;
         String path = "testLayouts";
-        String path2 = "temp";
+        String tempPath = "temp";
         public TestLayouts()
         {
         }
@@ -28,8 +28,8 @@ namespace Elrofen.Layouts.Tests
             // The folders are relative to the working directory. Clearing all rooms makes every
             // test start with zero rooms, and the count assertions depend on that.
             Directory.CreateDirectory(path);
-            Directory.CreateDirectory(path2);
-            mylayouts = new Layouts.Layouts(path, path2, "Router/TestRoomLayout.xml");
+            Directory.CreateDirectory(tempPath);
+            mylayouts = new Layouts.Layouts(path, tempPath, "Router/TestRoomLayout.xml");
             mylayouts.DeleteAllRooms();
         }
 
@@ -186,7 +186,7 @@ namespace Elrofen.Layouts.Tests
             bool errorthrown = false;
             try
             {
-                mylayouts = new Layouts.Layouts(path, path2, "Router/TestRoomLayout.xml");
+                mylayouts = new Layouts.Layouts(path, tempPath, "Router/TestRoomLayout.xml");
                 // Rooms is read inside the try in case parsing is deferred until it is first
                 // accessed.
                 object rooms = mylayouts.Rooms;
