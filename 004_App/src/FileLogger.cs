@@ -73,10 +73,9 @@ public sealed class FileLogger
 
 	public void LogSynced(string message)
 	{
-		object obj = this.syncRoot;
 		// Holding the lock across the existence check, the create and the append stops concurrent
 		// callers from racing on creating the file. Only the synced path is guarded this way.
-		lock (obj)
+		lock (this.syncRoot)
 		{
 			if (!File.Exists(this.syncedPath))
 			{
