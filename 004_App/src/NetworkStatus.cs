@@ -9,7 +9,7 @@ public sealed class NetworkStatus
     /// </summary>
     public static bool IsConnected()
     {
-        int num;
-        return InternetGetConnectedState(out num, 0);
+        int flags;
+        return InternetGetConnectedState(out flags, 0);
     }
 }

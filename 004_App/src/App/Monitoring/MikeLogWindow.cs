@@ -36,7 +36,7 @@ namespace App.Monitoring
         }
 
         AppendLogHandler myDelegateSetText;
-        SetTextHandler myDelegateSetText2;
+        SetTextHandler myDelegateSetStatus;
 
         string MisConfigPath;
 
@@ -60,7 +60,7 @@ namespace App.Monitoring
             InitializeComponent();
 
             myDelegateSetText = new AppendLogHandler(ThreadSetText);
-            myDelegateSetText2 = new SetTextHandler(ThreadSetStatus);
+            myDelegateSetStatus = new SetTextHandler(ThreadSetStatus);
         }
 
 
@@ -69,7 +69,7 @@ namespace App.Monitoring
             InitializeComponent();
 
             myDelegateSetText = new AppendLogHandler(ThreadSetText);
-            myDelegateSetText2 = new SetTextHandler(ThreadSetStatus);
+            myDelegateSetStatus = new SetTextHandler(ThreadSetStatus);
 
             MisConfigPath = Mis;
             ElrofenConfigPath = ElroFenPath;
@@ -157,7 +157,7 @@ namespace App.Monitoring
 
             if (!this.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.Invoke(myDelegateSetText2, Message);
+                this.Dispatcher.Invoke(myDelegateSetStatus, Message);
             }
             else
             {

@@ -13,22 +13,22 @@ namespace App.Monitoring
         public ScreenCaptionWindow(string device, int _rowHeight, int bgColor, string fontFamily, double fontSize, System.Drawing.FontStyle fontStyle, int fontColor)
         {
             InitializeComponent();
-            foreach (System.Windows.Forms.Screen allScreen in System.Windows.Forms.Screen.AllScreens)
+            foreach (System.Windows.Forms.Screen screen in System.Windows.Forms.Screen.AllScreens)
             {
-                if (allScreen.DeviceName.StartsWith(device))
+                if (screen.DeviceName.StartsWith(device))
                 {
-                    base.Top = allScreen.Bounds.Top;
-                    base.Left = allScreen.Bounds.Left;
-                    base.Width = allScreen.Bounds.Width;
-                    base.Height = allScreen.Bounds.Height;
+                    base.Top = screen.Bounds.Top;
+                    base.Left = screen.Bounds.Left;
+                    base.Width = screen.Bounds.Width;
+                    base.Height = screen.Bounds.Height;
                     break;
                 }
             }
             // The caption row gets a fixed height and the content row takes the rest, so the band
             // stays reserved even while the label is collapsed.
-            contentRow.Height = new GridLength(_rowHeight);
-            messageLabel.Background = getBackgroundColorBrush(bgColor);
-            messageLabel.Foreground = getBackgroundColorBrush(fontColor);
+            captionRow.Height = new GridLength(_rowHeight);
+            messageLabel.Background = getColorBrush(bgColor);
+            messageLabel.Foreground = getColorBrush(fontColor);
             messageLabel.FontFamily = new System.Windows.Media.FontFamily(fontFamily);
             // Only exact single values match here; a combined value such as Bold | Italic hits no
             // case and keeps the label defaults.
@@ -59,10 +59,10 @@ namespace App.Monitoring
         /// Unpacks an ARGB int. For example, -16777216 (0xFF000000) gives A=255, R=G=B=0, which is
         /// opaque black. An alpha byte of 0 gives a transparent brush.
         /// </summary>
-        private System.Windows.Media.SolidColorBrush getBackgroundColorBrush(int color)
+        private System.Windows.Media.SolidColorBrush getColorBrush(int color)
         {
-            System.Drawing.Color _bgColor = System.Drawing.Color.FromArgb(color);
-            return new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(_bgColor.A, _bgColor.R, _bgColor.G, _bgColor.B));
+            System.Drawing.Color drawingColor = System.Drawing.Color.FromArgb(color);
+            return new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(drawingColor.A, drawingColor.R, drawingColor.G, drawingColor.B));
         }
 
         public void SetMessage(string message)
