@@ -100,7 +100,7 @@ public sealed class OverlayCompositor : IVMRImageCompositor9, IDisposable
                     }
                 }
                 device.SetRenderTarget(0, targetSurface);
-                device.StretchRectangle(videoSurface, new RawRectangle?(videoRectangle), targetSurface, new RawRectangle?(targetRectangle), TextureFilter.None);
+                device.StretchRectangle(videoSurface, videoRectangle, targetSurface, targetRectangle, TextureFilter.None);
                 device.BeginScene();
                 sprite.Begin(SpriteFlags.AlphaBlend);
                 // With empty text no bar is drawn, but the frame is still copied.
@@ -110,7 +110,7 @@ public sealed class OverlayCompositor : IVMRImageCompositor9, IDisposable
                     // This puts the bar flush with the bottom. For example, a 480-high video with
                     // a 40-high texture gives Y = 440.
                     overlayPosition.Y = videoRectangle.Bottom - videoRectangle.Top - textureSize.Height;
-                    sprite.Draw(backgroundTexture, rawBackgroundColor, default(RawRectangle?), new RawVector3?(default(RawVector3)), new RawVector3?(new RawVector3((float)overlayPosition.X, (float)overlayPosition.Y, 0f)));
+                    sprite.Draw(backgroundTexture, rawBackgroundColor, null, default(RawVector3), new RawVector3((float)overlayPosition.X, (float)overlayPosition.Y, 0f));
                     // Text is inset 2 pixels from the bar's top-left corner.
                     font.DrawText(sprite, GetOverlayText(), overlayPosition.X + 2, overlayPosition.Y + 2, rawTextColor);
                 }
