@@ -31,8 +31,8 @@ namespace App.Monitoring
             System.Globalization.CultureInfo cultureLanguage = new System.Globalization.CultureInfo(sCulture);
             CultureLabel.Content = cultureLanguage.NativeName;
             NoticeText.Text = string.Format(sLocalizedStringAbount, GetCopyright());
-            string fullAbout = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            VersionLabel.Content = fullAbout.Split('.')[0] + "." + fullAbout.Split('.')[1] + "." + fullAbout.Split('.')[2] + "." + fullAbout.Split('.')[3];
+            string fullVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            VersionLabel.Content = fullVersion.Split('.')[0] + "." + fullVersion.Split('.')[1] + "." + fullVersion.Split('.')[2] + "." + fullVersion.Split('.')[3];
 
             m_bAboutHideable = bHideable;
             PanelOne.Visibility = System.Windows.Visibility.Hidden;
