@@ -122,8 +122,8 @@ namespace Elrofen.Cameras.MikeAutomation {
             try {
                 OnLog(logData ? BitConverter.ToString(a) : "***", MikeMessageType.Tx);
                 socket.Send(a, a.Length, SocketFlags.None);
-            } catch (Exception ex2) {
-                throw new Exception("An Error occured with the Biamp Device\nThe error message: " + ex2.Message);
+            } catch (Exception ex) {
+                throw new Exception("An Error occured with the Biamp Device\nThe error message: " + ex.Message);
             }
         }
 
@@ -192,10 +192,10 @@ namespace Elrofen.Cameras.MikeAutomation {
                         OnLog(recievedMessage, MikeMessageType.Rx);
                         OnLog(string.Empty, MikeMessageType.RxEnd);
                         try {
-                            float[] numArray3;
-                            string[] strArray;
-                            float[] numArray;
-                            int num3;
+                            float[] angles;
+                            string[] fields;
+                            float[] levels;
+                            int loudest;
                             // The device sends this escape prefix when it wants a login. The
                             // password is resent at most five times in a row, and the socket is
                             // closed on the sixth prompt. The count only goes back to zero once a
@@ -221,39 +221,39 @@ namespace Elrofen.Cameras.MikeAutomation {
                                     // comma list that alternates angle, level, angle, level,
                                     // angle, level. A shorter reply throws here and is logged by
                                     // the catch below.
-                                    strArray = recievedMessage.Substring(13, recievedMessage.Length - 16).Split(new char[] { ',' });
-                                    numArray3 = new float[3];
-                                    numArray = new float[3];
-                                    numArray3[0] = float.Parse(strArray[0], CultureInfo.InvariantCulture);
-                                    numArray3[1] = float.Parse(strArray[2], CultureInfo.InvariantCulture);
-                                    numArray3[2] = float.Parse(strArray[4], CultureInfo.InvariantCulture);
-                                    numArray[0] = float.Parse(strArray[1], CultureInfo.InvariantCulture);
-                                    numArray[1] = float.Parse(strArray[3], CultureInfo.InvariantCulture);
-                                    numArray[2] = float.Parse(strArray[5], CultureInfo.InvariantCulture);
+                                    fields = recievedMessage.Substring(13, recievedMessage.Length - 16).Split(new char[] { ',' });
+                                    angles = new float[3];
+                                    levels = new float[3];
+                                    angles[0] = float.Parse(fields[0], CultureInfo.InvariantCulture);
+                                    angles[1] = float.Parse(fields[2], CultureInfo.InvariantCulture);
+                                    angles[2] = float.Parse(fields[4], CultureInfo.InvariantCulture);
+                                    levels[0] = float.Parse(fields[1], CultureInfo.InvariantCulture);
+                                    levels[1] = float.Parse(fields[3], CultureInfo.InvariantCulture);
+                                    levels[2] = float.Parse(fields[5], CultureInfo.InvariantCulture);
                                     // When all three levels sum to zero or less, nobody is taken
                                     // as speaking and the camera is not moved. The poll below is
                                     // still sent, so polling keeps going.
-                                    if ((numArray[0] + numArray[1]) + numArray[2] > 0) {
-                                        num3 = Array.IndexOf(numArray, numArray.Max());
-                                        Console.WriteLine(numArray3[num3]);
+                                    if ((levels[0] + levels[1]) + levels[2] > 0) {
+                                        loudest = Array.IndexOf(levels, levels.Max());
+                                        Console.WriteLine(angles[loudest]);
                                         // The angle of the loudest of the three levels picks the
                                         // preset, one preset per 45 degrees from 1. For example,
                                         // angle 90 gives round(2) + 1 = preset 3, and angle 100
                                         // gives round(2.22) + 1 = 3 as well. Math.Round rounds
                                         // halves to even, so 22.5 gives round(0.5) = 0 and preset
                                         // 1.
-                                        OnMove((int)Math.Round((double)(numArray3[num3] / 45f)) + 1, string.Empty, false);
+                                        OnMove((int)Math.Round((double)(angles[loudest] / 45f)) + 1, string.Empty, false);
                                     }
                                     // This blocks the receive callback thread for a second before
                                     // the next poll, which keeps the device from being polled flat
                                     // out. No more data is read until the callback is set up again
                                     // after this.
                                     Thread.Sleep(1000);
-                                    string str3 = (char)0x1b + "c" + 'D' + 4 + '\n';
-                                    Send(Encoding.ASCII.GetBytes(str3.ToCharArray()));
+                                    string poll = (char)0x1b + "c" + 'D' + 4 + '\n';
+                                    Send(Encoding.ASCII.GetBytes(poll.ToCharArray()));
                                 } else {
-                                    string str4 = (char)0x1b + "c" + 'D' + 4 + '\n';
-                                    Send(Encoding.ASCII.GetBytes(str4.ToCharArray()));
+                                    string poll = (char)0x1b + "c" + 'D' + 4 + '\n';
+                                    Send(Encoding.ASCII.GetBytes(poll.ToCharArray()));
                                 }
                             }
                         } catch (Exception ex) {
@@ -269,8 +269,8 @@ namespace Elrofen.Cameras.MikeAutomation {
                         socket.Close();
                     }
                 }
-            } catch (Exception ex2) {
-                OnLog("Biamp Error: " + ex2.Message, MikeMessageType.Error);
+            } catch (Exception ex) {
+                OnLog("Biamp Error: " + ex.Message, MikeMessageType.Error);
             }
         }
 
