@@ -205,31 +205,31 @@ namespace Elrofen.Cameras.MikeAutomation
             SocketPacket state = (SocketPacket)asyn.AsyncState;
             try
             {
-                string[] strArray2;
-                string[] strArray4;
-                int num = state.m_currentSocket.EndReceive(asyn);
-                char[] chars = new char[num + 1];
-                int count = Encoding.UTF8.GetDecoder().GetChars(state.dataBuffer, 0, num, chars, 0);
+                string[] parts;
+                string[] presetParts;
+                int bytesRead = state.m_currentSocket.EndReceive(asyn);
+                char[] chars = new char[bytesRead + 1];
+                int count = Encoding.UTF8.GetDecoder().GetChars(state.dataBuffer, 0, bytesRead, chars, 0);
                 string s = new string(chars, 0, count);
                 this.OnLog(s + " *", MikeMessageType.Rx);
                 this.OnLog(string.Empty, MikeMessageType.RxEnd);
                 Console.WriteLine(s);
                 if (s.StartsWith("$71"))
                 {
-                    string[] strArray = s.Split(new[] { '|' });
-                    if (strArray.Length > 2)
+                    string[] fields = s.Split(new[] { '|' });
+                    if (fields.Length > 2)
                     {
-                        strArray2 = strArray[1].Split(new[] { '*' });
-                        if (strArray2.Length == 3)
+                        parts = fields[1].Split(new[] { '*' });
+                        if (parts.Length == 3)
                         {
-                            int preset = int.Parse(strArray2[0]);
+                            int preset = int.Parse(parts[0]);
                             if ((preset == 0) && this._wideshotOn)
                             {
-                                this.OnWideshotMove(this._wideshot, this.UnescapeCaption(strArray2[1]) + '\x000b' + this.UnescapeCaption(strArray2[2]), false);
+                                this.OnWideshotMove(this._wideshot, this.UnescapeCaption(parts[1]) + '\x000b' + this.UnescapeCaption(parts[2]), false);
                             }
                             else
                             {
-                                this.OnMove(preset, this.UnescapeCaption(strArray2[1]) + '\x000b' + this.UnescapeCaption(strArray2[2]), this._saveNames);
+                                this.OnMove(preset, this.UnescapeCaption(parts[1]) + '\x000b' + this.UnescapeCaption(parts[2]), this._saveNames);
                             }
                         }
                     }
@@ -241,33 +241,33 @@ namespace Elrofen.Cameras.MikeAutomation
                 }
                 if (s.StartsWith("$72"))
                 {
-                    strArray2 = s.Split(new[] { '|' });
-                    if (strArray2.Length > 1)
+                    parts = s.Split(new[] { '|' });
+                    if (parts.Length > 1)
                     {
                         // The preset may carry the captions after it, as in "6*first*last".
-                        int num2 = int.Parse(strArray2[1].Split(new[] { '*' })[0]);
-                        if ((num2 == 0) && this._wideshotOn)
+                        int preset = int.Parse(parts[1].Split(new[] { '*' })[0]);
+                        if ((preset == 0) && this._wideshotOn)
                         {
                             this.OnWideshotMove(this._wideshot, string.Empty, false);
                         }
                         else
                         {
-                            this.OnMove(num2, string.Empty, false);
+                            this.OnMove(preset, string.Empty, false);
                         }
                     }
-                    if (strArray2.Length > 2)
+                    if (parts.Length > 2)
                     {
-                        strArray4 = strArray2[strArray2[1].IndexOf('*') > -1 ? 1 : 2].Split(new[] { '*' });
-                        if (strArray4.Length == 3)
+                        presetParts = parts[parts[1].IndexOf('*') > -1 ? 1 : 2].Split(new[] { '*' });
+                        if (presetParts.Length == 3)
                         {
-                            int preset = int.Parse(strArray4[0]);
+                            int preset = int.Parse(presetParts[0]);
                             if ((preset == 0) && this._wideshotOn)
                             {
-                                this.OnWideshotMove(this._wideshot, this.UnescapeCaption(strArray4[1]) + '\x000b' + this.UnescapeCaption(strArray4[2]), this._saveNames);
+                                this.OnWideshotMove(this._wideshot, this.UnescapeCaption(presetParts[1]) + '\x000b' + this.UnescapeCaption(presetParts[2]), this._saveNames);
                             }
                             else
                             {
-                                this.OnMove(preset, this.UnescapeCaption(strArray4[1]) + '\x000b' + this.UnescapeCaption(strArray4[2]), this._saveNames);
+                                this.OnMove(preset, this.UnescapeCaption(presetParts[1]) + '\x000b' + this.UnescapeCaption(presetParts[2]), this._saveNames);
                             }
                         }
                     }
@@ -282,9 +282,9 @@ namespace Elrofen.Cameras.MikeAutomation
             {
                 this.OnLog(("OnDataReceived: Socket has been closed: " + exception), MikeMessageType.Error);
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                this.OnLog(("Error: " + exception2), MikeMessageType.Error);
+                this.OnLog(("Error: " + exception), MikeMessageType.Error);
             }
             finally
             {
