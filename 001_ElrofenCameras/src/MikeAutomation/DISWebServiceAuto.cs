@@ -296,20 +296,20 @@ namespace Elrofen.Cameras.MikeAutomation
 
         #region Private Methods
 
-        private void SendResponse(Socket a, string c)
+        private void SendResponse(Socket socket, string message)
         {
             try
             {
-                byte[] bytes = Encoding.ASCII.GetBytes(c);
-                if (a != null)
+                byte[] bytes = Encoding.ASCII.GetBytes(message);
+                if (socket != null)
                 {
-                    if (a.Connected)
+                    if (socket.Connected)
                     {
-                        a.Send(bytes);
-                        this.OnLog(c, MikeMessageType.Tx);
-                        a.Close();
+                        socket.Send(bytes);
+                        this.OnLog(message, MikeMessageType.Tx);
+                        socket.Close();
                     }
-                    a = null;
+                    socket = null;
                 }
             }
             catch (Exception e)
@@ -318,9 +318,9 @@ namespace Elrofen.Cameras.MikeAutomation
             }
         }
 
-        private string UnescapeCaption(string a)
+        private string UnescapeCaption(string caption)
         {
-            return a.Replace("&#" + 42.ToString() + ";", "*").Replace("&#" + 124.ToString() + ";", "|");
+            return caption.Replace("&#" + 42.ToString() + ";", "*").Replace("&#" + 124.ToString() + ";", "|");
         }
 
         #endregion
