@@ -110,7 +110,7 @@ namespace Elrofen.Cameras.MikeAutomation {
         /// This connects on demand when no live connection exists. Connect itself calls Send, and
         /// that inner call only works because the socket is connected by then.
         /// </summary>
-        private void Send(byte[] a, bool logData = true) {
+        private void Send(byte[] data, bool logData = true) {
             if (!IsConnected()) {
                 try {
                     Connect();
@@ -120,8 +120,8 @@ namespace Elrofen.Cameras.MikeAutomation {
             }
 
             try {
-                OnLog(logData ? BitConverter.ToString(a) : "***", MikeMessageType.Tx);
-                socket.Send(a, a.Length, SocketFlags.None);
+                OnLog(logData ? BitConverter.ToString(data) : "***", MikeMessageType.Tx);
+                socket.Send(data, data.Length, SocketFlags.None);
             } catch (Exception ex) {
                 throw new Exception("An Error occured with the Biamp Device\nThe error message: " + ex.Message);
             }

@@ -295,9 +295,9 @@ namespace Elrofen.Cameras.MikeAutomation {
             }
         }
 
-        private void WriteLog(string a, MikeMessageType c) {
+        private void WriteLog(string message, MikeMessageType type) {
             if (logHandler != null) {
-                logHandler(a, c);
+                logHandler(message, type);
             }
         }
         #endregion
