@@ -208,20 +208,20 @@ namespace Elrofen.Cameras.MikeAutomation
                     // received.
                     if(!_G3Mode && strReceived.ToLower().StartsWith("{\"topic\":\"touchscreen_mics\""))
                     {
-                        TouchscreenMicResponse response2 = JsonConvert.DeserializeObject<TouchscreenMicResponse>(strReceived);
+                        TouchscreenMicResponse touchscreenResponse = JsonConvert.DeserializeObject<TouchscreenMicResponse>(strReceived);
                         // The serial is hex text, so "1A" gives mic 26; a serial that is not hex
                         // throws and the packet is skipped.
-                        int mic = int.Parse(response2.Serial, System.Globalization.NumberStyles.HexNumber);
-                        bool microphoneStatus = response2.Status == 1;
+                        int mic = int.Parse(touchscreenResponse.Serial, System.Globalization.NumberStyles.HexNumber);
+                        bool microphoneStatus = touchscreenResponse.Status == 1;
                         MicSwitched(mic, microphoneStatus);
                     }
                     if(_G3Mode && strReceived.ToLower().StartsWith("{\"topic\":\"mic_status\""))
                     {
                         // The whole packet is lower-cased before parsing, and "uid" and "status" are
                         // matched in that lower-case form.
-                        MicResponse response3 = JsonConvert.DeserializeObject<MicResponse>(strReceived.ToLower());
-                        int mic = response3.Uid;
-                        bool microphoneStatus = response3.Status == 1;
+                        MicResponse micResponse = JsonConvert.DeserializeObject<MicResponse>(strReceived.ToLower());
+                        int mic = micResponse.Uid;
+                        bool microphoneStatus = micResponse.Status == 1;
                         MicSwitched(mic, microphoneStatus);
                     }
                 }
