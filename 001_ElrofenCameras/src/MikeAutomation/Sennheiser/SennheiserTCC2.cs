@@ -238,34 +238,34 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser
                     break;
             }
 
-            bool bWithin5 = false;
+            bool bSameSlice = false;
             if (_dWideShotDeactivationSliceCentre.HasValue)
             {
                 // True when the current azimuth is in the same slice as the one recorded when loud
                 // audio began; e.g. with 45° slices, 100° and 130° both fall in slice 2.
-                bWithin5 = (System.Math.Floor((float)_int_Azimuth / _iAzimuthSlice)) ==
+                bSameSlice = (System.Math.Floor((float)_int_Azimuth / _iAzimuthSlice)) ==
                        (System.Math.Floor((float)_dWideShotDeactivationSliceCentre.Value / _iAzimuthSlice));
             }
 
-            bool bWithin15 = false;
+            bool bHighElevation = false;
             if (this._dWideShotDeactivationElevationValue.HasValue)
             {
                 // This checks only the current elevation against the centre, not how close it is
                 // to the recorded value.
-                bWithin15 = _int_Elevation >= this._iElevationCentre;
+                bHighElevation = _int_Elevation >= this._iElevationCentre;
             }
 
 
 
             // Moving to another slice restarts the detection window, so a move needs sustained
             // speech from one slice.
-            if (bWithin5 != true)
+            if (bSameSlice != true)
             {
                 this._dWideShotDeactivationSliceCentre = null;
                 _dWideShotDeactivationTimestamp = null;
             }
 
-            if (bWithin15 != true)
+            if (bHighElevation != true)
             {
                 this._dWideShotDeactivationElevationValue = null;
             }
@@ -283,14 +283,14 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser
                         // floor(2.22)+1 = 3.
                         double dCameraSelection = System.Math.Floor((float)_int_Azimuth / _iAzimuthSlice) + 1;
 
-                        if (bWithin15)
+                        if (bHighElevation)
                         {
                             // High elevation takes precedence over azimuth and selects the preset
                             // just past the slice presets, e.g. 9 with 8 slices.
                             OnMove(this._iSliceCount + 1, string.Empty, false);
                             OnLog(string.Format("High Audio {0}: WideShot Preset {1}", _int_Elevation, this._iSliceCount + 1), MikeMessageType.RxEnd);
                         }
-                        else if (bWithin5 == true)
+                        else if (bSameSlice == true)
                         {
                             OnMove(dCameraSelection, string.Empty, false);
                             OnLog(string.Format("High Audio {0}: Tracking Preset {1}", this._int_InputPeakLevel, dCameraSelection), MikeMessageType.RxEnd);
