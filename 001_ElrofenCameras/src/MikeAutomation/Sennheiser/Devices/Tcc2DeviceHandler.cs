@@ -190,10 +190,10 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Devices
             // data is the "identify" JProperty. First is its object and First.First is the first
             // property inside it, as in {"identify":{"identify":true}}. Only that first property
             // is examined.
-            JProperty data2 = (JProperty)data.First.First;
-            if (data2.Name == "identify")
+            JProperty property = (JProperty)data.First.First;
+            if (property.Name == "identify")
             {
-                bool b = data2.Value.ToObject<bool>();
+                bool b = property.Value.ToObject<bool>();
                 if (mIdentify != b)
                 {
                     mIdentify = b;
@@ -206,35 +206,35 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Devices
         {
             // Only the first child of the "led" object is dispatched. Any sibling properties in
             // the same message are ignored.
-            JProperty data2 = (JProperty)data.First.First;
+            JProperty property = (JProperty)data.First.First;
 
-            if (data2.Name == "hsm")
-                Hsm_Changed(data2);
-            else if (data2.Name == "mute")
-                Mute_Changed(data2);
-            else if (data2.Name == "on")
-                On_Changed(data2);
-            else if (data2.Name == "output")
-                Output_Changed(data2);
+            if (property.Name == "hsm")
+                Hsm_Changed(property);
+            else if (property.Name == "mute")
+                Mute_Changed(property);
+            else if (property.Name == "on")
+                On_Changed(property);
+            else if (property.Name == "output")
+                Output_Changed(property);
         }
 
         private void Hsm_Changed(JContainer data)
         {
             // data is the "hsm" JProperty, so this takes the first property of its object, "color"
             // or "active".
-            JProperty data2 = (JProperty)data.First.First;
-            if (data2.Name == "color")
+            JProperty property = (JProperty)data.First.First;
+            if (property.Name == "color")
             {
-                eLedColor e = ConvertStringToLedColor(data2.Value.ToString());
+                eLedColor e = ConvertStringToLedColor(property.Value.ToString());
                 if (mCustomLedColor != e)
                 {
                     mCustomLedColor = e;
                     Events_Invoke(Tcc2DeviceEventArgs.eTcc2DeviceEventType.CustomLedColor, e);
                 }
             }
-            else if (data2.Name == "active")
+            else if (property.Name == "active")
             {
-                bool b = data2.Value.ToObject<bool>();
+                bool b = property.Value.ToObject<bool>();
                 if (mCustomLedActive != b)
                 {
                     mCustomLedActive = b;
@@ -245,10 +245,10 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Devices
 
         private void Mute_Changed(JContainer data)
         {
-            JProperty data2 = (JProperty)data.First.First;
-            if (data2.Name == "color")
+            JProperty property = (JProperty)data.First.First;
+            if (property.Name == "color")
             {
-                eLedColor e = ConvertStringToLedColor(data2.Value.ToString());
+                eLedColor e = ConvertStringToLedColor(property.Value.ToString());
                 if (mMicMuteLedColor != e)
                 {
                     mMicMuteLedColor = e;
@@ -259,10 +259,10 @@ namespace Elrofen.Cameras.MikeAutomation.Sennheiser.Devices
 
         private void On_Changed(JContainer data)
         {
-            JProperty data2 = (JProperty)data.First.First;
-            if (data2.Name == "color")
+            JProperty property = (JProperty)data.First.First;
+            if (property.Name == "color")
             {
-                eLedColor e = ConvertStringToLedColor(data2.Value.ToString());
+                eLedColor e = ConvertStringToLedColor(property.Value.ToString());
                 if (mMicOnLedColor != e)
                 {
                     mMicOnLedColor = e;
