@@ -97,7 +97,7 @@ namespace Elrofen.Cameras.MikeAutomation
                 try
                 {
                     _receivedString += ((char)b).ToString();
-                    OnLog(((char)b).ToString() ?? string.Empty, MikeMessageType.Rx);
+                    OnLog(((char)b).ToString(), MikeMessageType.Rx);
                     // Caps the buffer: once it passes 1000 chars, only the last part from index
                     // 950 on is kept, e.g. 1001 chars becomes 51.
                     if(_receivedString.Length > 1000)
