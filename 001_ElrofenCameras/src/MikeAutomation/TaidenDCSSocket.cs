@@ -41,7 +41,7 @@ namespace Elrofen.Cameras.MikeAutomation
 		/// Holds the last frame piece from the previous read, so a frame split across reads can be
 		/// joined to the next chunk.
 		/// </summary>
-		byte[] overload = new byte[0];
+		byte[] leftover = new byte[0];
 		private System.Timers.Timer timer;
 		public TaidenDCSSocket(string address, int port, bool withNames)
 		{
@@ -228,7 +228,7 @@ namespace Elrofen.Cameras.MikeAutomation
 		/// </summary>
 		public List<byte[]> split(byte[] pattern, byte[] input)
 		{
-			List<byte[]> l = new List<byte[]>();
+			List<byte[]> pieces = new List<byte[]>();
 			int lastMatch = 0;
 
 			for (int i = 0; i < input.Length; i++)
@@ -237,15 +237,15 @@ namespace Elrofen.Cameras.MikeAutomation
 				{
 					byte[] b = new byte[i - lastMatch];
 					System.Array.Copy(input, lastMatch, b, 0, i - lastMatch);
-					l.Add(b);
+					pieces.Add(b);
 					lastMatch = i;
 					i = lastMatch;
 				}
 			}
 			byte[] last = new byte[input.Length - lastMatch];
 			System.Array.Copy(input, lastMatch, last, 0, input.Length - lastMatch);
-			l.Add(last);
-			return l;
+			pieces.Add(last);
+			return pieces;
 		}
 
 		public void OnRecievedData(IAsyncResult ar)
@@ -278,10 +278,10 @@ namespace Elrofen.Cameras.MikeAutomation
 						}
 						else
 						{
-							byte[] result = new byte[res.Length + overload.Length];
+							byte[] result = new byte[res.Length + leftover.Length];
 
-							overload.CopyTo(result, 0);
-							res.CopyTo(result, overload.Length);
+							leftover.CopyTo(result, 0);
+							res.CopyTo(result, leftover.Length);
 							res = result;
 
 						}
@@ -309,11 +309,11 @@ namespace Elrofen.Cameras.MikeAutomation
 									}
 									if (_withPresetNames)
 									{
-										byte[] array = new byte[80];
-										System.Array.Copy(b, 10, array, 0, Math.Min(80, b.Length - 10));
+										byte[] nameBytes = new byte[80];
+										System.Array.Copy(b, 10, nameBytes, 0, Math.Min(80, b.Length - 10));
 										// 80 bytes of UTF-16 give at most 40 characters; trailing
 										// NUL characters are removed.
-										string caption = System.Text.Encoding.Unicode.GetString(array).TrimEnd(new char[1]);
+										string caption = System.Text.Encoding.Unicode.GetString(nameBytes).TrimEnd(new char[1]);
 
 										OnMove(preset, caption, true);
 									}
@@ -350,7 +350,7 @@ namespace Elrofen.Cameras.MikeAutomation
 							}
 							// Every piece becomes the leftover, so after the loop it holds the
 							// last piece of this read.
-							overload = b;
+							leftover = b;
 
 						}
 						SetupRecieveCallback(clientSocket);
