@@ -275,18 +275,18 @@ namespace Elrofen.Cameras.MikeAutomation
                                         if (wideshotTimer != null && wideshotTimer.IsAlive)
                                             wideshotTimer.Abort();
 
-                                        bool add = false;
+                                        bool alreadyAdded = false;
                                         foreach (int pre in activePresets)
                                         {
                                             if (pre == speaker)
                                             {
-                                                add = true;
+                                                alreadyAdded = true;
                                                 break;
                                             }
                                         }
                                         // A speaker is recorded once even if "on" repeats, but the
                                         // camera still moves again.
-                                        if (!add)
+                                        if (!alreadyAdded)
                                         {
                                             activePresets.Add(speaker);
                                         }
@@ -296,7 +296,7 @@ namespace Elrofen.Cameras.MikeAutomation
                                     }
                                     else if (state == 7)
                                     { // speaker off
-                                        bool speakers = false;
+                                        bool found = false;
 
                                         // determine where in the active presets is the one speaker that has turned off
                                         int i = 0;
@@ -304,14 +304,14 @@ namespace Elrofen.Cameras.MikeAutomation
                                         {
                                             if (pre == speaker)
                                             {
-                                                speakers = true;
+                                                found = true;
                                                 break;
                                             }
                                             i++;
                                         }
  
                                         // if the preset is found remove it from the list and do some stuff
-                                        if (speakers)
+                                        if (found)
                                         {
                                             // An "off" for a speaker not in the list changes
                                             // nothing.
