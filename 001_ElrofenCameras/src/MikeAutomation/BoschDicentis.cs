@@ -344,8 +344,8 @@ namespace Elrofen.Cameras.MikeAutomation {
             iHttpWebRequest.Headers.Add("x-dcs-sid: " + sid);
             HttpWebAdapters.IHttpWebResponse iHttpWebResponse = getResponse(iHttpWebRequest);
             if (iHttpWebResponse.StatusCode == HttpStatusCode.OK) {
-                string r = ReadBody(iHttpWebResponse);
-                return JsonConvert.DeserializeObject<VotingResults>(r);
+                string text = ReadBody(iHttpWebResponse);
+                return JsonConvert.DeserializeObject<VotingResults>(text);
             }
             throw new Exception(GetErrorDescription(iHttpWebResponse));
         }
