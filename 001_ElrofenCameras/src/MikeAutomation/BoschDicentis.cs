@@ -295,9 +295,9 @@ namespace Elrofen.Cameras.MikeAutomation {
             }
         }
 
-        private void WriteLog(string a, MikeMessageType c) {
+        private void WriteLog(string message, MikeMessageType type) {
             if (logHandler != null) {
-                logHandler(a, c);
+                logHandler(message, type);
             }
         }
         #endregion
@@ -344,8 +344,8 @@ namespace Elrofen.Cameras.MikeAutomation {
             iHttpWebRequest.Headers.Add("x-dcs-sid: " + sid);
             HttpWebAdapters.IHttpWebResponse iHttpWebResponse = getResponse(iHttpWebRequest);
             if (iHttpWebResponse.StatusCode == HttpStatusCode.OK) {
-                string r = ReadBody(iHttpWebResponse);
-                return JsonConvert.DeserializeObject<VotingResults>(r);
+                string text = ReadBody(iHttpWebResponse);
+                return JsonConvert.DeserializeObject<VotingResults>(text);
             }
             throw new Exception(GetErrorDescription(iHttpWebResponse));
         }
