@@ -95,23 +95,23 @@ namespace Elrofen.Tests
             listener.Start();
             var lines = new BlockingCollection<string>();
             var tcp = new System.Net.Sockets.TcpConnection(m => { if (m == "bad") throw new FormatException(); lines.Add(m); }, up => { });
+            System.Net.Sockets.TcpClient device = null;
             try
             {
                 Assert.That(tcp.TcpConnect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
-                using (var device = listener.AcceptTcpClient())
+                device = listener.AcceptTcpClient();
+                foreach (string part in new[] { "{\"a\":", "1}\r\nbad\r\n", "ok\r\n" })
                 {
-                    foreach (string part in new[] { "{\"a\":", "1}\r\nbad\r\n", "ok\r\n" })
-                    {
-                        byte[] bytes = System.Text.Encoding.ASCII.GetBytes(part);
-                        device.GetStream().Write(bytes, 0, bytes.Length);
-                        Thread.Sleep(100);
-                    }
-                    string line;
-                    Assert.That(lines.TryTake(out line, 3000) ? line : null, Is.EqualTo("{\"a\":1}"));
-                    Assert.That(lines.TryTake(out line, 3000) ? line : null, Is.EqualTo("ok"));
+                    byte[] bytes = System.Text.Encoding.ASCII.GetBytes(part);
+                    device.GetStream().Write(bytes, 0, bytes.Length);
+                    Thread.Sleep(100);
                 }
+                string line;
+                Assert.That(lines.TryTake(out line, 3000) ? line : null, Is.EqualTo("{\"a\":1}"));
+                Assert.That(lines.TryTake(out line, 3000) ? line : null, Is.EqualTo("ok"));
             }
-            finally { tcp.Dispose(); listener.Stop(); }
+            // The program closes its end first; the device closing at the same moment is not this test's case.
+            finally { tcp.Dispose(); device?.Close(); listener.Stop(); }
         }
 
         [Test]
